@@ -1,0 +1,5 @@
+/// <summary>
+/// Loading panel with no behaviour beyond GUIPiece.
+/// </summary>
+public class GUIPiece_Yodo1Loading : GUIPiece {
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// Overloaded store manager for Amazon store
+// At the moment this just uses the none functionality
+public class StoreManager_Amazon : StoreManager_None {
+}
