@@ -137,7 +137,7 @@ public class ChallengeManager : MonoBehaviour
 				SaveGameLeaderboardEntry entry = SaveGameManager.GenerateLeaderboardEntry(SaveGameManager.LocalPlayerAvatar.iconName, SaveGameManager.LocalPlayerName, num);
 				SaveGameManager.AddLeaderboardEntry(mainMission.MissionId, entry);
 			}
-			MissionStartingMount[] startingMounts = mainMission.startingMounts;
+			List<MissionStartingMount> startingMounts = mainMission.startingMounts;
 			foreach (MissionStartingMount missionStartingMount in startingMounts)
 			{
 				missionStartingMount.IsFinalised = true;

@@ -24,7 +24,7 @@ public class GUIButton_Toggle : GUIButton
         set
         {
             this.m_isToggled = value;
-            this.UpdateThemeState();
+            this.UpdateToggleThemeState();
         }
     }
 

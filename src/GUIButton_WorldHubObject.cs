@@ -62,16 +62,18 @@ public class GUIButton_WorldHubObject : GUIButton
     public void init()
     {
         // Which object name is looked up depends on the SDK's platform check.
+        GameObject targetObject;
         if (Yodo1SDKManager.isUseOPPO())
         {
-            this.target = GameObject.Find(oppoTargetName).transform;
+            targetObject = GameObject.Find(oppoTargetName);
         }
         else
         {
-            this.target = GameObject.Find(targetName).transform;
+            targetObject = GameObject.Find(targetName);
         }
-        if ((bool)this.target)
+        if ((bool)targetObject)
         {
+            this.target = targetObject.transform;
             m_initialTargetLocalScale = this.target.localScale;
         }
         // Follows the target every 0.01 s rather than once per frame. UpdatePos returns early

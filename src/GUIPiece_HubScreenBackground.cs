@@ -53,7 +53,7 @@ public class GUIPiece_HubScreenBackground : GUIPiece
 		particles.Clear();
 	}
 	
-	public void ShowBackground(string backgroundName, bool snap)
+	public void ShowBackground(string backgroundName, bool snap = false)
 	{
 		// An unknown or null name falls back to the first entry, so the list must never be empty.
 		Background targetBackground = backgrounds.Find((b) => { return b.name == backgroundName; });

@@ -39,7 +39,6 @@ public class GUIPiece_MapGift : GUIPiece
         Gift48Button.Clicked += Buy48GiftDelegate;
         Gift52Button.Clicked += Buy52GiftDelegate;
         CloseButton.Clicked += CloseDelegate;
-        UpdateGiftState();
     }
 
     public override bool OnBack() {
@@ -49,6 +48,7 @@ public class GUIPiece_MapGift : GUIPiece
 
     protected override void OnShowing() {
         base.OnShowing();
+        UpdateGiftState();
         // Textures load on show and are released on hide, so they stay out of memory while the
         // panel is closed.
         m_gift48Texture.mainTexture = Resources.Load("Texture/valdedor_Map_Gift48") as Texture;
@@ -82,9 +82,6 @@ public class GUIPiece_MapGift : GUIPiece
         Singleton<StoreManager>.Instance.OnPurchaseProductSucceeded += OnPurchaseSuccess;
         Singleton<StoreManager>.Instance.OnPurchaseProductFailed += OnPurechaseFailed;
         Singleton<StoreManager>.Instance.PurchaseProduct(ItemManager.Instance.FindProduct("product_map_gift_48"), false);
-        // Runs right after the store call starts, so the success result is not yet saved at this
-        // point.
-        UpdateGiftState();
     }
 
     private void Buy52GiftDelegate(GUIButton button) {
@@ -93,7 +90,6 @@ public class GUIPiece_MapGift : GUIPiece
         Singleton<StoreManager>.Instance.OnPurchaseProductSucceeded += OnPurchaseSuccess;
         Singleton<StoreManager>.Instance.OnPurchaseProductFailed += OnPurechaseFailed;
         Singleton<StoreManager>.Instance.PurchaseProduct(ItemManager.Instance.FindProduct("product_map_gift_52"), false);
-        UpdateGiftState();
     }
 
     /// <summary>
@@ -104,6 +100,7 @@ public class GUIPiece_MapGift : GUIPiece
         SaveGameManager.SetMapGiftArr(string.Equals(m_currentItem, "product_map_gift_48") ? SaveGameManager.CurrentSaveGame.m_MapGift48Key : SaveGameManager.CurrentSaveGame.m_MapGift52Key, 1);
         string typeStr = string.Equals(m_currentItem, "product_map_gift_48") ? "_ZHULUOJI" : "_XIAGU";
         Yodo1SDKManager.EventWithJson(m_type.ToString() + "_PURCHASE_SUCCESSFUL" + typeStr, string.Empty);
+        UpdateGiftState();
 
         Singleton<StoreManager>.Instance.OnPurchaseProductSucceeded -= OnPurchaseSuccess;
         Singleton<StoreManager>.Instance.OnPurchaseProductFailed -= OnPurechaseFailed;

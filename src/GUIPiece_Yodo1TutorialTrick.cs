@@ -31,7 +31,7 @@ public class GUIPiece_Yodo1TutorialTrick :GUIPiece {
 		skier.GetComponentInChildren<Animator>().SetBool("trick_right", true);
 	}
 	private Transform Board;
-	void Update ()
+	protected override void OnUpdate ()
 	{	
 		// The trick flag is cleared half a second of real time after StartTrick, so the animation
 		// plays once.

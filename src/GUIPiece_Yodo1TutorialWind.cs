@@ -29,7 +29,7 @@ public class GUIPiece_Yodo1TutorialWind :GUIPiece{
 	}
 
 	private Transform Board;
-	void Update ()
+	protected override void OnUpdate ()
 	{	
 		// Particles are stepped by hand with unscaled time, so they keep moving while the game's
 		// time scale is zero.

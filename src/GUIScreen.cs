@@ -4,10 +4,10 @@ using System.Collections.Generic;
 
 public enum GUIGestureType
 {
-	Left,
-	Right,
-	Up,
-	Down
+	SwipeLeft,
+	SwipeRight,
+	SwipeUp,
+	SwipeDown
 }
 
 public class GUIScreen : MonoBehaviour

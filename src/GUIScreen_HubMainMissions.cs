@@ -203,7 +203,9 @@ public class GUIScreen_HubMainMissions : GUIScreen
     //-------------------------------------------------------------------------
     public void SelectMission(Mission mission)
     {
+        // OnOpening starts from m_lastMission, so a selection made before the screen opens is kept.
         m_nextMission = mission;
+        m_lastMission = mission;
     }
 
     //-------------------------------------------------------------------------

@@ -28,7 +28,7 @@ public class GUIScreen_HubNews : GUIScreen
 		get
 		{
 			// This build flag turns off the new news flag entirely.
-			if (Yodo1SDKManager.YODO1_CHINA)
+			if (Yodo1SDKManager.VALDEDOR_CHINA)
 			{
 				return false;
 			}

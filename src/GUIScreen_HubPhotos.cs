@@ -226,7 +226,7 @@ public class GUIScreen_HubPhotos : GUIScreen
 					break;
 				
 				case State.LoadingPhoto:
-					ScreenshotManager.Instance.UnloadImage(photo, thumbnail.ScreenshotId);
+					ScreenshotManager.Instance.UnloadImage(photo, photoList.GetElementAt<GUIElement_HubPhotoThumbnail>(m_selectedIndex).ScreenshotId);
 					m_selectedIndex = index;
 					LoadPhoto();
 					break;

@@ -248,7 +248,7 @@ public class GUIScreen_HubSettings : GUIScreen {
 			reason = GUIUtils.GetTermTranslation(OnlineClient.GetDisplayErrorMessage(account.LastResult));
 		}
 		// Add server error
-		onlineSettingsTab.serverErrorReasonLabel.text = GUIUtils.GetTermTranslation("ACCOUNT_AUTH_FAILED");
+		onlineSettingsTab.serverErrorReasonLabel.text = reason;
 		onlineSettingsTab.serverErrorTransition.Show();
 
 		// The error is cleared after its message is shown, so the same failure is not reported

@@ -242,7 +242,7 @@ public class GUIScreen_HubSupport : GUIScreen
 				if (stateRealTime >= sendingMinShowDuration && m_submitSupportTicketTask.Status == OnlineTaskStatus.Finished)
 				{
 					sendingTransition.SnapHide();
-					if (m_submitSupportTicketTask.LastResult == OnlineTaskResult.Success)
+					if (m_submitSupportTicketTask.LastResult == OnlineClient.Result.Success)
 					{
 						sentTransition.Show();
 						m_stateMachine.SetState(State.Sent);
@@ -250,7 +250,7 @@ public class GUIScreen_HubSupport : GUIScreen
 					else
 					{
 						failedTransition.Show();
-						failedReasonLabel.text = OnlineClient.GetDisplayErrorMessage(m_submitSupportTicketTask.LastResult);
+						failedReasonLabel.text = GUIUtils.GetTermTranslation(OnlineClient.GetDisplayErrorMessage(m_submitSupportTicketTask.LastResult));
 						m_stateMachine.SetState(State.Failed);
 					}
 				}

@@ -101,12 +101,17 @@ public class GUIScreen_Launcher : GUIScreen
 
 			LocalLog("Finished logging in");
 			
+			bool isProcessingAccount = false;
 			foreach (OnlineAccount account in OnlineAccount.Instances)
 			{
 				if (account.IsProcessing)
 				{
-					continue;
+					isProcessingAccount = true;
 				}
+			}
+			if (isProcessingAccount)
+			{
+				continue;
 			}
 
 			LocalLog("Finished linking accounts");				

@@ -241,6 +241,7 @@ public class GUIScreen_Title : GUIScreen
     {
         // get the ones that were active before, so they can go back down in proportion to how open they were before
         // we're doing this because some events may have gotten in or out of the current period
+        var oldNotifications = new List<GUITitleNotification>(m_activeNotifications);
         var oldOpenExtents = new float[m_activeNotifications.Count];
         int i = 0;
         foreach (var n in m_activeNotifications)
@@ -295,7 +296,7 @@ public class GUIScreen_Title : GUIScreen
                 // current ones.
                 if (oldOpenExtents[j] >= 0.0f)
                 {
-                    var oldNotif = notifications[j];
+                    var oldNotif = oldNotifications[j];
 
                     if(oldNotif.descriptor.type != notif.descriptor.type) continue;
 

@@ -51,9 +51,8 @@ public class GUIScreen_TitleLoad : GUIScreen
 			GUIWorldHub.Instance.ShowTitleModel(true);
 		}
 
-        // A nonzero stored flag marks the intro as shown; the flag is only ever set here, never
-        // cleared.
-        if (PlayerPrefs.GetInt("has_shown_intro") != 0)
+        // A nonzero save property marks the intro as shown (set by GUIScreen_Tutorials).
+        if (SaveGameManager.GetProperty("has_shown_intro") != 0)
         {
             GUIScreen.Get<GUIScreen_Tutorials>().HasShownIntro = true;
         }

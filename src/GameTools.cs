@@ -36,7 +36,7 @@ public class GameTools
 		return c;
 	}
 	
-	public static void PopWindows(string title, string des , GUIPiece_Tip.delegateDo CallSure)
+	public static void PopWindows(string title, string des , GUIPiece_Tip.delegateDo CallSure = null)
 	{
 		PopWindows(title,des,CallSure,null , GUIPiece_Tip.ETipType.singleButton);
 	}

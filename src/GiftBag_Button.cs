@@ -30,10 +30,7 @@ public class GiftBag_Button : GUIPiece
 		ParticleActive(true);
 	}
 	
-	/// <summary>
-	/// Declared virtual instead of override, so it hides the base member rather than overriding it.
-	/// </summary>
-	protected virtual void OnHiding ()
+	protected override void OnHiding ()
 	{
 		base.OnHiding();
 		ParticleActive(false);
@@ -95,7 +92,7 @@ public class GiftBag_Button : GUIPiece
 	{
 		Title_Button obj = buttonList[type];
 		obj.gameObject.SetActive(false);
-		GameObject.Destroy(obj);
+		GameObject.Destroy(obj.gameObject);
 		
 		buttonList.Remove(type);
 		UpdateButtonsPos();

@@ -21,7 +21,7 @@ public abstract class Item_NonConsumableProduct : Item_Product
 
 	public override void OnPurchase()
 	{
-		SaveGameManager.BuyItem(AssetCategory.Item, name, 1, string.Empty);
+		SaveGameManager.BuyItem(0, name, 1, string.Empty);
 		SaveGameManager.Save();
 	}
 }

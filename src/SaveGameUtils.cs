@@ -23,6 +23,20 @@ public static class SaveGameUtils
         return array;
     }
 
+    /// <summary>
+    /// Replaces the list contents with one new element per table in the array.
+    /// </summary>
+    public static void ListFromArrayList<T>(List<T> list, ArrayList array) where T : ISaveGameElement<T>, new()
+    {
+        list.Clear();
+        foreach (Hashtable data in array)
+        {
+            T element = new T();
+            element.FromHashtable(data);
+            list.Add(element);
+        }
+    }
+
     /**
      * Merge the other given list of elements into this list element. Returns the number of elements added or merged.
      */
@@ -79,6 +93,20 @@ public static class SaveGameUtils
             dict[pair.Key] = pair.Value.ToHashtable();
         }
         return dict;
+    }
+
+    /// <summary>
+    /// Replaces the dictionary contents with one new element per table, under the same key.
+    /// </summary>
+    public static void DictionaryFromHashtable<T>(Dictionary<string, T> dictionary, Hashtable dict) where T : ISaveGameElement<T>, new()
+    {
+        dictionary.Clear();
+        foreach (DictionaryEntry entry in dict)
+        {
+            T element = new T();
+            element.FromHashtable((Hashtable)entry.Value);
+            dictionary[(string)entry.Key] = element;
+        }
     }
 
     public static int MergeDictionary<T>(Dictionary<string, T> dictionary, Dictionary<string, T> otherDictionary)

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using System.Reflection;
-using Utilities;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

@@ -1,0 +1,1 @@
+public static class MainScene { public static void Build() {} public static void Shutdown() {} }

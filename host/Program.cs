@@ -1,0 +1,101 @@
+// The start: plays Unity's part for the game's scripts. It builds what the main scene held, runs
+// frames and takes typed commands as taps.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+
+public static class Program
+{
+	public static void Main(string[] args)
+	{
+		MainScene.Build();
+		EngineLoop.Frame();
+		string line;
+		while ((line = Console.ReadLine()) != null)
+		{
+			if (!Run(line, Console.Out))
+			{
+				break;
+			}
+		}
+		MainScene.Shutdown();
+	}
+
+	// Carries out one typed command; false on quit
+	public static bool Run(string line, TextWriter output)
+	{
+		string[] words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0)
+		{
+			return true;
+		}
+		switch (words[0])
+		{
+		case "wait":
+			EngineLoop.Run(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture));
+			break;
+		case "tap":
+			GameObject tapped = FindActive(words[1]);
+			if (tapped)
+			{
+				UICamera.Tap(tapped);
+				EngineLoop.Frame();
+			}
+			else
+			{
+				output.WriteLine("nothing active is named " + words[1]);
+			}
+			break;
+		case "back":
+			// Android's back key
+			Input.pressedThisFrame.Add("escape");
+			EngineLoop.Frame();
+			Input.pressedThisFrame.Clear();
+			break;
+		case "type":
+			GameObject typed = FindActive(words[1]);
+			UIInput input = typed ? typed.GetComponent<UIInput>() : null;
+			if (input)
+			{
+				input.Type(words.Length > 2 ? words[2] : "");
+				EngineLoop.Frame();
+			}
+			else
+			{
+				output.WriteLine("no active input is named " + words[1]);
+			}
+			break;
+		case "screen":
+			PrintScreen(output);
+			break;
+		case "quit":
+			return false;
+		default:
+			output.WriteLine("commands: wait SECONDS, tap NAME, back, type NAME TEXT, screen, quit");
+			break;
+		}
+		return true;
+	}
+
+	// The active object of that name, the last one made first
+	static GameObject FindActive(string name)
+	{
+		return EngineLoop.AllGameObjects.LastOrDefault(g => g.activeInHierarchy && g.name == name);
+	}
+
+	// The open screens and the text of every visible label
+	public static void PrintScreen(TextWriter output)
+	{
+		GUIScreen[] screens = EngineLoop.AllGameObjects.Select(g => g.GetComponent<GUIScreen>()).Where(s => s && GUIScreenManager.IsScreenInStack(s)).ToArray();
+		output.WriteLine("screens: " + string.Join(", ", screens.Select(s => s.name + (s == GUIScreenManager.CurrentScreen ? " (current)" : ""))));
+		foreach (GameObject g in EngineLoop.AllGameObjects)
+		{
+			UILabel label = g.GetComponent<UILabel>();
+			if (label && label.enabled && g.activeInHierarchy && label.alpha > 0f && !string.IsNullOrEmpty(label.text))
+			{
+				output.WriteLine("  " + g.name + ": " + label.text);
+			}
+		}
+	}
+}

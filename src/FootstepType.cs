@@ -1,0 +1,8 @@
+/// <summary>
+/// Which foot an animation footstep event belongs to.
+/// </summary>
+public enum FootstepType
+{
+	Front,
+	Back
+}

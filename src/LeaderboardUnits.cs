@@ -1,0 +1,6 @@
+public enum LeaderboardUnits
+{
+	Point,
+	Metre,
+	Second		// Stored as milliseconds
+}

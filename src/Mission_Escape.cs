@@ -1,0 +1,60 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Escape: the endless run from the location's threat, which spawns threatStartDistance from the
+/// start. Every metre run scores pointsPerMetre, stunts score on top, and the run ends when the
+/// threat takes the player, unless a second-chance item revives them.
+/// </summary>
+public class Mission_Escape : Mission_Singleplayer
+{
+	public float threatStartDistance = -100;
+	public int pointsPerMetre = 10;
+	// How many open challenges are offered at a time.
+	public int challengeCount = 3;
+
+	float m_lastDistance;
+
+	public override bool ShowDistanceSigns { get { return true; } }
+	public override bool ShowBestDistanceSign { get { return true; } }
+	public override bool AllowStuntPoints { get { return true; } }
+	public override bool AllowSecondChanceItem { get { return true; } }
+	public override bool AllowItemChallenges { get { return true; } }
+
+	/// <summary>
+	/// The first challengeCount challenges of this mission, in list order, that are not complete
+	/// and whose basic requirements are met.
+	/// </summary>
+	public override List<Challenge> GenerateChallengeList()
+	{
+		List<Challenge> list = new List<Challenge>();
+		foreach (Challenge challenge in challenges)
+		{
+			if (list.Count >= challengeCount)
+				break;
+			if (!challenge.IsComplete && challenge.HasBasicRequirements)
+				list.Add(challenge);
+		}
+		return list;
+	}
+
+	protected override void OnStartMission()
+	{
+		base.OnStartMission();
+		m_lastDistance = 0;
+	}
+
+	protected override void OnUpdateMission()
+	{
+		// Only the distance gained since the last frame scores; fractions carry over.
+		float distance = CurrentDistance - m_lastDistance;
+		m_lastDistance = CurrentDistance;
+		AddScoreFloat(distance * pointsPerMetre);
+	}
+
+	protected override void InvokeSpawnPlayer()
+	{
+		base.InvokeSpawnPlayer();
+		Location.Instance.SpawnThreat(StartPos.x + threatStartDistance);
+	}
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Whether this device is hosting a versus game.
+/// </summary>
+public enum NetServerState
+{
+	Idle,
+	Hosting
+}

@@ -1,0 +1,5 @@
+public enum TargetScoreSource
+{
+	Friend,
+	Medal
+}
