@@ -1,1 +1,480 @@
-public static class MainScene { public static void Build() {} public static void Shutdown() {} }
+// The main scene, made in code: each object the scene held is built inactive, given its components and
+// fields, then woken in order as a scene load does. No art exists: serialised references the scene
+// would have set get blank placeholder objects named after their fields.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+public static class MainScene
+{
+	// The scene's managers, woken in this order
+	static readonly Type[] Managers = {
+		typeof(FileManager_Local), typeof(SaveGameManager), typeof(LocManager), typeof(OnlineClient), typeof(OnlineManager),
+		typeof(AnalyticsManager_Countly), typeof(AdManager_UnityAds), typeof(StoreManager_Android), typeof(KTManager), typeof(KTReward),
+		typeof(SDKCallBack), typeof(BundleManager), typeof(SoundManager), typeof(MainCamera), typeof(ScreenTransitionManager),
+		typeof(SerialisationManager), typeof(PhysicsManager), typeof(ItemManager), typeof(RankManager), typeof(ChallengeManager),
+		typeof(LeaderboardManager), typeof(MissionManager), typeof(TutorialManager), typeof(Yodo1TutorialManager), typeof(TrickShotManager),
+		typeof(ScreenshotManager), typeof(CommentManager), typeof(GameManager), typeof(NetManager), typeof(NetServer), typeof(NetClient),
+		typeof(NetDiscovery), typeof(StuntManager), typeof(CollectableManager), typeof(GUIWorldHub), typeof(GUIWorldHubAnchor),
+		typeof(GUIScreenManager),
+	};
+
+	// Items by set: "set Type name icon coinCost tokenCost [id:productId] [req:requiredItem]"; the first of a set is its default
+	static readonly string[] Items = {
+		"avatar Item avatar_yeti gui_item_avatar_yeti 0 0 req:costume_yeti", "avatar Item avatar_male gui_item_avatar_male 0 0 req:costume_male", "avatar Item avatar_female gui_item_avatar_female 0 0 req:costume_female",
+		"costume Item_Costume costume_male gui_item_costume_male 0 0", "costume Item_Costume costume_female gui_item_costume_female 0 0", "costume Item_Costume costume_yeti gui_item_costume_yeti 2000 0",
+		"equipment Item_Equipment equipment_skis gui_item_skis 0 0", "equipment Item_Equipment equipment_snowboard gui_item_snowboard 0 0", "equipment Item_Equipment equipment_sled gui_item_sled 0 20",
+		"vehicle Item_Equipment vehicle_snowmobile gui_item_snowmobile 0 0", "vehicle Item_Equipment vehicle_buggy gui_item_buggy 5000 0",
+		"booster Item_CoinMagnet booster_magnet gui_item_magnet 500 0", "booster Item_SuperBlueBoost booster_blue gui_item_blue_boost 0 5",
+		"product Item_TokenPack token_pack_1 gui_item_tokens_1 0 0 id:product_token_1", "product Item_TokenPack token_pack_2 gui_item_tokens_2 0 0 id:product_token_2",
+		"product Item_CoinPack coin_pack_1 gui_item_coins_1 0 0 id:product_coin_1", "product Item_CoinPack coin_pack_2 gui_item_coins_2 0 0 id:product_coin_2",
+		"product Item_TokenPack relive gui_item_relive 0 0 id:product_relive", "product Item_CoinPack redemption gui_item_redemption 0 0 id:product_redemption",
+		"product Item_Product_Fresh_gift fresh_gift gui_item_gift 0 0 id:product_fresh", "product Item_Product_Daily_gift daily_gift gui_item_gift 0 0 id:product_daily_gift",
+		"product Item_Product_Nobility_gift nobility_gift gui_item_gift 0 0 id:product_nobility_gift",
+		"product Item_Product_Fresh_gift map_1 gui_item_map 0 0 id:product_map_1", "product Item_Product_Fresh_gift map_2 gui_item_map 0 0 id:product_map_2",
+		"product Item_Product_Fresh_gift map_gift_48 gui_item_map 0 0 id:product_map_gift_48", "product Item_Product_Fresh_gift map_gift_52 gui_item_map 0 0 id:product_map_gift_52",
+	};
+
+	// Missions: "list Type name location coinCost tokenCost"; main ones get medals and challenges
+	static readonly string[] Missions = {
+		"main Mission_Escape Mission_Main_PenguinPeaks location_penguin_peaks 0 0", "main Mission_Escape Mission_Main_JurassicLark location_jurassic_lark 5000 0",
+		"credits Mission_Credits Mission_Special_Credits location_penguin_peaks 0 0", "multiplayer Mission_MultiplayerPointRush Mission_Multiplayer_PointRush location_penguin_peaks 0 0",
+	};
+	// Medals of a main mission: "name score stars"; its challenges: "Type description"
+	static readonly string[] Medals = { "bronze 1000 1", "silver 2500 1", "gold 5000 1" };
+	static readonly string[] Challenges = { "Challenge_Distance CHALLENGE_DISTANCE", "Challenge_Backflip CHALLENGE_BACKFLIP" };
+	static readonly string[] Ranks = { "RANK_1 3", "RANK_2 4", "RANK_3 5", "RANK_4 6" };
+	static readonly string[] TutorialPages = { "controls gui_tutorial_jump TUTORIAL_JUMP", "controls gui_tutorial_flip TUTORIAL_FLIP", "threats gui_tutorial_avalanche TUTORIAL_AVALANCHE" };
+	static readonly string[] UnitStrings = { "Point POINT POINTS", "Metre METRE METRES", "Second SECOND SECONDS" };
+
+	// Hub buttons: "Type name screen background"
+	static readonly string[] HubButtons = {
+		"GUIButton_WorldHubObject MapButton GUIScreen_HubMainMissions map", "GUIButton_WorldHubObject ShopButton GUIScreen_HubShop shop",
+		"GUIButton_WorldHubObject ProfileButton GUIScreen_HubProfile profile", "GUIButton_WorldHubObject PhotosButton GUIScreen_HubPhotos photos",
+		"GUIButton_PushHubScreen SettingsButton GUIScreen_HubSettings settings", "GUIButton_PushHubScreen NewsButton GUIScreen_HubNews news",
+		"GUIButton_PushHubScreen SupportButton GUIScreen_HubSupport overlay", "GUIButton_PushHubScreen TutorialsButton GUIScreen_Tutorials overlay",
+	};
+	// The pieces each screen shows while open: "screen piece..."
+	static readonly string[] ScreenPieces = {
+		"GUIScreen_Hub GUIPiece_Hub GUIPiece_HubCoinCount GUIPiece_HubTokenCount",
+		"GUIScreen_Game GUIPiece_GameScore GUIPiece_GameDistance GUIPiece_GameCoinCount GUIPiece_GameNotification",
+	};
+	// Shop tabs: "icon itemSet..."
+	static readonly string[] ShopTabs = { "gui_tab_costumes costume avatar", "gui_tab_equipment equipment vehicle", "gui_tab_boosters booster", "gui_tab_products product" };
+	// Nodes of the map model: "name [component]", and camera_ and location_ nodes for each main mission
+	static readonly string[] MapNodes = { "camera", "camera_none", "camera_offset Camera", "camera_intro" };
+	static readonly string[] SupportCategories = { "bug SUPPORT_BUG", "purchase SUPPORT_PURCHASE", "other SUPPORT_OTHER" };
+	static readonly string[] HubScreens = { "GUIScreen_HubShop", "GUIScreen_HubProfile", "GUIScreen_HubPhotos", "GUIScreen_HubSettings", "GUIScreen_HubNews", "GUIScreen_HubSupport", "GUIScreen_HubVersus" };
+	static readonly string[] Backgrounds = { "overlay", "map", "shop", "profile", "photos", "news", "settings", "versus" };
+	// Languages with font settings
+	static readonly string[] Languages = { "English", "Chinese (PRC)" };
+	// Covers between levels; the first is the default
+	static readonly string[] Transitions = { "gui_transition_fade", "gui_transition_avalanche" };
+
+	// Components a manager's object carries besides the manager
+	static readonly Dictionary<Type, Type[]> Extras = new Dictionary<Type, Type[]> {
+		{ typeof(MainCamera), new[] { typeof(Camera), typeof(AudioListener) } }, { typeof(UI_Title), new[] { typeof(GUITransition) } },
+		{ typeof(Player), new[] { typeof(Rigidbody2D), typeof(BoxCollider2D) } },
+	};
+
+	// Prefabs the code loads from Resources: "path askedType [component]"; they are filled as the scene's objects are
+	static readonly string[] ResourcePrefabs = { "Yodo1Extend/MapGiftButton GiftShopButton", "StartingMounts/none StartingMount", "FX/FX_Burst_Ring GameObject ParticleSystem" };
+
+	// Scene references to content: "Owner.field name"
+	static readonly string[] Refs = {
+		"GUIScreen_Tutorials.maleCostume costume_male", "GUIScreen_Tutorials.maleAvatar avatar_male", "GUIScreen_Tutorials.femaleCostume costume_female",
+		"GUIScreen_Tutorials.femaleAvatar avatar_female", "GUIScreen_Tutorials.defaultSkis equipment_skis", "GUIScreen_Tutorials.defaultSnowboard equipment_snowboard",
+		"GUIPiece_HubTokenCount.defaultTokenPack token_pack_1",
+	};
+
+	// The element a list field lays out (by field name, or "Owner.field" where one name serves two);
+	// for other fields ("Owner.field" only) the component its placeholder carries
+	static readonly Dictionary<string, Type> Parts = new Dictionary<string, Type> {
+		{ "GiftBag_Button.buttonSrc", typeof(Title_Button) }, { "UI_Title.TitleButton", typeof(Title_Button) },
+		{ "GUIPiece_Yodo1TutorialTrick.skier", typeof(Animator) }, { "GUIPiece_Yodo1TutorialWind.skier", typeof(Animator) },
+		{ "GUIElement_HubFriendsPlayer.accountList", typeof(GUIElement_HubFriendsPlayerAccount) }, { "GUILinkConflictPlayer.accountList", typeof(GUIElement_AccountLinkConflictAccount) },
+		{ "categoryList", typeof(GUIElement_ShopItemSetCategory) }, { "itemList", typeof(GUIElement_ShopItem) }, { "entryList", typeof(GUIElement_CommonLeaderboardEntry) },
+		{ "challengeList", typeof(GUIElement_HubChallenge) }, { "countToggleList", typeof(GUIElement_CommonToggleSprite) }, { "playerPointsList", typeof(GUIElement_GameNetPlayerPoints) },
+		{ "boosterList", typeof(GUIElement_GameBooster) }, { "recentNamesList", typeof(GUIElement_RecentPlayer) }, { "playerPlacementList", typeof(GUIElement_GameNetPodiumPlacement) },
+		{ "introMapOverlayList", typeof(GUIElement_HubMainMissionOverlay) }, { "newsItemList", typeof(GUIElement_HubNewsItem) }, { "photoList", typeof(GUIElement_HubPhotoThumbnail) },
+		{ "friendList", typeof(GUIElement_HubFriendsPlayer) }, { "starsList", typeof(GUIElement_CommonStar) }, { "challengesList", typeof(GUIElement_HubChallenge) },
+		{ "ChallengesTab.itemList", typeof(GUIElement_HubItemProgress) }, { "tabList", typeof(GUIElement_ShopTab) }, { "itemSetList", typeof(GUIElement_ShopItemSet) },
+	};
+
+	// Arrays the code indexes: "Owner.field" -> the fewest elements it needs
+	static readonly Dictionary<string, int> ArraySizes = new Dictionary<string, int> {
+		{ "GUIButton.contentLabels", 1 },
+	};
+
+	// Fields named so (the last two only on GameObjects), and these ("Owner.field"), hold prefabs: they get
+	// inactive templates, which Instantiate copies awake
+	static readonly string[] PrefabWords = { "prefab", "template", "effect", "src" };
+	static readonly string[] PrefabFields = { "GUIWorldHub.normalModel", "GUIWorldHub.oppoModel", "Item.model", "UI_Title.TitleButton" };
+	const int MaxDepth = 4;
+
+	static GameServer s_server;
+	static GameObject s_prefabs;
+	static List<Component> s_made = new List<Component>();
+	static Dictionary<string, GameObject> s_templates = new Dictionary<string, GameObject>();
+
+	public static void Build()
+	{
+		// The server stand-in, unless a setting points OnlineClient elsewhere
+		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("ONLINE_SERVER_URL")))
+		{
+			s_server = new GameServer();
+			s_server.News.Add(new GameServer.NewsItem { Id = "1", Posted = DateTime.UtcNow.AddDays(-1), Title = "Welcome", Message = "The slopes are open." });
+			s_server.News.Add(new GameServer.NewsItem { Id = "2", Posted = DateTime.UtcNow, Title = "New costume", Message = "A yeti costume is in the shop." });
+			s_server.Start(0);
+			Environment.SetEnvironmentVariable("ONLINE_SERVER_URL", s_server.Url);
+		}
+		s_made.Clear();
+		s_templates.Clear();
+		s_prefabs = Inactive("Prefabs", null);
+		// the world's root, which the hub scenery joins by name
+		new GameObject("Root");
+		List<GameObject> roots = new List<GameObject>();
+		foreach (Type type in Managers)
+			roots.Add(AddExtras(Make(type, type.Name, null)));
+		Type[] guiTypes = typeof(GUIScreen).Assembly.GetTypes().Where(t => !t.IsAbstract && (t.IsSubclassOf(typeof(GUIScreen)) || t.IsSubclassOf(typeof(GUIPiece)))).OrderBy(t => t.Name).ToArray();
+		foreach (Type type in guiTypes)
+			roots.Add(AddExtras(Make(type, type.Name, null)));
+		Content();
+		foreach (Component c in s_made.ToArray())
+			Fill(c, c.gameObject, 1);
+		// NGUI's camera sits on the UI camera
+		Get<GUIScreenManager>().uiCamera.gameObject.AddComponent<UICamera>();
+		// the nodes the map is looked up by
+		GameObject map = Get<GUIScreen_HubMainMissions>().mapModel.model.mesh.gameObject;
+		foreach (string[] node in MapNodes.Concat(Get<MissionManager>().mainMissions.SelectMany(m => new[] { "camera_" + m.mapCameraNode, "location_" + m.mapCameraNode })).Select(n => n.Split(' ')))
+		{
+			GameObject go = Inactive(node[0], map.transform);
+			if (node.Length > 1)
+				go.AddComponent(TypeNamed(node[1]));
+			go.SetActive(true);
+		}
+		// with the players and locations the content names
+		foreach (string[] p in ResourcePrefabs.Concat(s_made.OfType<Item_Equipment>().Select(e => "Players/" + e.playerReferenceName + " PlayerReference"))
+			.Concat(s_made.OfType<Mission>().Select(m => "Locations/" + m.locationName + " Location")).Distinct().Select(r => r.Split(' ')))
+		{
+			Object o = Resources.Load(p[0], TypeNamed(p[1]));
+			GameObject go = o as GameObject ?? ((Component)o).gameObject;
+			if (p.Length > 2)
+				go.AddComponent(TypeNamed(p[2]));
+			foreach (Component c in go.GetComponents(typeof(MonoBehaviour)))
+				Fill(c, go, 1);
+		}
+		foreach (GameObject root in roots)
+			root.SetActive(true);
+	}
+
+	public static void Shutdown()
+	{
+		if (s_server != null)
+		{
+			s_server.Stop();
+			Environment.SetEnvironmentVariable("ONLINE_SERVER_URL", null);
+			s_server = null;
+		}
+	}
+
+	// A type of the game or the engine by name
+	static Type TypeNamed(string name)
+	{
+		return typeof(Item).Assembly.GetType(name) ?? typeof(GameObject).Assembly.GetType(name) ?? typeof(GameObject).Assembly.GetType("UnityEngine." + name);
+	}
+
+	static T Get<T>() where T : Component { return (T)s_made.First(c => c is T); }
+
+	// An object that stays asleep until activated
+	static GameObject Inactive(string name, Transform parent)
+	{
+		GameObject go = new GameObject(name);
+		go.SetActive(false);
+		if (parent)
+			go.transform.SetParent(parent, false);
+		return go;
+	}
+
+	static Component Make(Type type, string name, Transform parent)
+	{
+		Component c = Inactive(name, parent).AddComponent(type);
+		s_made.Add(c);
+		return c;
+	}
+
+	static GameObject AddExtras(Component c)
+	{
+		foreach (Type extra in Extras.Where(e => e.Key.IsInstanceOfType(c)).SelectMany(e => e.Value))
+			c.gameObject.AddComponent(extra);
+		return c.gameObject;
+	}
+
+	// A child of parent that carries one component, active in its parent
+	static Component Child(Type type, string name, Transform parent)
+	{
+		Component c = Make(type, name, parent);
+		c.gameObject.SetActive(true);
+		return c;
+	}
+
+	// The content the jobs need, in data form
+	static void Content()
+	{
+		Transform items = Get<ItemManager>().transform;
+		List<KeyValuePair<Item, string>> requirements = new List<KeyValuePair<Item, string>>();
+		foreach (string row in Items)
+		{
+			string[] p = row.Split(' ');
+			ItemSet set = Get<ItemManager>().itemSets.Find(s => s.name == p[0]);
+			if (!set)
+			{
+				set = (ItemSet)Child(typeof(ItemSet), p[0], items);
+				set.displayName = p[0].ToUpperInvariant();
+				set.canEquipItems = p[0] != "booster" && p[0] != "product";
+				Get<ItemManager>().itemSets.Add(set);
+			}
+			// boosters are prefabs: a use spawns a copy
+			Type type = TypeNamed(p[1]);
+			Item item = (Item)Child(type, p[2], type.IsSubclassOf(typeof(Item_Booster)) ? s_prefabs.transform : set.transform);
+			SetItem(item, p[3], int.Parse(p[4]), int.Parse(p[5]));
+			foreach (string extra in p.Skip(6))
+			{
+				if (extra.StartsWith("id:"))
+					((Item_Product)item).productId = extra.Substring(3);
+				else
+					requirements.Add(new KeyValuePair<Item, string>(item, extra.Substring(4)));
+			}
+			if (item is Item_Equipment)
+				((Item_Equipment)item).playerReferenceName = "player_" + p[2].Split('_')[1];
+			set.items.Add(item);
+		}
+
+		foreach (KeyValuePair<Item, string> r in requirements)
+			r.Key.requirements.item = (Item)s_made.First(c => c.name == r.Value);
+
+		MissionManager missions = Get<MissionManager>();
+		missions.mainMissions = new List<Mission>();
+		missions.eventMissions = new List<Mission>();
+		missions.multiplayerMissions = new List<Mission_Multiplayer>();
+		foreach (string row in Missions)
+		{
+			string[] p = row.Split(' ');
+			Mission mission = (Mission)Child(TypeNamed(p[1]), p[2], s_prefabs.transform);
+			SetItem(mission, "gui_mission_" + p[2].ToLowerInvariant(), int.Parse(p[4]), int.Parse(p[5]));
+			mission.locationName = p[3];
+			mission.mapCameraNode = p[3].Substring("location_".Length);
+			if (p[0] == "main")
+			{
+				missions.mainMissions.Add(mission);
+				mission.medals = Medals.Select(m => m.Split(' ')).Select(m => {
+					MissionMedal medal = (MissionMedal)Child(typeof(MissionMedal), m[0], mission.transform);
+					medal.mission = mission;
+					medal.score = int.Parse(m[1]);
+					medal.rewardStars = int.Parse(m[2]);
+					medal.iconName = "gui_medal_" + m[0];
+					medal.description = "MEDAL_" + m[0].ToUpperInvariant();
+					return medal;
+				}).ToList();
+				MissionStartingMount mount = (MissionStartingMount)Child(typeof(MissionStartingMount), "mount_none", mission.transform);
+				mount.mission = mission;
+				mount.itemSetName = "equipment";
+				mount.startingMountName = "none";
+				mission.startingMounts = new List<MissionStartingMount> { mount };
+				foreach (string[] c in Challenges.Select(c => c.Split(' ')))
+				{
+					Challenge challenge = (Challenge)Child(TypeNamed(c[0]), mission.name + "_" + c[0], s_prefabs.transform);
+					challenge.description = c[1];
+					challenge.iconName = "gui_challenge_" + c[0].ToLowerInvariant();
+					mission.challenges.Add(challenge);
+				}
+			}
+			else if (p[0] == "credits")
+				missions.creditsMission = mission;
+			else
+				missions.multiplayerMissions.Add((Mission_Multiplayer)mission);
+		}
+
+		Get<RankManager>().rankDescriptors = Ranks.Select(r => r.Split(' ')).Select(r => new RankManager.RankDescriptor { name = r[0], starsToComplete = int.Parse(r[1]), rewards = new Reward[0] }).ToArray();
+		Get<TutorialManager>().pageSets = TutorialPages.Select(r => r.Split(' ')).GroupBy(r => r[0]).Select(g => new TutorialManager.PageSet {
+			name = g.Key, pages = g.Select(r => new TutorialManager.Page { textureName = r[1], description = r[2] }).ToArray() }).ToArray();
+		Get<LeaderboardManager>().unitsStrings = UnitStrings.Select(r => r.Split(' ')).Select(r => new LeaderboardManager.UnitsString {
+			units = (LeaderboardUnits)Enum.Parse(typeof(LeaderboardUnits), r[0]), singularString = r[1], pluralString = r[2] }).ToList();
+
+		Get<ScreenTransitionManager>().transitions = Transitions.Select(t => new ScreenTransitionManager.Transition { name = t }).ToArray();
+		GUIPiece_HubScreenBackground background = Get<GUIPiece_HubScreenBackground>();
+		background.backgrounds = Backgrounds.Select(b => new GUIPiece_HubScreenBackground.Background { name = b }).ToList();
+		foreach (string row in HubButtons)
+		{
+			string[] p = row.Split(' ');
+			Component button = Child(TypeNamed(p[0]), p[1], Get<GUIPiece_Hub>().transform);
+			button.GetType().GetField("screen").SetValue(button, s_made.First(c => c.GetType().Name == p[2]));
+			button.GetType().GetField("backgroundName").SetValue(button, p[3]);
+		}
+		Get<GUIScreen_HubSupport>().categories = SupportCategories.Select(c => c.Split(' ')).Select(c => new GUIScreen_HubSupport.Category { name = c[0], text = c[1] }).ToArray();
+		Get<GUIScreen_HubShop>().tabs = ShopTabs.Select(t => t.Split(' ')).Select(t => new GUIScreen_HubShop.Tab { iconName = t[0], itemSetNames = t.Skip(1).ToArray() }).ToArray();
+		// hub screens show the title bar and the counts
+		foreach (string[] p in ScreenPieces.Concat(HubScreens.Select(h => h + " GUIPiece_HubScreenTitle GUIPiece_HubCoinCount GUIPiece_HubTokenCount")).Select(r => r.Split(' ')))
+			((GUIScreen)s_made.First(c => c.name == p[0])).pieces = p.Skip(1).Select(n => (GUIPiece)s_made.First(c => c.name == n)).ToArray();
+		Get<LocManager>().fontMap = Languages.Select(l => new LocManager.LanguageFontData { languageName = l }).ToArray();
+		Get<GUIScreenManager>().firstScreen = Get<GUIScreen_Launcher>();
+		// the launcher gives the login this long
+		Get<GUIScreen_Launcher>().onlineLoginMaxDelay = 10f;
+	}
+
+	static void SetItem(Item item, string icon, int coins, int tokens)
+	{
+		item.displayName = item.name.ToUpperInvariant();
+		item.description = item.displayName + "_DESCRIPTION";
+		item.iconName = icon;
+		item.coinCost = coins;
+		item.tokenCost = tokens;
+	}
+
+	// Fields a scene saves: public or [SerializeField], down to MonoBehaviour
+	static IEnumerable<FieldInfo> SerialisedFields(Type type)
+	{
+		for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(object); t = t.BaseType)
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && (f.IsPublic || f.IsDefined(typeof(SerializeField))))
+					yield return f;
+	}
+
+	static bool IsSerialisableClass(Type t)
+	{
+		return t.IsClass && t != typeof(string) && !t.IsArray && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
+			&& !typeof(IEnumerable).IsAssignableFrom(t) && t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract;
+	}
+
+	/// <summary>
+	/// What a scene load leaves in the fields the scene did not set: no null strings, arrays, lists
+	/// or serialisable classes, and a placeholder child for each unset object reference. Objects the
+	/// start made are referenced by type. Placeholders are filled the same way, to MaxDepth.
+	/// </summary>
+	static void Fill(object target, GameObject owner, int depth)
+	{
+		foreach (FieldInfo f in SerialisedFields(target.GetType()))
+		{
+			Type type = f.FieldType;
+			object value = f.GetValue(target);
+			string key = f.DeclaringType.Name + "." + f.Name;
+			string reference = Refs.FirstOrDefault(r => r.StartsWith(key + " "));
+			if (reference != null)
+			{
+				f.SetValue(target, s_made.First(c => c.name == reference.Split(' ')[1]));
+				continue;
+			}
+			if (type == typeof(string))
+			{
+				if (value == null)
+					f.SetValue(target, "");
+			}
+			else if (type.IsArray)
+			{
+				Array array = (Array)value;
+				int size;
+				if (array == null || (array.Length == 0 && ArraySizes.TryGetValue(key, out size)))
+				{
+					ArraySizes.TryGetValue(key, out size);
+					array = Array.CreateInstance(type.GetElementType(), size);
+					for (int i = 0; i < size; i++)
+						array.SetValue(NewValue(type.GetElementType(), f.Name + i, owner, depth), i);
+					f.SetValue(target, array);
+				}
+				foreach (object e in array)
+					if (e != null && IsSerialisableClass(e.GetType()) && depth < MaxDepth)
+						Fill(e, owner, depth + 1);
+			}
+			else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+			{
+				if (value == null)
+					f.SetValue(target, value = Activator.CreateInstance(type));
+				foreach (object e in (IList)value)
+					if (e != null && IsSerialisableClass(e.GetType()) && depth < MaxDepth)
+						Fill(e, owner, depth + 1);
+			}
+			else if (typeof(Object).IsAssignableFrom(type))
+			{
+				if (!(Object)value && !f.IsDefined(typeof(HideInInspector)) && depth <= MaxDepth)
+				{
+					object made = NewValue(type, f.Name, owner, depth, key);
+					if (made != null)
+						f.SetValue(target, made);
+				}
+			}
+			else if (IsSerialisableClass(type) && depth < MaxDepth)
+			{
+				if (value == null)
+					f.SetValue(target, value = Activator.CreateInstance(type, true));
+				Fill(value, owner, depth + 1);
+			}
+		}
+	}
+
+	// A made object of the type, or a placeholder: a child named after the field, or a template for a prefab
+	static object NewValue(Type type, string name, GameObject owner, int depth, string key = null)
+	{
+		if (IsSerialisableClass(type))
+			return Activator.CreateInstance(type, true);
+		if (!typeof(Object).IsAssignableFrom(type) || type.IsAbstract)
+			return null;
+		// content is only referenced by name (Refs), any screen or piece by the tables; a screen, piece or
+		// manager of its own type is the one the start made
+		if (typeof(Item).IsAssignableFrom(type) || type == typeof(GUIScreen) || type == typeof(GUIPiece))
+			return null;
+		if (typeof(GUIScreen).IsAssignableFrom(type) || typeof(GUIPiece).IsAssignableFrom(type) || IsManager(type))
+			return s_made.FirstOrDefault(c => type.IsInstanceOfType(c));
+		// an asset (material, texture, sound, model...): what it references are prefabs
+		if (!typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject))
+		{
+			if (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
+				return null;
+			Object asset = (Object)Activator.CreateInstance(type, true);
+			asset.name = name;
+			if (asset is ScriptableObject && depth < MaxDepth)
+				Fill(asset, null, depth + 1);
+			return asset;
+		}
+		// an object of a kind its owner already is (a player's dead player) is a prefab too
+		bool prefab = owner == null || PrefabFields.Contains(key) || (type != typeof(GameObject) && owner.GetComponent(type))
+			|| PrefabWords.Take(type == typeof(GameObject) ? 4 : 2).Any(w => name.IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0);
+		Type part;
+		bool hasPart = Parts.TryGetValue(key ?? "", out part) || (type == typeof(GUIElementList) && Parts.TryGetValue(name, out part));
+		Type add = hasPart && type != typeof(GUIElementList) ? part : type == typeof(GameObject) ? null : type;
+		// one template a kind, filled afresh as its own asset: that ends prefabs holding their own kind
+		string kind = add == null ? "GameObject " + name : add.Name;
+		GameObject go;
+		if (prefab && s_templates.TryGetValue(kind, out go))
+			return type == typeof(GameObject) ? (object)go : go.GetComponent(add);
+		go = Inactive(name, prefab ? s_prefabs.transform : owner.transform);
+		go.SetActive(true);
+		if (prefab)
+		{
+			s_templates[kind] = go;
+			depth = 0;
+		}
+		Component c = add == typeof(Transform) ? go.transform : add != null ? go.AddComponent(add) : null;
+		if (c)
+			AddExtras(c);
+		if (c is GUIElementList && hasPart)
+			((GUIElementList)c).elementPrefab = (GUIElement_Base)NewValue(part, "elementPrefab", go, depth + 1);
+		// components the one asked for requires are filled too
+		foreach (Component part2 in go.GetComponents(typeof(MonoBehaviour)))
+			if (depth < MaxDepth)
+				Fill(part2, go, depth + 1);
+		return type == typeof(GameObject) ? (object)go : c;
+	}
+
+	// A singleton or one of the game's manager bases
+	static bool IsManager(Type type)
+	{
+		for (Type t = type; t != null; t = t.BaseType)
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Singleton<>))
+				return true;
+		return type.Assembly == typeof(Item).Assembly && Managers.Any(m => type.IsAssignableFrom(m));
+	}
+}

@@ -74,8 +74,8 @@ public class GUIScreen : MonoBehaviour
 
 	public float TimeSinceOpen
 	{
-		// Wall-clock time, so it keeps counting while the game's time scale is zero or paused.
-		get { return (float)(System.DateTime.Now - m_openTime).TotalSeconds; }
+		// Unscaled time, so it keeps counting while the game's time scale is zero or paused.
+		get { return Time.realtimeSinceStartup - m_openTime; }
 	}
 
 	public bool IsTransitioning
@@ -122,7 +122,7 @@ public class GUIScreen : MonoBehaviour
 			SoundManager.Instance.SetMusicLowpass(gameObject.name, true);
 		
 		m_isOpen = true;
-		m_openTime = System.DateTime.Now;
+		m_openTime = Time.realtimeSinceStartup;
 		// The screen stays transitioning until OnOpened; while closing, Update calls
 		// OnClosingUpdate until OnClosed.
 		m_isTransitioning = true;
@@ -223,7 +223,7 @@ public class GUIScreen : MonoBehaviour
 	GUITransition[] m_localTransitions;
 
 	bool m_isOpen;
-	DateTime m_openTime;
+	float m_openTime;
 
 	bool m_isTransitioning;
 

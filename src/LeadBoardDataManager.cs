@@ -49,9 +49,9 @@ public class LeadBoardDataManager
 		int count = point / 100000;
 		double percentage = 0;
 		for (int i = 0; i < count ; i++) {
-			point -= 100000;
 			if(i == leadBoardData.Count)
 				break;
+			point -= 100000;
 			percentage += (100000f / leadBoardData[i].Dif);
 		}
 		if(count >= leadBoardData.Count )

@@ -8,8 +8,9 @@ using System.Threading.Tasks;
 
 /// <summary>
 /// Sends GET and POST requests to the game server at the URL given by the ONLINE_SERVER_URL
-/// environment variable. Requests run off the main thread; Update hands their results to the
-/// callers, so game code stays single-threaded.
+/// environment variable. Requests run off the main thread; the next Update waits for them and hands
+/// their results to the callers, so game code stays single-threaded and a run repeats exactly
+/// whatever the network's speed.
 /// </summary>
 public class OnlineClient : Singleton<OnlineClient>
 {
@@ -75,6 +76,7 @@ public class OnlineClient : Singleton<OnlineClient>
 
 	Dictionary<string, Request> m_cache = new Dictionary<string, Request>();
 	List<Request> m_finished = new List<Request>();
+	List<Task> m_sending = new List<Task>();
 
 	// Security data sent with the login, from the ONLINE_SERVER_SEC environment variable
 	public static string ServerSecData
@@ -121,7 +123,7 @@ public class OnlineClient : Singleton<OnlineClient>
 
 	void Send(HttpRequestMessage message, Request request)
 	{
-		Task.Run(async () =>
+		m_sending.Add(Task.Run(async () =>
 		{
 			try
 			{
@@ -158,7 +160,7 @@ public class OnlineClient : Singleton<OnlineClient>
 			{
 				m_finished.Add(request);
 			}
-		});
+		}));
 	}
 
 	static object DecodeJson(string json)
@@ -198,6 +200,8 @@ public class OnlineClient : Singleton<OnlineClient>
 
 	void Update()
 	{
+		Task.WaitAll(m_sending.ToArray());
+		m_sending.Clear();
 		List<Request> finished;
 		lock (m_finished)
 		{

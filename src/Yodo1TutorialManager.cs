@@ -80,6 +80,19 @@ public class Yodo1TutorialManager : Singleton<Yodo1TutorialManager>
 		m_isShowing = false;
 	}
 
+	protected override void Awake()
+	{
+		base.Awake();
+		// A run that stops takes the hint, and the pause it holds, with it.
+		Mission.Stopped += RelaseAndHideTutorialMessage;
+	}
+
+	protected override void OnDestroy()
+	{
+		base.OnDestroy();
+		Mission.Stopped -= RelaseAndHideTutorialMessage;
+	}
+
 	void Update()
 	{
 		if (m_isShowing && Time.realtimeSinceStartup >= m_hideTime)

@@ -2,6 +2,7 @@
 using System;
 using UnityEngine;
 
+[RequireComponent(typeof(UIPanel))]
 public class UIScrollView : MonoBehaviour
 {
 	// Content speed in units a second; it dies away when nothing drags

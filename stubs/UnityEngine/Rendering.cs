@@ -17,6 +17,8 @@ namespace UnityEngine
 	public class Texture2D : Texture
 	{
 		public Texture2D(int width, int height) { this.width = width; this.height = height; }
+		// a blank one, as Resources loads
+		internal Texture2D() { }
 
 		// Nothing is ever rendered, so every pixel is and stays blank: copying from a render texture changes none.
 		public void ReadPixels(Rect source, int destX, int destY) { }
