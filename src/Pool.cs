@@ -3,7 +3,8 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Reuses instances of prefabs. Despawned instances are deactivated and kept per prefab; an
-/// object the pool did not spawn is destroyed instead. Despawn sends OnDespawn to the object.
+/// object the pool did not spawn is taken back as an instance of itself. Despawn sends OnDespawn
+/// to the object.
 /// </summary>
 public static class Pool
 {
@@ -53,8 +54,8 @@ public static class Pool
 		GameObject prefabObject;
 		if (!s_prefabOfInstance.TryGetValue(instance, out prefabObject))
 		{
-			Object.Destroy(instance);
-			return;
+			prefabObject = instance;
+			s_prefabOfInstance[instance] = instance;
 		}
 
 		instance.SetActive(false);
