@@ -23,20 +23,20 @@ public static class MainScene
 		typeof(GUIScreenManager),
 	};
 
-	// Items by set: "set Type name icon coinCost tokenCost [id:productId] [req:requiredItem]"; the first of a set is its default
+	// Items by set: "set Type name icon coinCost tokenCost [id:productId] [req:requiredItem] [give:rewardItem,...]"; the first of a set is its default
 	static readonly string[] Items = {
 		"avatar Item avatar_yeti gui_item_avatar_yeti 0 0 req:costume_yeti", "avatar Item avatar_male gui_item_avatar_male 0 0 req:costume_male", "avatar Item avatar_female gui_item_avatar_female 0 0 req:costume_female",
 		"costume Item_Costume costume_male gui_item_costume_male 0 0", "costume Item_Costume costume_female gui_item_costume_female 0 0", "costume Item_Costume costume_yeti gui_item_costume_yeti 2000 0",
 		"equipment Item_Equipment equipment_skis gui_item_skis 0 0", "equipment Item_Equipment equipment_snowboard gui_item_snowboard 0 0", "equipment Item_Equipment equipment_sled gui_item_sled 0 20",
 		"vehicle Item_Equipment vehicle_snowmobile gui_item_snowmobile 0 0", "vehicle Item_Equipment vehicle_buggy gui_item_buggy 5000 0",
-		"booster Item_CoinMagnet booster_magnet gui_item_magnet 500 0", "booster Item_SuperBlueBoost booster_blue gui_item_blue_boost 0 5",
+		"booster Item_CoinMagnet booster_magnet gui_item_magnet 500 0", "booster Item_SuperBlueBoost booster_blue gui_item_blue_boost 1000 0",
 		"product Item_TokenPack token_pack_1 gui_item_tokens_1 0 0 id:product_token_1", "product Item_TokenPack token_pack_2 gui_item_tokens_2 0 0 id:product_token_2",
 		"product Item_CoinPack coin_pack_1 gui_item_coins_1 0 0 id:product_coin_1", "product Item_CoinPack coin_pack_2 gui_item_coins_2 0 0 id:product_coin_2",
 		"product Item_TokenPack relive gui_item_relive 0 0 id:product_relive", "product Item_CoinPack redemption gui_item_redemption 0 0 id:product_redemption",
 		"product Item_Product_Fresh_gift fresh_gift gui_item_gift 0 0 id:product_fresh", "product Item_Product_Daily_gift daily_gift gui_item_gift 0 0 id:product_daily_gift",
 		"product Item_Product_Nobility_gift nobility_gift gui_item_gift 0 0 id:product_nobility_gift",
-		"product Item_Product_Fresh_gift map_1 gui_item_map 0 0 id:product_map_1", "product Item_Product_Fresh_gift map_2 gui_item_map 0 0 id:product_map_2",
-		"product Item_Product_Fresh_gift map_gift_48 gui_item_map 0 0 id:product_map_gift_48", "product Item_Product_Fresh_gift map_gift_52 gui_item_map 0 0 id:product_map_gift_52",
+		"product Item_Product_Fresh_gift map_1 gui_item_map 0 0 id:product_map_1 give:Mission_Main_JurassicLark", "product Item_Product_Fresh_gift map_2 gui_item_map 0 0 id:product_map_2 give:Mission_Main_TwisterCanyon",
+		"product Item_Product_Fresh_gift map_gift_48 gui_item_map 0 0 id:product_map_gift_48 give:Mission_Main_JurassicLark", "product Item_Product_Fresh_gift map_gift_52 gui_item_map 0 0 id:product_map_gift_52 give:Mission_Main_TwisterCanyon",
 	};
 
 	// Missions: "list Type name location coinCost tokenCost"; main ones get medals and challenges
@@ -108,6 +108,7 @@ public static class MainScene
 	// Arrays the code indexes: "Owner.field" -> the fewest elements it needs
 	static readonly Dictionary<string, int> ArraySizes = new Dictionary<string, int> {
 		{ "GUIButton.contentLabels", 1 },
+		{ "GUIShopItemPedestal.iceHitSounds", 1 },
 	};
 
 	// Fields named so (the last two only on GameObjects), and these ("Owner.field"), hold prefabs: they get
@@ -246,6 +247,8 @@ public static class MainScene
 			{
 				if (extra.StartsWith("id:"))
 					((Item_Product)item).productId = extra.Substring(3);
+				else if (extra.StartsWith("give:"))
+					item.GetType().GetField("rewardItems").SetValue(item, extra.Substring(5).Split(','));
 				else
 					requirements.Add(new KeyValuePair<Item, string>(item, extra.Substring(4)));
 			}
@@ -460,6 +463,9 @@ public static class MainScene
 		Component c = add == typeof(Transform) ? go.transform : add != null ? go.AddComponent(add) : null;
 		if (c)
 			AddExtras(c);
+		// a renderer draws with a material
+		if (c is Renderer)
+			((Renderer)c).sharedMaterial = new Material { name = "sharedMaterial" };
 		if (c is GUIElementList && hasPart)
 			((GUIElementList)c).elementPrefab = (GUIElement_Base)NewValue(part, "elementPrefab", go, depth + 1);
 		// components the one asked for requires are filled too

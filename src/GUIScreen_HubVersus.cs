@@ -340,7 +340,6 @@ public class GUIScreen_HubVersus : GUIScreen
 
     private void OnPurchaseProductSucceeded(string productid)
     {
-        ItemManager.Instance.FindProduct(productid).OnPurchase();
         Singleton<StoreManager>.Instance.OnPurchaseProductSucceeded -= OnPurchaseProductSucceeded;
         Singleton<StoreManager>.Instance.OnPurchaseProductFailed -= OnPurchaseProductFailed;
     }

@@ -130,10 +130,10 @@ public class Item : MonoBehaviour
 		}
 	}
 
-	// Owned items cost nothing more.
+	// Owned items cost nothing more; boosters are used up, so they keep their price.
 	public void RefreshCurrentCost()
 	{
-		m_currentCost = SaveGameManager.GetItem(name).Count > 0 ? 0 : coinCost;
+		m_currentCost = SaveGameManager.GetItem(name).Count > 0 && !(this is Item_Booster) ? 0 : coinCost;
 	}
 
 	// Called for every item when the item manager loads

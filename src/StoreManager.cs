@@ -24,8 +24,10 @@ public abstract class StoreManager : Singleton<StoreManager>
 	public abstract void LoadProductList(string[] productIds);
 	public abstract void PurchaseProduct(Item_Product product, bool showConfirm = false, string title = "");
 
+	// The one place a bought product is granted, before the listeners hear of it
 	public void HandlePurchaseProductSucceeded(string productId)
 	{
+		ItemManager.Instance.FindProduct(productId).OnPurchase();
 		if (OnPurchaseProductSucceeded != null)
 		{
 			OnPurchaseProductSucceeded(productId);

@@ -81,9 +81,13 @@ public class StoreManager_Android : StoreManager
         {
             HandlePurchaseProductSucceeded(purchasingProduct.productId);
         }
-        else if (str.Equals("pay_fail") || str.Equals("pay_cancel"))
+        else if (str.Equals("pay_fail"))
         {
             HandlePurchaseProductFailed("fail");
+        }
+        else if (str.Equals("pay_cancel"))
+        {
+            HandlePurchaseProductFailed("__cancel");
         }
     }
 

@@ -27,19 +27,21 @@ public class Yodo1SDKManager : MonoBehaviour
     }
 
     /// <summary>
-    /// This always returns false, so callers see video ads as never available.
+    /// True when the ad network has a video ready to play.
     /// </summary>
     public static bool HasAdVideo()
     {
-        return false;
+        return Yodo1AndroidManager.HasAdVideo();
     }
 
     public static void ShowAdVideo(MonoBehaviour obj, Yodo1Manager.Callback callbackMethod)
     {
+        Yodo1AndroidManager.ShowAdVideo(callbackMethod);
     }
 
     public static void PostStatus(string status, string snstype, string imageName, string appIcon, string withUrl, MonoBehaviour obj, Yodo1Manager.Callback callbackMethod)
     {
+        Yodo1AndroidManager.PostStatus(status, snstype, imageName, callbackMethod);
     }
 
     public static void ShowReviewAd()
@@ -57,10 +59,10 @@ public class Yodo1SDKManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns "0" for every key.
+    /// The Umeng online parameter of that name.
     /// </summary>
     public static string GetUMOnlineParams(string key)
-    { return "0"; }
+    { return Yodo1AndroidManager.GetOnlineParams(key); }
 
 
     public static void mobClickEvent(string eventId)

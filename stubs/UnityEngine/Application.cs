@@ -3,6 +3,8 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
+using System.Net.NetworkInformation;
 using System.Text;
 
 namespace UnityEngine
@@ -14,7 +16,13 @@ namespace UnityEngine
 		// the bundle version string set in the player settings
 		public static string version = "1.0.0";
 		public static int targetFrameRate = -1;
-		public static NetworkReachability internetReachability = NetworkReachability.NotReachable;
+		// the servers are reached through this machine's network: an interface that is up, or loopback, where the stand-ins answer
+		public static NetworkReachability internetReachability {
+			get {
+				return NetworkInterface.GetAllNetworkInterfaces().Any(n => n.OperationalStatus == OperationalStatus.Up || n.NetworkInterfaceType == NetworkInterfaceType.Loopback)
+					? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
+			}
+		}
 
 		public static bool isPlaying { get { return true; } }
 		public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }

@@ -40,6 +40,10 @@ namespace UnityEngine
 		static List<KeyValuePair<Object, float>> s_destroyLater = new List<KeyValuePair<Object, float>>();
 		static Dictionary<KeyValuePair<Type, string>, MethodInfo> s_methods = new Dictionary<KeyValuePair<Type, string>, MethodInfo>();
 		static float s_fixedTime;
+		// answers from outside the engine (a native SDK's messages), delivered at the start of the next frame
+		static List<Action> s_nextFrame = new List<Action>();
+
+		public static void NextFrame(Action answer) { s_nextFrame.Add(answer); }
 
 		// every live object in the scene, roots and children
 		public static IEnumerable<GameObject> AllGameObjects { get { return s_objects.FindAll(g => g); } }
@@ -54,6 +58,9 @@ namespace UnityEngine
 			Time.deltaTime = FrameTime * Time.timeScale;
 			Time.time += Time.deltaTime;
 
+			Action[] answers = s_nextFrame.ToArray();
+			s_nextFrame.Clear();
+			foreach (Action answer in answers) answer();
 			foreach (MonoBehaviour b in s_behaviours.ToArray())
 				if (b && !b.m_started && b.isActiveAndEnabled) { b.m_started = true; Send(b, "Start"); }
 
@@ -107,6 +114,7 @@ namespace UnityEngine
 			s_invokes.Clear();
 			s_destroyNow.Clear();
 			s_destroyLater.Clear();
+			s_nextFrame.Clear();
 			Time.time = Time.deltaTime = Time.unscaledTime = Time.unscaledDeltaTime = Time.realtimeSinceStartup = s_fixedTime = 0f;
 			Time.frameCount = 0;
 			Time.timeScale = 1f;

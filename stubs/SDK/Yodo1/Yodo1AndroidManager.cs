@@ -1,6 +1,8 @@
-// Stands in for the Yodo1 Android bridge: billing, online switches, analytics, share, exit and redemption dialogs of the publisher SDK.
+// Stands in for the Yodo1 Android bridge: billing, online switches and parameters, video ads, analytics, share, exit and redemption dialogs of the publisher SDK.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
 
 public class Yodo1AndroidManager
 {
@@ -8,7 +10,7 @@ public class Yodo1AndroidManager
 
 	public static Yodo1AndroidManager instance = new Yodo1AndroidManager();
 
-	// Billing answers: "pay_success" or "pay_fail"
+	// Billing answers, on the frame after the payment: "pay_success" or "pay_fail"
 	public static GoCall goCall;
 
 	// Answer of a redemption-code dialog: true when a code was accepted
@@ -20,17 +22,23 @@ public class Yodo1AndroidManager
 	// The billing service's price text per product id
 	public Dictionary<string, string> prices = new Dictionary<string, string>();
 
-	// Last analytics event sent, last share, and how many times each dialog was opened
+	// What the ad network grants for a watched video
+	public static int videoAwards = 50;
+
+	// Last analytics event sent, last share (image, text and, for a post, its network), and how many times each dialog was opened
 	public static string lastEvent;
 	public static string[] lastShare;
 	public static int exitGameShown;
 	public static int moreGameShown;
 
-	// No billing service takes the payment, so it fails unless a test said otherwise
+	// No billing service takes the payment, so it fails unless a test said otherwise; the store answers on the next frame
 	public static void Pay(string productId)
 	{
-		if (goCall != null)
-			goCall(TestAnswerPaid ? "pay_success" : "pay_fail");
+		bool paid = TestAnswerPaid;
+		EngineLoop.NextFrame(() => {
+			if (goCall != null)
+				goCall(paid ? "pay_success" : "pay_fail");
+		});
 	}
 
 	// Empty when the billing service knows no price for the product
@@ -40,10 +48,51 @@ public class Yodo1AndroidManager
 		return prices.TryGetValue(productId, out price) ? price : string.Empty;
 	}
 
-	// The online configuration cannot be reached, so every switch is off
+	// The publisher's remote settings, read from online-settings.txt beside the program: "key = value" lines
+	static Dictionary<string, string> Settings
+	{
+		get
+		{
+			Dictionary<string, string> settings = new Dictionary<string, string>();
+			foreach (string line in File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "online-settings.txt")))
+			{
+				string[] pair = line.Split('=', 2);
+				if (!line.StartsWith("#") && pair.Length == 2)
+					settings[pair[0].Trim()] = pair[1].Trim();
+			}
+			return settings;
+		}
+	}
+
+	// An online parameter; empty when the settings have none of that name
+	public static string GetOnlineParams(string key)
+	{
+		string value;
+		return Settings.TryGetValue(key, out value) ? value : string.Empty;
+	}
+
+	// A switch is on when its parameter reads "on"
 	public static bool GetSwitchByKey(string key)
 	{
-		return false;
+		return GetOnlineParams(key) == "on";
+	}
+
+	// The ad network always has a video; it plays to the end and answers on the next frame that it was watched
+	public static bool HasAdVideo()
+	{
+		return true;
+	}
+
+	public static void ShowAdVideo(Yodo1Manager.Callback callback)
+	{
+		EngineLoop.NextFrame(() => callback("{\"finished\":1,\"awards\":" + videoAwards + "}"));
+	}
+
+	// A post to a social network is recorded and answered on the next frame as posted
+	public static void PostStatus(string text, string network, string imagePath, Yodo1Manager.Callback callback)
+	{
+		lastShare = new[] { imagePath, text, network };
+		EngineLoop.NextFrame(() => callback("{\"result\":1}"));
 	}
 
 	public static void EventWithJson(string eventId, string json)
@@ -51,10 +100,10 @@ public class Yodo1AndroidManager
 		lastEvent = eventId + " " + json;
 	}
 
-	// Redemption codes, the more-games wall and the OPPO channel are not offered
+	// The redemption-code entry is a remote switch; the more-games wall and the OPPO channel are not offered
 	public static bool isActCodeOpen()
 	{
-		return false;
+		return GetSwitchByKey("isActCodeOpen");
 	}
 
 	public static bool isShowMoreGame()
