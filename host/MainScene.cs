@@ -118,6 +118,7 @@ public static class MainScene
 	const int MaxDepth = 4;
 
 	static GameServer s_server;
+	static int s_port;
 	static GameObject s_prefabs;
 	static List<Component> s_made = new List<Component>();
 	static Dictionary<string, GameObject> s_templates = new Dictionary<string, GameObject>();
@@ -130,11 +131,17 @@ public static class MainScene
 			s_server = new GameServer();
 			s_server.News.Add(new GameServer.NewsItem { Id = "1", Posted = DateTime.UtcNow.AddDays(-1), Title = "Welcome", Message = "The slopes are open." });
 			s_server.News.Add(new GameServer.NewsItem { Id = "2", Posted = DateTime.UtcNow, Title = "New costume", Message = "A yeti costume is in the shop." });
-			s_server.Start(0);
+			// OnlineClient reads the address once a process, so a later start keeps the first one's port
+			s_server.Start(s_port);
+			s_port = new Uri(s_server.Url).Port;
 			Environment.SetEnvironmentVariable("ONLINE_SERVER_URL", s_server.Url);
 		}
 		s_made.Clear();
 		s_templates.Clear();
+		// a start is a fresh process: the screens and pieces an earlier one registered are gone
+		foreach (Type registry in new[] { typeof(GUIScreen), typeof(GUIPiece) })
+			foreach (FieldInfo f in registry.GetFields(BindingFlags.Static | BindingFlags.NonPublic).Where(f => typeof(IList).IsAssignableFrom(f.FieldType)))
+				((IList)f.GetValue(null)).Clear();
 		s_prefabs = Inactive("Prefabs", null);
 		// the world's root, which the hub scenery joins by name
 		new GameObject("Root");
