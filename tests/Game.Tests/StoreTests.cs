@@ -15,6 +15,8 @@ public class StoreTests : GameTest
 	{
 		StringWriter output = new StringWriter();
 		Program.PrintScreen(output);
+		foreach (GameObject g in EngineLoop.AllGameObjects)
+			if (g.GetComponent<GUIPiece>() && g.GetComponent<GUIPiece>().IsShown) output.WriteLine("SHOWN " + g.name);
 		return output.ToString();
 	}
 
@@ -75,18 +77,78 @@ public class StoreTests : GameTest
 	}
 
 	[Fact]
-	public void ShopOffersTheStoreWhenShortAndShowsItsRefusalUntilTapped()
+	public void ShortOfCoinsOrTokensOffersTheStoreWhoseRefusalStaysUntilTapped()
 	{
 		try
 		{
 			Start(100, 0);
 			Run("tap button", "wait 5", "back", "wait 5", "tap ShopButton", "wait 5");
 			Select("costume_yeti");
+			GUIPiece_Tip tip = GUIPiece.Get<GUIPiece_Tip>();
 			Run("tap buyButton", "wait 1");
+			Assert.True(tip.IsShown);
+			Assert.Equal("COIN_NOT_ENOUGH", tip.titleLabel.text);
+			// the shop itself shows no refusal; it takes input again and nothing is granted
 			Run("tap SureButton", "wait 1");
+			Assert.False(tip.IsShown);
+			Assert.False(GUIScreen.Get<GUIScreen_HubShop>().itemPedestal.LockUserInput);
+			Assert.Equal(100, SaveGameManager.Coins);
+			Assert.Equal(0, SaveGameManager.GetItem("costume_yeti").Count);
+			// versus, short of tokens, shows the store's refusal until it is tapped
+			Run("back", "wait 5", "back", "wait 5");
+			GUIScreen.Get<GUIScreen_HubScreenTransition>().TransitionTo(GUIScreen.Get<GUIScreen_HubVersus>(), "versus", false);
+			Run("wait 5", "tap phoneButton", "wait 1");
+			Assert.Equal("COIN2_NOT_ENOUGH", tip.titleLabel.text);
+			Run("tap SureButton", "wait 3");
+			Assert.True(tip.IsShown);
+			Assert.Equal("DES_TOKEN_BUY_FAILED", tip.desLabel.text);
+			Run("tap doButton", "wait 1");
+			Assert.False(tip.IsShown);
+			Assert.Equal(0, SaveGameManager.Tokens);
+			// paid, the token pack is granted once
+			Yodo1AndroidManager.TestAnswerPaid = true;
+			Run("tap phoneButton", "wait 1", "tap SureButton", "wait 1");
+			Assert.Equal(10, SaveGameManager.Tokens);
 		}
 		finally
 		{
+			Yodo1AndroidManager.TestAnswerPaid = false;
+			MainScene.Shutdown();
+		}
+	}
+
+	[Fact]
+	public void StoreRefusesAnUnpaidProductWithItsMessageAndGrantsAPaidOneOnce()
+	{
+		try
+		{
+			Start(0, 0);
+			GUIPiece_Tip tip = GUIPiece.Get<GUIPiece_Tip>();
+			UICamera.Tap(GUIPiece.Get<GiftBag_Button>().GetButton(GiftBag.GiftType.LuxuryGiftBag).gameObject);
+			Run("wait 1", "tap buyButton", "wait 1");
+			Assert.True(tip.IsShown);
+			Assert.Equal("GIFT_FAIL_DES", tip.desLabel.text);
+			Assert.Equal(0, SaveGameManager.Tokens);
+			Yodo1AndroidManager.TestAnswerPaid = true;
+			Run("tap doButton", "wait 1", "tap buyButton", "wait 1");
+			Assert.True(SaveGameManager.IsNobilityGift);
+			Assert.Equal(new[] { 1000, 10000 }, new[] { SaveGameManager.Tokens, SaveGameManager.Coins });
+			UICamera.Tap(GUIPiece.Get<GiftBag_Button>().GetButton(GiftBag.GiftType.QGiftBag).gameObject);
+			Run("wait 1", "tap buttonBuy", "wait 1");
+			Assert.True(SaveGameManager.QGiftBag);
+			Assert.Equal(new[] { 1030, 11000 }, new[] { SaveGameManager.Tokens, SaveGameManager.Coins });
+			Run("tap button", "wait 5", "back", "wait 5", "tap ShopButton", "wait 5");
+			Select("token_pack_1");
+			Run("tap buyProductButton", "wait 1");
+			Select("coin_pack_1");
+			Run("tap buyProductButton", "wait 1");
+			Assert.Equal(new[] { 1040, 19000 }, new[] { SaveGameManager.Tokens, SaveGameManager.Coins });
+			Run("back", "wait 5", "tap MapButton", "wait 5", "tap continueButton", "wait 3", "tap rightButton", "wait 3", "tap m_BuyButton", "wait 1");
+			Assert.True(GameObject.Find("Mission_Main_JurassicLark").GetComponent<Mission>().Unlocked);
+		}
+		finally
+		{
+			Yodo1AndroidManager.TestAnswerPaid = false;
 			MainScene.Shutdown();
 		}
 	}
