@@ -72,6 +72,8 @@ public static class MainScene
 	static readonly string[] Backgrounds = { "overlay", "map", "shop", "profile", "photos", "news", "settings", "versus" };
 	// Languages with font settings
 	static readonly string[] Languages = { "English", "Chinese (PRC)" };
+	// The ground each location carries: one long straight downhill edge, on the layer of the players' ground mask
+	static readonly Vector2[] Ground = { new Vector2(-1000f, 299f), new Vector2(100000f, -30001f) };
 	// Covers between levels; the first is the default
 	static readonly string[] Transitions = { "gui_transition_fade", "gui_transition_avalanche" };
 
@@ -165,9 +167,19 @@ public static class MainScene
 			GameObject go = o as GameObject ?? ((Component)o).gameObject;
 			if (p.Length > 2)
 				go.AddComponent(TypeNamed(p[2]));
+			if (o is Location)
+			{
+				GameObject ground = Inactive("Ground", go.transform);
+				ground.layer = LayerMask.NameToLayer("Ground");
+				ground.AddComponent<EdgeCollider2D>().points = Ground;
+				ground.SetActive(true);
+			}
 			foreach (Component c in go.GetComponents(typeof(MonoBehaviour)))
 				Fill(c, go, 1);
 		}
+		Get<PhysicsManager>().groundLayerMask = 1 << LayerMask.NameToLayer("Ground");
+		foreach (Actor actor in s_prefabs.GetComponentsInChildren<Actor>(true))
+			actor.basePhysics.groundRaycastLayerMask = Get<PhysicsManager>().groundLayerMask;
 		foreach (GameObject root in roots)
 			root.SetActive(true);
 	}

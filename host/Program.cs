@@ -47,6 +47,24 @@ public static class Program
 				output.WriteLine("nothing active is named " + words[1]);
 			}
 			break;
+		case "hold":
+		case "release":
+			// a touch on no widget (the game's own), held down over frames until release
+			UICamera.Press(null, words[0] == "hold");
+			EngineLoop.Frame();
+			break;
+		case "swipe":
+			// a touch on no widget dragged a third of the screen's height that way
+			Vector2 centre = new Vector2(Screen.width, Screen.height) / 2f;
+			Vector2 way = words.Length < 2 ? Vector2.zero : words[1] == "left" ? -Vector2.right : words[1] == "right" ? Vector2.right : words[1] == "up" ? Vector2.up : words[1] == "down" ? -Vector2.up : Vector2.zero;
+			if (way == Vector2.zero)
+			{
+				output.WriteLine("swipe left, right, up or down");
+				break;
+			}
+			UICamera.Drag(null, centre, centre + way * Screen.height / 3f);
+			EngineLoop.Frame();
+			break;
 		case "back":
 			// Android's back key
 			Input.pressedThisFrame.Add("escape");
@@ -72,7 +90,7 @@ public static class Program
 		case "quit":
 			return false;
 		default:
-			output.WriteLine("commands: wait SECONDS, tap NAME, back, type NAME TEXT, screen, quit");
+			output.WriteLine("commands: wait SECONDS, tap NAME, hold, release, swipe left|right|up|down, back, type NAME TEXT, screen, quit");
 			break;
 		}
 		return true;

@@ -37,9 +37,10 @@ public class ScreenTransitionManager : Singleton<ScreenTransitionManager>
 		StartFade(m_cover.alpha, 1f, fadeOutDuration);
 	}
 
+	// A cover already gone, or already fading in, is left as it is.
 	public void FadeIn()
 	{
-		if (m_cover)
+		if (m_cover && m_cover.gameObject.activeSelf && (!IsRunning || m_toAlpha > 0f))
 		{
 			m_onFadedOut = null;
 			StartFade(m_cover.alpha, 0f, fadeInDuration);

@@ -1,4 +1,4 @@
-// Stands in for NGUI's UICamera: the UI camera and the touch being handled; Tap and Drag let the host touch objects.
+// Stands in for NGUI's UICamera: the UI camera and the touch being handled; Tap, Press and Drag let the host touch objects.
 using UnityEngine;
 
 public class UICamera : MonoBehaviour
@@ -32,6 +32,15 @@ public class UICamera : MonoBehaviour
 		touchCount = 0;
 		go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 		go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+		currentTouch = null;
+	}
+
+	// A touch that goes down on go (on fallThrough when go is null) and stays down, or comes up again: OnPress
+	public static void Press(GameObject go, bool isPressed)
+	{
+		currentTouch = new MouseOrTouch();
+		touchCount = isPressed ? 1 : 0;
+		((go != null) ? go : fallThrough).SendMessage("OnPress", isPressed, SendMessageOptions.DontRequireReceiver);
 		currentTouch = null;
 	}
 

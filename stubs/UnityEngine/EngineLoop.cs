@@ -62,11 +62,7 @@ namespace UnityEngine
 			while (s_fixedTime + Time.fixedDeltaTime <= Time.time) {
 				s_fixedTime += Time.fixedDeltaTime;
 				Message("FixedUpdate");
-				// the physics step: bodies move by the velocity they keep
-				foreach (GameObject g in s_objects.ToArray()) {
-					Rigidbody2D body = g.activeInHierarchy ? g.GetComponent<Rigidbody2D>() : null;
-					if (body && body.simulated && !body.isKinematic) body.position += body.velocity * Time.fixedDeltaTime;
-				}
+				Physics2D.Step(s_objects.ToArray(), Time.fixedDeltaTime);
 			}
 			Time.deltaTime = dt;
 
