@@ -679,6 +679,32 @@ public class Actor : MonoBehaviour
 	    }
 	}
 	
+	/// <summary>
+	/// Takes depth and normal from the water's height under the actor (river first, then sea),
+	/// and contact while at or below its surface. OnEnterWater is called on the way in.
+	/// </summary>
+	private void UpdateWaterContact()
+	{
+		float height = 0f;
+		if (!Ocean.Instance || !Ocean.Instance.GetHeight(transform.position.x, ref height))
+		{
+			return;
+		}
+		// The normal comes from the surface's rise over the next unit; past the end it is flat.
+		float nextHeight = height;
+		Ocean.Instance.GetHeight(transform.position.x + 1f, ref nextHeight);
+		m_lastWaterNormal = new Vector2(height - nextHeight, 1f).normalized;
+		m_lastWaterDepth = height - transform.position.y;
+		if (m_lastWaterDepth >= 0f)
+		{
+			if (!InWater)
+			{
+				OnEnterWater(new Vector2(transform.position.x, height), m_lastWaterNormal);
+			}
+			m_lastWaterContactTime = Time.time;
+		}
+	}
+	
 	private void UpdateVO()
 	{
 		// Initial VO
@@ -854,7 +880,7 @@ public class Actor : MonoBehaviour
 		m_jumpStartTime = float.MinValue;
 		m_isOffScreen = false;
 		
-		m_initialVOTimer = voSettings.enableChatterVO ? voSettings.initialVODelay : 0f;
+		m_initialVOTimer = voSettings.enableInitialVO ? voSettings.initialVODelay : 0f;
 		// The first chatter line waits for the initial delay plus a random gap.
 		m_chatterVOTimer = UnityEngine.Random.Range(voSettings.minTimeBetweenChatterVO, voSettings.maxTimeBetweenChatterVO) + m_initialVOTimer;
 		m_currentGroundSuction = basePhysics.suction;
@@ -891,6 +917,8 @@ public class Actor : MonoBehaviour
 		ApplySpeedLimit();
 		
 		UpdateCollisionSweep();
+		
+		UpdateWaterContact();
 		
 		m_isOffScreen = !CameraUtils.IsPointVisible(transform.position);
 	}

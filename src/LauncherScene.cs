@@ -44,7 +44,7 @@ public class LauncherScene : MonoBehaviour
 			model.GetComponent<AudioSource>().PlayOneShot(frontFootstepSounds[UnityEngine.Random.Range(0, frontFootstepSounds.Length)].clip);
 			break;
 		case FootstepType.Back:
-			model.GetComponent<AudioSource>().PlayOneShot(frontFootstepSounds[UnityEngine.Random.Range(0, frontFootstepSounds.Length)].clip);
+			model.GetComponent<AudioSource>().PlayOneShot(backFootstepSounds[UnityEngine.Random.Range(0, backFootstepSounds.Length)].clip);
 			break;
 		}
 	}

@@ -726,6 +726,7 @@ public class Tornado : Threat
 		// this frame.
 		UpdateSpineWorldPositions();
 
+		m_isOffScreen = !CameraUtils.IsPointVisible(transform.position);
 		UpdateAudio();
 
 		UpdateWind();
