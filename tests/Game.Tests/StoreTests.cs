@@ -15,8 +15,6 @@ public class StoreTests : GameTest
 	{
 		StringWriter output = new StringWriter();
 		Program.PrintScreen(output);
-		foreach (GameObject g in EngineLoop.AllGameObjects)
-			if (g.GetComponent<GUIPiece>() && g.GetComponent<GUIPiece>().IsShown) output.WriteLine("SHOWN " + g.name);
 		return output.ToString();
 	}
 
@@ -149,6 +147,29 @@ public class StoreTests : GameTest
 		finally
 		{
 			Yodo1AndroidManager.TestAnswerPaid = false;
+			MainScene.Shutdown();
+		}
+	}
+
+	[Fact]
+	public void WatchedVideosGiveTheHubTitlesRewardAndDoubleARunsCoins()
+	{
+		try
+		{
+			Start(0, 0);
+			Run("tap button", "wait 5", "back", "wait 5");
+			GUIPiece.Get<GUIPiece_HubScreenTitle>().OnAdverButtonClicked(null);
+			Run("wait 1");
+			Assert.Equal(Yodo1AndroidManager.videoAwards, SaveGameManager.Coins);
+			Run("back", "wait 3", "tap button", "wait 5", "tap continueButton", "wait 3", "tap goButton", "wait 8");
+			Mission.Instance.AddCoins(40);
+			// the avalanche catches the rider
+			Threat.Instance.transform.position = Player.Instance.transform.position + new Vector3(5f, 0f);
+			Run("wait 15", "tap rewardButton", "wait 1");
+			Assert.Equal(Yodo1AndroidManager.videoAwards + 80, SaveGameManager.Coins);
+		}
+		finally
+		{
 			MainScene.Shutdown();
 		}
 	}
