@@ -43,6 +43,7 @@ public static class MainScene
 	static readonly string[] Missions = {
 		"main Mission_Escape Mission_Main_PenguinPeaks location_penguin_peaks 0 0", "main Mission_Escape Mission_Main_JurassicLark location_jurassic_lark 5000 0",
 		"credits Mission_Credits Mission_Special_Credits location_penguin_peaks 0 0", "multiplayer Mission_MultiplayerPointRush Mission_Multiplayer_PointRush location_penguin_peaks 0 0",
+		"event Mission_Escape Mission_Event_YetiRun location_penguin_peaks 0 0",
 	};
 	// Medals of a main mission: "name score stars"; its challenges: "Type description"
 	static readonly string[] Medals = { "bronze 1000 1", "silver 2500 1", "gold 5000 1" };
@@ -117,6 +118,7 @@ public static class MainScene
 	const int MaxDepth = 4;
 
 	static GameServer s_server;
+	static Dictionary<FieldInfo, object> s_statics;
 	static GameObject s_prefabs;
 	static List<Component> s_made = new List<Component>();
 	static Dictionary<string, GameObject> s_templates = new Dictionary<string, GameObject>();
@@ -129,8 +131,21 @@ public static class MainScene
 			s_server = new GameServer();
 			s_server.News.Add(new GameServer.NewsItem { Id = "1", Posted = DateTime.UtcNow.AddDays(-1), Title = "Welcome", Message = "The slopes are open." });
 			s_server.News.Add(new GameServer.NewsItem { Id = "2", Posted = DateTime.UtcNow, Title = "New costume", Message = "A yeti costume is in the shop." });
+			// an open event, played as the event mission of its name
+			s_server.Events.Add(new GameServer.Event { Id = "Mission_Event_YetiRun", Opens = DateTime.UtcNow.AddDays(-1), Closes = DateTime.UtcNow.AddDays(6) });
 			s_server.Start(0);
 			Environment.SetEnvironmentVariable("ONLINE_SERVER_URL", s_server.Url);
+		}
+		// a start is a new process: the game's statics go back to what they held at the first start in this one,
+		// and its lists of objects are emptied
+		if (s_statics == null)
+			s_statics = typeof(Item).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters && !t.Name.StartsWith("<"))
+				.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)).Where(f => !f.IsLiteral && !f.IsInitOnly).ToDictionary(f => f, f => f.GetValue(null));
+		foreach (KeyValuePair<FieldInfo, object> field in s_statics)
+		{
+			field.Key.SetValue(null, field.Value);
+			if (field.Value is IList && field.Key.FieldType.IsGenericType && typeof(Object).IsAssignableFrom(field.Key.FieldType.GetGenericArguments()[0]))
+				((IList)field.Value).Clear();
 		}
 		s_made.Clear();
 		s_templates.Clear();
@@ -295,6 +310,8 @@ public static class MainScene
 			}
 			else if (p[0] == "credits")
 				missions.creditsMission = mission;
+			else if (p[0] == "event")
+				missions.eventMissions.Add(mission);
 			else
 				missions.multiplayerMissions.Add((Mission_Multiplayer)mission);
 		}

@@ -134,7 +134,7 @@ public class GUIScreenManager : Singleton<GUIScreenManager>
 	{
 		if (CallLeaderBoardBack != null)
 		{
-			CallLeaderBoardBack(error == null ? OnlineClient.Result.Success : OnlineClient.Result.ServerError, paginator);
+			CallLeaderBoardBack(error == null ? OnlineClient.Result.Success : OnlineClient.Result.DataUnavailable, paginator);
 		}
 	}
 

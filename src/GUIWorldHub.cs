@@ -133,6 +133,7 @@ public class GUIWorldHub : Singleton<GUIWorldHub>
 		rankLabel.text = Singleton<RankManager>.Instance.CurrentRank.ToString();
 		coinCountLabel.text = SaveGameManager.Coins.ToString("N0");
 		OnlineManager.Instance.LoadNews();  
+		Singleton<MissionManager>.Instance.LoadEvents();
 	}
 
 	/// <summary>

@@ -251,10 +251,8 @@ public class MissionManager : Singleton<MissionManager>
                             var rootData = json.hashtableFromJson();
 
                             var date = rootData.GetDate("date");
-                            // Compares local Now with the stored date while the saved date comes
-                            // from UtcNow; the age is only correct if GetDate converts between the
-                            // two.
-                            var timeSpan = DateTime.Now - date;
+                            // The stored date was stamped with UtcNow, so the age is taken in UTC too.
+                            var timeSpan = DateTime.UtcNow - date;
                             // With the default 24 hours, a cache written 23 hours ago is used and
                             // one written 25 hours ago is dropped.
                             if(timeSpan.TotalHours <= offlineEventExpiryHours)

@@ -573,6 +573,14 @@ public class OnlineTask_Login : OnlineTask {
 			Abort(OnlineClient.Result.UnexpectedResponse);
 		}
 	}
+
+	// A failed login is tried again: soon after a network failure, later after a server error
+	protected override void DoHandleRequestError() {
+		OnlineManager.Instance.HandleRequestError(this);
+		bool networkError = LastResult >= OnlineClient.Result.DNSError && LastResult <= OnlineClient.Result.OtherWebException;
+		TimeToLogin = Time.realtimeSinceStartup + (networkError ? NetworkReconnectMinInterval : ErrorReconnectMinInterval);
+		Restart();
+	}
 	
 	// Debug string
 	public override string ToString() {
@@ -639,7 +647,7 @@ public class OnlineTask_LookupAccountFriends : OnlineTask {
 				// Entries with an error are skipped, not treated as a failure.
 				if (string.IsNullOrEmpty(error)) {
 					var playerData = HashtableUtils.GetHashtable(result, "player");
-					string friendPlayerId = HashtableUtils.GetString(playerData, "id");
+					string friendPlayerId = HashtableUtils.GetString(playerData, "player_id");
 					// One friend can be found through several accounts; they are merged by id,
 					// with extra account info added each time.
 					var friendPlayer = m_friendPlayers.Find(f => f.id == friendPlayerId);

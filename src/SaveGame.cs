@@ -808,6 +808,18 @@ public class SaveGame
 
     private void SubmitHighScore(string missionId, SaveGameLeaderboardEntry entry)
     {
+        // Reported to the boards' service under the online player; marked submitted once it is taken
+        OnlineManager online = OnlineManager.Instance;
+        if (online && online.IsLoggedIn)
+        {
+            KTPlayLeaderboard.KTPlayLeaderboard.ReportScore(GameTools.GetKTLeaderBoardID(missionId), entry.Score, online.Player.id, online.PlayerName, online.PlayerAvatar, delegate(KTError error)
+            {
+                if (error == null)
+                {
+                    SaveGameManager.SetHighScoreSubmitted(missionId, entry.Score);
+                }
+            });
+        }
     }
 
     /// <summary>

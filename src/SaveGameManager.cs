@@ -429,6 +429,12 @@ public class SaveGameManager : MonoBehaviour {
 	
 	public static void Synchronise(bool forceDownload = false) {
 		Save();
+		// A forced sync downloads (and merges); otherwise a saved change goes up once logged in
+		if (forceDownload) {
+			DownloadSaveGame();
+		} else if (s_requireUploadSaveGame && OnlineManager.Instance.IsLoggedIn) {
+			UploadSaveGame();
+		}
 	}
 	public static void DeleteAll() {
 		s_saveGame.ClearAll();
@@ -439,6 +445,10 @@ public class SaveGameManager : MonoBehaviour {
 	
 	
 	static void DownloadSaveGame() {
+		OnlineTask existingTask = OnlineManager.Instance.FindTask<OnlineTask_DownloadSaveGame>();
+		if (existingTask == null) {
+			OnlineManager.Instance.AddTask(new OnlineTask_DownloadSaveGame(), OnDownloadSaveGameTaskFinished);
+		}
 	}
 	
 	static void UploadSaveGame() {

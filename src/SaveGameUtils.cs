@@ -127,6 +127,7 @@ public static class SaveGameUtils
             else
             {
                 // Add to our info
+                numMatches++;
                 dictionary[pair.Key] = pair.Value.Copy();
             }
         }
