@@ -6,6 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using I2.Loc;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -72,6 +73,20 @@ public static class MainScene
 	static readonly string[] Backgrounds = { "overlay", "map", "shop", "profile", "photos", "news", "settings", "versus" };
 	// Languages with font settings
 	static readonly string[] Languages = { "English", "Chinese (PRC)" };
+	// Texts of the terms the title and the hub show: "TERM|text in each language, as Languages lists them"
+	static readonly string[] Texts = {
+		"TITLE_EXIT|Exit|退出", "TITLE_ABOUT|About|关于", "TITLE_SHOP|Shop|商店", "TITLE_VERSUS|Versus|对战", "TITLE_MOREGAME_ANDROID|More games|更多游戏",
+		"Gift_QGiftBag|Gift bag|礼包", "Gift_LuxuryGiftBag|Luxury gift bag|豪华礼包",
+		"TUTORIAL_JUMP|Tap to jump|点击跳跃", "TUTORIAL_FLIP|Hold to flip|按住翻转", "TUTORIAL_AVALANCHE|Outrun the avalanche|躲开雪崩",
+		"MISSION_MAIN_PENGUINPEAKS|Penguin Peaks|企鹅峰", "MISSION_MAIN_JURASSICLARK|Jurassic Lark|侏罗纪之旅",
+	};
+	// The photo share texts, picked at random
+	static readonly string[] ShareTexts = { "SHARE_TEXT_1", "SHARE_TEXT_2", "SHARE_TEXT_3" };
+	// Buttons the code reads as toggles ("Owner.field", the owner's full name)
+	static readonly string[] Toggles = {
+		"GUIScreen_HubSettings+GeneralSettingsTab.musicButton", "GUIScreen_HubSettings+GeneralSettingsTab.sfxButton", "GUIScreen_GamePause.musicButton", "GUIScreen_GamePause.sfxButton",
+		"GUIScreen_HubMainMissions+Tab.button", "GUIPlayerName.avatarEditButton", "GUIPlayerName.nameEditButton", "GUIScreen_HubPhotos.deleteButton",
+	};
 	// Covers between levels; the first is the default
 	static readonly string[] Transitions = { "gui_transition_fade", "gui_transition_avalanche" };
 
@@ -108,6 +123,12 @@ public static class MainScene
 	// Arrays the code indexes: "Owner.field" -> the fewest elements it needs
 	static readonly Dictionary<string, int> ArraySizes = new Dictionary<string, int> {
 		{ "GUIButton.contentLabels", 1 },
+		{ "GUIElement_HubNewsItem.linkButtonLabels", 1 },
+	};
+
+	// Components a field's placeholder carries besides its own ("Owner.field")
+	static readonly Dictionary<string, Type> PlaceholderExtras = new Dictionary<string, Type> {
+		{ "GUIElement_HubNewsItem.linkButton", typeof(UISprite) },
 	};
 
 	// Fields named so (the last two only on GameObjects), and these ("Owner.field"), hold prefabs: they get
@@ -117,6 +138,8 @@ public static class MainScene
 	const int MaxDepth = 4;
 
 	static GameServer s_server;
+	// The game's static fields as the first start found them, and whether each held an empty collection
+	static Dictionary<FieldInfo, KeyValuePair<object, bool>> s_statics;
 	static GameObject s_prefabs;
 	static List<Component> s_made = new List<Component>();
 	static Dictionary<string, GameObject> s_templates = new Dictionary<string, GameObject>();
@@ -134,6 +157,7 @@ public static class MainScene
 		}
 		s_made.Clear();
 		s_templates.Clear();
+		FreshStatics();
 		s_prefabs = Inactive("Prefabs", null);
 		// the world's root, which the hub scenery joins by name
 		new GameObject("Root");
@@ -148,6 +172,8 @@ public static class MainScene
 			Fill(c, c.gameObject, 1);
 		// NGUI's camera sits on the UI camera
 		Get<GUIScreenManager>().uiCamera.gameObject.AddComponent<UICamera>();
+		// the support body's change, wired as the scene does
+		EventDelegate.Add(Get<GUIScreen_HubSupport>().bodyInput.onChange, Get<GUIScreen_HubSupport>().OnBodyChanged);
 		// the nodes the map is looked up by
 		GameObject map = Get<GUIScreen_HubMainMissions>().mapModel.model.mesh.gameObject;
 		foreach (string[] node in MapNodes.Concat(Get<MissionManager>().mainMissions.SelectMany(m => new[] { "camera_" + m.mapCameraNode, "location_" + m.mapCameraNode })).Select(n => n.Split(' ')))
@@ -170,6 +196,26 @@ public static class MainScene
 		}
 		foreach (GameObject root in roots)
 			root.SetActive(true);
+	}
+
+	// A start after another in this process begins as a fresh process would: the game's static fields
+	// go back to what the first start found, and the collections that were empty then are emptied
+	static void FreshStatics()
+	{
+		if (s_statics == null)
+		{
+			s_statics = typeof(Item).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+				.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)).Where(f => !f.IsLiteral)
+				.ToDictionary(f => f, f => { object v = f.GetValue(null); return new KeyValuePair<object, bool>(v, v is IEnumerable && !(v is string) && !((IEnumerable)v).GetEnumerator().MoveNext()); });
+			return;
+		}
+		foreach (KeyValuePair<FieldInfo, KeyValuePair<object, bool>> s in s_statics)
+		{
+			if (!s.Key.IsInitOnly)
+				s.Key.SetValue(null, s.Value.Key);
+			if (s.Value.Value)
+				s.Value.Key.GetType().GetMethod("Clear", Type.EmptyTypes)?.Invoke(s.Value.Key, null);
+		}
 	}
 
 	public static void Shutdown()
@@ -212,6 +258,14 @@ public static class MainScene
 		foreach (Type extra in Extras.Where(e => e.Key.IsInstanceOfType(c)).SelectMany(e => e.Value))
 			c.gameObject.AddComponent(extra);
 		return c.gameObject;
+	}
+
+	// An empty child of owner, active in it
+	static GameObject Holder(string name, GameObject owner)
+	{
+		GameObject go = Inactive(name, owner.transform);
+		go.SetActive(true);
+		return go;
 	}
 
 	// A child of parent that carries one component, active in its parent
@@ -321,6 +375,17 @@ public static class MainScene
 		foreach (string[] p in ScreenPieces.Concat(HubScreens.Select(h => h + " GUIPiece_HubScreenTitle GUIPiece_HubCoinCount GUIPiece_HubTokenCount")).Select(r => r.Split(' ')))
 			((GUIScreen)s_made.First(c => c.name == p[0])).pieces = p.Skip(1).Select(n => (GUIPiece)s_made.First(c => c.name == n)).ToArray();
 		Get<LocManager>().fontMap = Languages.Select(l => new LocManager.LanguageFontData { languageName = l }).ToArray();
+		for (int i = 0; i < Languages.Length; i++)
+			LocalizationManager.Translations[Languages[i]] = Texts.Select(t => t.Split('|')).ToDictionary(t => t[0], t => t[i + 1]);
+		// a button a language, named after its first word ("ChineseButton")
+		Get<GUIScreen_Tutorials>().languageButtons = Languages.Select(l => {
+			GUIButton_Language button = (GUIButton_Language)Child(typeof(GUIButton_Language), l.Split(' ')[0] + "Button", Get<GUIScreen_Tutorials>().transform);
+			button.languageName = l;
+			return button;
+		}).ToArray();
+		Get<GUIScreen_HubSettings>().languageSettingsTab = new GUIScreen_HubSettings.LanguageSettingsTab { languageButtons = Languages.Select(l => new GUIScreen_HubSettings.LanguageButtonData {
+			languageName = l, languageButton = (GUIButton)Child(typeof(GUIButton), l.Split(' ')[0] + "Button", Get<GUIScreen_HubSettings>().transform) }).ToArray() };
+		Get<GUIScreen_HubPhotos>().shareTextArray = ShareTexts;
 		Get<GUIScreenManager>().firstScreen = Get<GUIScreen_Launcher>();
 		// the launcher gives the login this long
 		Get<GUIScreen_Launcher>().onlineLoginMaxDelay = 10f;
@@ -404,13 +469,16 @@ public static class MainScene
 					object made = NewValue(type, f.Name, owner, depth, key);
 					if (made != null)
 						f.SetValue(target, made);
+					if (made is GUIButton && Toggles.Contains(f.DeclaringType.FullName + "." + f.Name))
+						((GUIButton)made).toggleMode = GUIButton.ToggleMode.Toggle;
 				}
 			}
 			else if (IsSerialisableClass(type) && depth < MaxDepth)
 			{
 				if (value == null)
 					f.SetValue(target, value = Activator.CreateInstance(type, true));
-				Fill(value, owner, depth + 1);
+				// its objects sit under a child named after the field, so a path tells them apart
+				Fill(value, owner ? Holder(f.Name, owner) : null, depth + 1);
 			}
 		}
 	}
@@ -460,6 +528,9 @@ public static class MainScene
 		Component c = add == typeof(Transform) ? go.transform : add != null ? go.AddComponent(add) : null;
 		if (c)
 			AddExtras(c);
+		Type extra;
+		if (PlaceholderExtras.TryGetValue(key ?? "", out extra))
+			go.AddComponent(extra);
 		if (c is GUIElementList && hasPart)
 			((GUIElementList)c).elementPrefab = (GUIElement_Base)NewValue(part, "elementPrefab", go, depth + 1);
 		// components the one asked for requires are filled too

@@ -78,10 +78,16 @@ public static class Program
 		return true;
 	}
 
-	// The active object of that name, the last one made first
-	static GameObject FindActive(string name)
+	// The active object of that name, or of that path from a parent ("parent/name"), the last one made first
+	static GameObject FindActive(string path)
 	{
-		return EngineLoop.AllGameObjects.LastOrDefault(g => g.activeInHierarchy && g.name == name);
+		string[] names = path.Split('/');
+		return EngineLoop.AllGameObjects.LastOrDefault(g => g.activeInHierarchy && IsAt(g.transform, names, names.Length - 1));
+	}
+
+	static bool IsAt(Transform t, string[] names, int i)
+	{
+		return t && t.name == names[i] && (i == 0 || IsAt(t.parent, names, i - 1));
 	}
 
 	// The open screens and the text of every visible label

@@ -26,13 +26,14 @@ public class GUIScreen_Rating : GUIScreen
     private int MinRunsSinceLastRating = 2;
 
     /// <summary>
-    /// Always false here, so the loading screen never routes to this prompt.
+    /// True once enough runs are counted and this version is not yet rated.
     /// </summary>
     public bool ShouldShow
     {
         get
         {
-            return false;
+            return SaveGameManager.GetProperty(LastRatedVersionKey) < currentVersion
+                && SaveGameManager.GetProperty(RunsUntilNextRating) >= MinRunsSinceLastRating;
         }
     }
 

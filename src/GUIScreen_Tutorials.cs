@@ -633,7 +633,15 @@ public class GUIScreen_Tutorials : GUIScreen
 					pageSetsToShow = Singleton<TutorialManager>.Instance.GetViewedPageSets();
 				}
 				ShowPageSets(pageSetsToShow);
-				ShowNextPage();
+				// A first start offers the languages before the pages
+				if (!HasShownIntro)
+				{
+					ChooseLanguage();
+				}
+				else
+				{
+					ShowNextPage();
+				}
 			}
 			break;
 		case State.LoadingPage:

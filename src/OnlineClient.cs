@@ -72,7 +72,8 @@ public class OnlineClient : Singleton<OnlineClient>
 	const string DefaultServerUrl = "http://127.0.0.1:8080/";
 
 	static readonly HttpClient s_http = new HttpClient();
-	static readonly Uri s_serverUri = new Uri(string.IsNullOrEmpty(Environment.GetEnvironmentVariable("ONLINE_SERVER_URL")) ? DefaultServerUrl : Environment.GetEnvironmentVariable("ONLINE_SERVER_URL"));
+	// read at each request, so a later start in the same process may name another server
+	static Uri s_serverUri { get { return new Uri(string.IsNullOrEmpty(Environment.GetEnvironmentVariable("ONLINE_SERVER_URL")) ? DefaultServerUrl : Environment.GetEnvironmentVariable("ONLINE_SERVER_URL")); } }
 
 	Dictionary<string, Request> m_cache = new Dictionary<string, Request>();
 	List<Request> m_finished = new List<Request>();

@@ -22,6 +22,14 @@ public class UI_Title : GUIPiece
     {
         AddActions();
         InitCenterButton();
+        SetText();
+        LocManager.LanguageChanged += SetText;
+        base.Start();
+    }
+
+    void OnDestroy()
+    {
+        LocManager.LanguageChanged -= SetText;
     }
 
     void InitCenterButton()

@@ -1,4 +1,5 @@
 // Stands in for NGUI's UIInput: an editable text field; Type lets the host type into it.
+using System.Collections.Generic;
 using UnityEngine;
 
 public class UIInput : MonoBehaviour
@@ -10,6 +11,8 @@ public class UIInput : MonoBehaviour
 	// Whether the field has the keyboard
 	public bool isSelected;
 	public OnValidate onValidate;
+	// Run as the text changes
+	public List<EventDelegate> onChange = new List<EventDelegate>();
 
 	// Adds each character at the end, as onValidate lets it
 	public void Type(string text)
@@ -18,7 +21,10 @@ public class UIInput : MonoBehaviour
 		{
 			char c = (onValidate != null) ? onValidate(value, value.Length, typed) : typed;
 			if (c != '\0')
+			{
 				value += c;
+				EventDelegate.Execute(onChange);
+			}
 		}
 	}
 }
