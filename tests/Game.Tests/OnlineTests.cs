@@ -7,9 +7,9 @@ using Xunit;
 
 public class OnlineTests : GameTest
 {
-	// The intro's first run, left for the hub and back to the title
-	static readonly string[] Intro = { "wait 8", "tap nextButton", "wait 2", "tap nextButton", "wait 2", "tap continueButton", "wait 3",
-		"tap maleButton", "wait 3", "tap skisButton", "wait 8", "back", "wait 2", "tap homeButton", "wait 1", "tap SureButton", "wait 10", "back", "wait 3" };
+	// The intro's first run, left for the hub (or the rating prompt) and back to the title
+	static readonly string[] Intro = { "wait 8", "tap EnglishButton", "wait 2", "tap nextButton", "wait 2", "tap nextButton", "wait 2", "tap continueButton", "wait 3",
+		"tap maleButton", "wait 3", "tap skisButton", "wait 8", "back", "wait 2", "tap homeButton", "wait 1", "tap SureButton", "wait 10", "tap notNowButton", "back", "wait 3" };
 
 	readonly GameServer m_server = new GameServer();
 
@@ -51,6 +51,8 @@ public class OnlineTests : GameTest
 		{
 			Start(m_server.Url, "first");
 			Play(Intro);
+			// on to the map: the hub syncs
+			Play("tap button", "wait 5", "back", "wait 3");
 			// the server holds the save as the run left it, and the profile
 			GameServer.Player player = m_server.Players[0];
 			SaveGame held = new SaveGame();
@@ -60,9 +62,10 @@ public class OnlineTests : GameTest
 
 			Start(m_server.Url, "second");
 			Play("wait 8");
-			// the save came back: its id, and the intro is not played again
+			// the save came back: its id and its progress, so the intro is not played again
 			Assert.Equal(player.Id, SaveGameManager.CurrentSaveGame.Id);
-			Assert.IsType<GUIScreen_Title>(GUIScreenManager.CurrentScreen);
+			Assert.Equal(1, SaveGameManager.GetProperty("has_shown_intro"));
+			Assert.IsNotType<GUIScreen_Tutorials>(GUIScreenManager.CurrentScreen);
 		});
 	}
 
