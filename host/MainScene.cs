@@ -63,7 +63,7 @@ public static class MainScene
 	// The pieces each screen shows while open: "screen piece..."
 	static readonly string[] ScreenPieces = {
 		"GUIScreen_Hub GUIPiece_Hub GUIPiece_HubCoinCount GUIPiece_HubTokenCount",
-		"GUIScreen_Game GUIPiece_GameScore GUIPiece_GameDistance GUIPiece_GameCoinCount GUIPiece_GameNotification",
+		"GUIScreen_Game GUIPiece_GameScore GUIPiece_GameDistance GUIPiece_GameCoinCount GUIPiece_GameNotification GUIPiece_GameProp",
 	};
 	// Shop tabs: "icon itemSet..."
 	static readonly string[] ShopTabs = { "gui_tab_costumes costume avatar", "gui_tab_equipment equipment vehicle", "gui_tab_boosters booster", "gui_tab_products product" };
@@ -97,6 +97,7 @@ public static class MainScene
 	static readonly Dictionary<Type, Type[]> Extras = new Dictionary<Type, Type[]> {
 		{ typeof(MainCamera), new[] { typeof(Camera), typeof(AudioListener) } }, { typeof(UI_Title), new[] { typeof(GUITransition) } },
 		{ typeof(Player), new[] { typeof(Rigidbody2D), typeof(BoxCollider2D) } },
+		{ typeof(GUIPiece_GameCoinCount), new[] { typeof(UIPanel) } },
 	};
 
 	// Prefabs the code loads from Resources: "path askedType [component]"; they are filled as the scene's objects are
@@ -346,6 +347,8 @@ public static class MainScene
 			if (p[0] == "main")
 			{
 				missions.mainMissions.Add(mission);
+				// the boosters a run offers
+				mission.startingBoosters = s_made.OfType<Item_Booster>().ToList();
 				mission.medals = Medals.Select(m => m.Split(' ')).Select(m => {
 					MissionMedal medal = (MissionMedal)Child(typeof(MissionMedal), m[0], mission.transform);
 					medal.mission = mission;

@@ -173,4 +173,38 @@ public class StoreTests : GameTest
 			MainScene.Shutdown();
 		}
 	}
+
+	[Fact]
+	public void ABoosterBoughtInARunIsUsedAndTheRunGoesOnAfterARefusal()
+	{
+		try
+		{
+			Start(600, 0);
+			Run("tap button", "wait 5", "tap continueButton", "wait 3", "tap goButton", "wait 8");
+			GUIElementList boosters = GUIPiece.Get<GUIPiece_GameProp>().boosterList;
+			GUIPiece_Tip tip = GUIPiece.Get<GUIPiece_Tip>();
+			// short of coins for the blue boost: the store is offered, refuses, and the run waits for a tap
+			UICamera.Tap(boosters.GetElementAt<GUIElement_GameBooster>(1).button.gameObject);
+			Run("wait 1", "tap Buy", "wait 1", "tap SureButton", "wait 3");
+			Assert.Equal("DES_TOKEN_BUY_FAILED", tip.desLabel.text);
+			Assert.True(tip.IsShown);
+			Assert.Equal(0f, Time.timeScale);
+			Run("tap doButton", "wait 1");
+			Assert.Equal(1f, Time.timeScale);
+			Assert.True(Mission.Instance.IsRunningOrStopped);
+			// the magnet is bought with coins, then used
+			UICamera.Tap(boosters.GetElementAt<GUIElement_GameBooster>(0).button.gameObject);
+			Run("wait 1", "tap Buy", "wait 1");
+			Assert.Equal(100, SaveGameManager.Coins);
+			Assert.Equal(1, SaveGameManager.GetItem("booster_magnet").Count);
+			UICamera.Tap(boosters.GetElementAt<GUIElement_GameBooster>(0).button.gameObject);
+			Run("wait 1");
+			Assert.Equal(0, SaveGameManager.GetItem("booster_magnet").Count);
+			Assert.Equal("booster_magnet(Clone)", Item_Booster.Instance.name);
+		}
+		finally
+		{
+			MainScene.Shutdown();
+		}
+	}
 }
