@@ -103,6 +103,7 @@ public static class MainScene
 		{ "introMapOverlayList", typeof(GUIElement_HubMainMissionOverlay) }, { "newsItemList", typeof(GUIElement_HubNewsItem) }, { "photoList", typeof(GUIElement_HubPhotoThumbnail) },
 		{ "friendList", typeof(GUIElement_HubFriendsPlayer) }, { "starsList", typeof(GUIElement_CommonStar) }, { "challengesList", typeof(GUIElement_HubChallenge) },
 		{ "ChallengesTab.itemList", typeof(GUIElement_HubItemProgress) }, { "tabList", typeof(GUIElement_ShopTab) }, { "itemSetList", typeof(GUIElement_ShopItemSet) },
+		{ "playerList", typeof(GUIElement_HubNetLobbyPlayer) }, { "netAddressList", typeof(GUIElement_NetAddress) },
 	};
 
 	// Arrays the code indexes: "Owner.field" -> the fewest elements it needs
@@ -129,6 +130,7 @@ public static class MainScene
 			s_server = new GameServer();
 			s_server.News.Add(new GameServer.NewsItem { Id = "1", Posted = DateTime.UtcNow.AddDays(-1), Title = "Welcome", Message = "The slopes are open." });
 			s_server.News.Add(new GameServer.NewsItem { Id = "2", Posted = DateTime.UtcNow, Title = "New costume", Message = "A yeti costume is in the shop." });
+			s_server.News.Add(new GameServer.NewsItem { Id = "3", Posted = DateTime.UtcNow, Title = "Versus", Message = "Tokens to play versus.", LinkName = "CLAIM", LinkUrl = "gift://welcome_tokens/tokens/5" });
 			s_server.Start(0);
 			Environment.SetEnvironmentVariable("ONLINE_SERVER_URL", s_server.Url);
 		}
