@@ -74,6 +74,9 @@ public static class MainScene
 	static readonly string[] Languages = { "English", "Chinese (PRC)" };
 	// The ground each location carries: one long straight downhill edge, on the layer of the players' ground mask
 	static readonly Vector2[] Ground = { new Vector2(-1000f, 299f), new Vector2(100000f, -30001f) };
+	// Versus: the points that win, and a chain of this many points laid along the ground
+	const int PointsToWin = 10;
+	const int PointChainLength = 5;
 	// Covers between levels; the first is the default
 	static readonly string[] Transitions = { "gui_transition_fade", "gui_transition_avalanche" };
 
@@ -310,7 +313,16 @@ public static class MainScene
 			else if (p[0] == "credits")
 				missions.creditsMission = mission;
 			else
-				missions.multiplayerMissions.Add((Mission_Multiplayer)mission);
+			{
+				Mission_Multiplayer versus = (Mission_Multiplayer)mission;
+				versus.pointsToWin = PointsToWin;
+				CollectableChain chain = (CollectableChain)Child(typeof(CollectableChain), "chain_points", s_prefabs.transform);
+				float slope = (Ground[1].y - Ground[0].y) / (Ground[1].x - Ground[0].x);
+				for (int i = 0; i < PointChainLength; i++)
+					Child(typeof(Collectable_Point), "point" + i, chain.transform).transform.localPosition = new Vector3(i, i * slope + 0.5f, 0f);
+				versus.collectableChains = new List<CollectableChain> { chain };
+				missions.multiplayerMissions.Add(versus);
+			}
 		}
 
 		Get<RankManager>().rankDescriptors = Ranks.Select(r => r.Split(' ')).Select(r => new RankManager.RankDescriptor { name = r[0], starsToComplete = int.Parse(r[1]), rewards = new Reward[0] }).ToArray();

@@ -1,6 +1,7 @@
 // Shared setup for the game's tests: the engine stand-in is static, so tests run one at a time,
 // each in a fresh persistent-data folder and an empty scene.
 using System;
+using System.Collections;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -17,6 +18,9 @@ public abstract class GameTest : IDisposable
 	{
 		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", m_dataPath);
 		EngineLoop.Reset();
+		// the game's registries of screens and pieces outlive a scene; a new one starts them empty
+		((IList)typeof(GUIScreen).GetField("s_screens", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+		((IList)typeof(GUIPiece).GetField("s_pieces", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
 	}
 
 	public void Dispose()
