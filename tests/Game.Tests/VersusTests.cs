@@ -33,8 +33,8 @@ public class VersusTests : GameTest
 		Process other = null;
 		try
 		{
-			Run("wait 8", "tap nextButton", "wait 2", "tap nextButton", "wait 2", "tap continueButton", "wait 3",
-				"tap maleButton", "wait 3", "tap skisButton", "wait 8", "back", "wait 2", "tap homeButton", "wait 1", "tap SureButton", "wait 10", "back", "wait 3");
+			Run("wait 8", "tap EnglishButton", "wait 2", "tap nextButton", "wait 2", "tap nextButton", "wait 2", "tap continueButton", "wait 3",
+				"tap maleButton", "wait 3", "tap skisButton", "wait 8", "back", "wait 2", "tap homeButton", "wait 1", "tap SureButton", "wait 10", "tap notNowButton", "back", "wait 3");
 			// a game takes a token in hand; the other player starts from a copy of this save
 			SaveGameManager.AddTokens(1);
 			SaveGameManager.Save();
@@ -49,8 +49,8 @@ public class VersusTests : GameTest
 			ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\"") { RedirectStandardInput = true, UseShellExecute = false };
 			start.Environment["PERSISTENT_DATA_PATH"] = otherPath;
 			other = Process.Start(start);
-			// the other player finds this game on the network and joins it
-			foreach (string command in new[] { "wait 8", "tap versus_Button", "wait 5", "tap phoneButton" })
+			// the other player puts off the rating prompt, finds this game on the network and joins it
+			foreach (string command in new[] { "wait 8", "tap notNowButton", "wait 1", "tap versus_Button", "wait 5", "tap phoneButton" })
 				other.StandardInput.WriteLine(command);
 
 			// entering the lobby readies each player, and the lobby lists both
