@@ -99,6 +99,7 @@ public static class MainScene
 	static readonly Dictionary<Type, Type[]> Extras = new Dictionary<Type, Type[]> {
 		{ typeof(MainCamera), new[] { typeof(Camera), typeof(AudioListener) } }, { typeof(UI_Title), new[] { typeof(GUITransition) } },
 		{ typeof(Player), new[] { typeof(Rigidbody2D), typeof(BoxCollider2D) } },
+		{ typeof(GUIElement_HubNetLobbyPlayer), new[] { typeof(GUISpeechBubble) } },
 	};
 
 	// Prefabs the code loads from Resources: "path askedType [component]"; they are filled as the scene's objects are
@@ -413,6 +414,9 @@ public static class MainScene
 			languageName = l, languageButton = (GUIButton)Child(typeof(GUIButton), l.Split(' ')[0] + "Button", Get<GUIScreen_HubSettings>().transform) }).ToArray() };
 		Get<GUIScreen_HubPhotos>().shareTextArray = ShareTexts;
 		Get<GUIScreenManager>().firstScreen = Get<GUIScreen_Launcher>();
+		// a poke in the versus lobby says one of these over the player who poked ({0} names the one poked)
+		Get<GUIScreen_HubVersus>().speechOnPokeSelf = new SpeechBag { lines = new[] { new CommentMessage { term = "MP_POKE_SELF" } } };
+		Get<GUIScreen_HubVersus>().speechOnPokePlayer = new SpeechBag { lines = new[] { new CommentMessage { term = "MP_POKE_PLAYER" } } };
 		// the launcher gives the login this long
 		Get<GUIScreen_Launcher>().onlineLoginMaxDelay = 10f;
 	}
