@@ -48,6 +48,29 @@ public static class MainScene
 	static readonly string[] Medals = { "bronze 1000 1", "silver 2500 1", "gold 5000 1" };
 	static readonly string[] Challenges = { "Challenge_Distance CHALLENGE_DISTANCE", "Challenge_Backflip CHALLENGE_BACKFLIP" };
 	static readonly string[] Ranks = { "RANK_1 3", "RANK_2 4", "RANK_3 5", "RANK_4 6" };
+	// The coins completing a rank gives: "rank coins"
+	static readonly string[] RankRewards = { "RANK_1 500", "RANK_2 1000", "RANK_3 1500" };
+	// Main missions' starting mounts after the first: "mission name startingMountName requiredStars"; their starting boosters
+	static readonly string[] StartingMounts = { "Mission_Main_JurassicLark mount_sled sled 2" };
+	static readonly string[] StartingBoosters = { "Mission_Main_JurassicLark booster_magnet booster_blue" };
+	// A main mission's chain of coins: where each coin lies from the chain's ground point, along the ground's slope
+	static readonly Vector2[] Coins = { new Vector2(0f, 0.7f), new Vector2(3f, -0.2f), new Vector2(6f, -1.1f), new Vector2(9f, -2f), new Vector2(12f, -2.9f) };
+	// The players' tricks, one a swipe direction: "direction animation"; the stunts that score: "Type"
+	static readonly string[] Tricks = { "Left trick_grab", "Right trick_spread", "Up trick_tuck", "Down trick_lean" };
+	static readonly string[] Stunts = { "Stunt_Backflip", "Stunt_Trick" };
+	// A crashed rider's drag, so it slides to a stop
+	const float TumbleDrag = 1f;
+	// The credits run's entries: "offset text"
+	static readonly string[] CreditEntries = { "0 CREDITS_GAME", "60 CREDITS_CODE", "120 CREDITS_THANKS" };
+	// English text of the terms the code fills with a value: "term text"
+	static readonly string[] Texts = {
+		"Beyond_Player Beyond {0} of players", "GAME_DEAD_NORMAL_SCORE {0} points to beat your best", "YODO1_BUY_CONFIRM_DES Buy {1} for {0}?",
+		"CHALLENGE_DISTANCE Ski {0} metres in one run", "CHALLENGE_BACKFLIP Land {0} backflips",
+		"TOKEN_PACK_1_DESCRIPTION {0} tokens", "TOKEN_PACK_2_DESCRIPTION {0} tokens", "RELIVE_DESCRIPTION {0} tokens",
+		"COIN_PACK_1_DESCRIPTION {0} coins", "COIN_PACK_2_DESCRIPTION {0} coins", "REDEMPTION_DESCRIPTION {0} coins",
+		"FRESH_GIFT_DESCRIPTION {0} tokens", "DAILY_GIFT_DESCRIPTION {0} tokens", "NOBILITY_GIFT_DESCRIPTION {0} tokens",
+		"MAP_1_DESCRIPTION {0} tokens", "MAP_2_DESCRIPTION {0} tokens", "MAP_GIFT_48_DESCRIPTION {0} tokens", "MAP_GIFT_52_DESCRIPTION {0} tokens",
+	};
 	static readonly string[] TutorialPages = { "controls gui_tutorial_jump TUTORIAL_JUMP", "controls gui_tutorial_flip TUTORIAL_FLIP", "threats gui_tutorial_avalanche TUTORIAL_AVALANCHE" };
 	static readonly string[] UnitStrings = { "Point POINT POINTS", "Metre METRE METRES", "Second SECOND SECONDS" };
 
@@ -62,6 +85,7 @@ public static class MainScene
 	static readonly string[] ScreenPieces = {
 		"GUIScreen_Hub GUIPiece_Hub GUIPiece_HubCoinCount GUIPiece_HubTokenCount",
 		"GUIScreen_Game GUIPiece_GameScore GUIPiece_GameDistance GUIPiece_GameCoinCount GUIPiece_GameNotification",
+		"GUIScreen_Game GUIPiece_GameChallengeList",
 	};
 	// Shop tabs: "icon itemSet..."
 	static readonly string[] ShopTabs = { "gui_tab_costumes costume avatar", "gui_tab_equipment equipment vehicle", "gui_tab_boosters booster", "gui_tab_products product" };
@@ -81,10 +105,11 @@ public static class MainScene
 	static readonly Dictionary<Type, Type[]> Extras = new Dictionary<Type, Type[]> {
 		{ typeof(MainCamera), new[] { typeof(Camera), typeof(AudioListener) } }, { typeof(UI_Title), new[] { typeof(GUITransition) } },
 		{ typeof(Player), new[] { typeof(Rigidbody2D), typeof(BoxCollider2D) } },
+		{ typeof(GUIPiece_GameCoinCount), new[] { typeof(UIPanel) } },
 	};
 
 	// Prefabs the code loads from Resources: "path askedType [component]"; they are filled as the scene's objects are
-	static readonly string[] ResourcePrefabs = { "Yodo1Extend/MapGiftButton GiftShopButton", "StartingMounts/none StartingMount", "FX/FX_Burst_Ring GameObject ParticleSystem" };
+	static readonly string[] ResourcePrefabs = { "Yodo1Extend/MapGiftButton GiftShopButton", "StartingMounts/none StartingMount", "StartingMounts/sled StartingMount", "FX/FX_Burst_Ring GameObject ParticleSystem" };
 
 	// Scene references to content: "Owner.field name"
 	static readonly string[] Refs = {
@@ -104,7 +129,8 @@ public static class MainScene
 		{ "boosterList", typeof(GUIElement_GameBooster) }, { "recentNamesList", typeof(GUIElement_RecentPlayer) }, { "playerPlacementList", typeof(GUIElement_GameNetPodiumPlacement) },
 		{ "introMapOverlayList", typeof(GUIElement_HubMainMissionOverlay) }, { "newsItemList", typeof(GUIElement_HubNewsItem) }, { "photoList", typeof(GUIElement_HubPhotoThumbnail) },
 		{ "friendList", typeof(GUIElement_HubFriendsPlayer) }, { "starsList", typeof(GUIElement_CommonStar) }, { "challengesList", typeof(GUIElement_HubChallenge) },
-		{ "ChallengesTab.itemList", typeof(GUIElement_HubItemProgress) }, { "tabList", typeof(GUIElement_ShopTab) }, { "itemSetList", typeof(GUIElement_ShopItemSet) },
+		{ "ChallengesTab.itemList", typeof(GUIElement_HubItemProgress) },
+		{ "Player.damagePlayer", typeof(Player_Tumble) }, { "Location.deadPlayerPrefab", typeof(Player_Dead) }, { "tabList", typeof(GUIElement_ShopTab) }, { "itemSetList", typeof(GUIElement_ShopItemSet) },
 	};
 
 	// Arrays the code indexes: "Owner.field" -> the fewest elements it needs
@@ -148,6 +174,9 @@ public static class MainScene
 		Content();
 		foreach (Component c in s_made.ToArray())
 			Fill(c, c.gameObject, 1);
+		// backflips on any ground count
+		foreach (Challenge_Backflip backflip in s_made.OfType<Challenge_Backflip>())
+			backflip.backflipRequirements.physicsMaterial = null;
 		// NGUI's camera sits on the UI camera
 		Get<GUIScreenManager>().uiCamera.gameObject.AddComponent<UICamera>();
 		// the nodes the map is looked up by
@@ -178,8 +207,16 @@ public static class MainScene
 				Fill(c, go, 1);
 		}
 		Get<PhysicsManager>().groundLayerMask = 1 << LayerMask.NameToLayer("Ground");
-		foreach (Actor actor in s_prefabs.GetComponentsInChildren<Actor>(true))
-			actor.basePhysics.groundRaycastLayerMask = Get<PhysicsManager>().groundLayerMask;
+		foreach (Player player in s_prefabs.GetComponentsInChildren<Player>(true))
+		{
+			player.GetComponent<Actor>().basePhysics.groundRaycastLayerMask = Get<PhysicsManager>().groundLayerMask;
+			player.tricks = Tricks.Select(t => t.Split(' ')).Select(t => new Player.Trick { direction = (Player.TrickDirection)Enum.Parse(typeof(Player.TrickDirection), t[0]), animationName = t[1] }).ToArray();
+			// a crashed rider slides to a stop; a crashed or caught one takes no more damage
+			if (player is Player_Tumble)
+				player.GetComponent<Rigidbody2D>().drag = TumbleDrag;
+			if (player is Player_Tumble || player is Player_Dead)
+				player.damagePlayer = null;
+		}
 		foreach (GameObject root in roots)
 			root.SetActive(true);
 	}
@@ -297,6 +334,21 @@ public static class MainScene
 				mount.itemSetName = "equipment";
 				mount.startingMountName = "none";
 				mission.startingMounts = new List<MissionStartingMount> { mount };
+				foreach (string[] m in StartingMounts.Select(m => m.Split(' ')).Where(m => m[0] == mission.name))
+				{
+					MissionStartingMount more = (MissionStartingMount)Child(typeof(MissionStartingMount), m[1], mission.transform);
+					more.mission = mission;
+					more.itemSetName = "equipment";
+					more.startingMountName = m[2];
+					more.requiredStars = int.Parse(m[3]);
+					mission.startingMounts.Add(more);
+				}
+				mission.startingBoosters = StartingBoosters.Select(b => b.Split(' ')).Where(b => b[0] == mission.name).SelectMany(b => b.Skip(1))
+					.Select(b => (Item_Booster)s_made.First(c => c.name == b)).ToList();
+				CollectableChain chain = (CollectableChain)Child(typeof(CollectableChain), mission.name + "_coins", s_prefabs.transform);
+				foreach (Vector2 at in Coins)
+					Child(typeof(Collectable_Coin), "coin", chain.transform).transform.localPosition = at;
+				mission.collectableChains = new List<CollectableChain> { chain };
 				foreach (string[] c in Challenges.Select(c => c.Split(' ')))
 				{
 					Challenge challenge = (Challenge)Child(TypeNamed(c[0]), mission.name + "_" + c[0], s_prefabs.transform);
@@ -311,12 +363,26 @@ public static class MainScene
 				missions.multiplayerMissions.Add((Mission_Multiplayer)mission);
 		}
 
+		((Mission_Credits)missions.creditsMission).entries = CreditEntries.Select(e => e.Split(' ')).Select(e => {
+			UILabel text = (UILabel)Child(typeof(UILabel), e[1], s_prefabs.transform);
+			text.text = e[1];
+			return new Mission_Credits.Entry { prefab = text.gameObject, offset = int.Parse(e[0]) };
+		}).ToArray();
+		I2.Loc.LocalizationManager.Translations["English"] = Texts.Select(t => t.Split(new[] { ' ' }, 2)).ToDictionary(t => t[0], t => t[1]);
 		Get<RankManager>().rankDescriptors = Ranks.Select(r => r.Split(' ')).Select(r => new RankManager.RankDescriptor { name = r[0], starsToComplete = int.Parse(r[1]), rewards = new Reward[0] }).ToArray();
+		foreach (string[] r in RankRewards.Select(r => r.Split(' ')))
+		{
+			Reward_Coins reward = (Reward_Coins)Child(typeof(Reward_Coins), r[0] + "_reward", Get<RankManager>().transform);
+			reward.coins = int.Parse(r[1]);
+			Get<RankManager>().rankDescriptors.First(d => d.name == r[0]).rewards = new Reward[] { reward };
+		}
 		Get<TutorialManager>().pageSets = TutorialPages.Select(r => r.Split(' ')).GroupBy(r => r[0]).Select(g => new TutorialManager.PageSet {
 			name = g.Key, pages = g.Select(r => new TutorialManager.Page { textureName = r[1], description = r[2] }).ToArray() }).ToArray();
 		Get<LeaderboardManager>().unitsStrings = UnitStrings.Select(r => r.Split(' ')).Select(r => new LeaderboardManager.UnitsString {
 			units = (LeaderboardUnits)Enum.Parse(typeof(LeaderboardUnits), r[0]), singularString = r[1], pluralString = r[2] }).ToList();
 
+		foreach (string stunt in Stunts)
+			Child(TypeNamed(stunt), stunt, Get<StuntManager>().transform);
 		Get<ScreenTransitionManager>().transitions = Transitions.Select(t => new ScreenTransitionManager.Transition { name = t }).ToArray();
 		GUIPiece_HubScreenBackground background = Get<GUIPiece_HubScreenBackground>();
 		background.backgrounds = Backgrounds.Select(b => new GUIPiece_HubScreenBackground.Background { name = b }).ToList();
@@ -331,7 +397,10 @@ public static class MainScene
 		Get<GUIScreen_HubShop>().tabs = ShopTabs.Select(t => t.Split(' ')).Select(t => new GUIScreen_HubShop.Tab { iconName = t[0], itemSetNames = t.Skip(1).ToArray() }).ToArray();
 		// hub screens show the title bar and the counts
 		foreach (string[] p in ScreenPieces.Concat(HubScreens.Select(h => h + " GUIPiece_HubScreenTitle GUIPiece_HubCoinCount GUIPiece_HubTokenCount")).Select(r => r.Split(' ')))
-			((GUIScreen)s_made.First(c => c.name == p[0])).pieces = p.Skip(1).Select(n => (GUIPiece)s_made.First(c => c.name == n)).ToArray();
+			{
+			GUIScreen screen = (GUIScreen)s_made.First(c => c.name == p[0]);
+			screen.pieces = (screen.pieces ?? new GUIPiece[0]).Concat(p.Skip(1).Select(n => (GUIPiece)s_made.First(c => c.name == n))).ToArray();
+		}
 		Get<LocManager>().fontMap = Languages.Select(l => new LocManager.LanguageFontData { languageName = l }).ToArray();
 		Get<GUIScreenManager>().firstScreen = Get<GUIScreen_Launcher>();
 		// the launcher gives the login this long
@@ -451,8 +520,8 @@ public static class MainScene
 				Fill(asset, null, depth + 1);
 			return asset;
 		}
-		// an object of a kind its owner already is (a player's dead player) is a prefab too
-		bool prefab = owner == null || PrefabFields.Contains(key) || (type != typeof(GameObject) && owner.GetComponent(type))
+		// an object of a kind its owner already is (a player's dead player, not a transform) is a prefab too
+		bool prefab = owner == null || PrefabFields.Contains(key) || (type != typeof(GameObject) && type != typeof(Transform) && owner.GetComponent(type))
 			|| PrefabWords.Take(type == typeof(GameObject) ? 4 : 2).Any(w => name.IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0);
 		Type part;
 		bool hasPart = Parts.TryGetValue(key ?? "", out part) || (type == typeof(GUIElementList) && Parts.TryGetValue(name, out part));

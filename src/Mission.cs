@@ -189,7 +189,7 @@ public abstract class Mission : Item
       foreach (MissionMedal medal in medals)
       {
         if (medal.IsComplete == true && medal.IsFinalised == false)
-          _stars += 1;
+          _stars += medal.rewardStars;
       }
       return base.PendingStars + _stars;
     }

@@ -14,6 +14,7 @@ public class Mission_Escape : Mission_Singleplayer
 	public int challengeCount = 3;
 
 	float m_lastDistance;
+	List<Challenge> m_challengeInstances = new List<Challenge>();
 
 	public override bool ShowDistanceSigns { get { return true; } }
 	public override bool ShowBestDistanceSign { get { return true; } }
@@ -42,6 +43,16 @@ public class Mission_Escape : Mission_Singleplayer
 	{
 		base.OnStartMission();
 		m_lastDistance = 0;
+		// The challenges on offer count during the run, from their saved progress.
+		foreach (Challenge challenge in GenerateChallengeList())
+			m_challengeInstances.Add(InstantiateChallenge(challenge, true));
+	}
+
+	protected override void OnStopMission(StopMissionResult result)
+	{
+		m_challengeInstances.ForEach(DestroyChallenge);
+		m_challengeInstances.Clear();
+		base.OnStopMission(result);
 	}
 
 	protected override void OnUpdateMission()

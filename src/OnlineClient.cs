@@ -72,7 +72,8 @@ public class OnlineClient : Singleton<OnlineClient>
 	const string DefaultServerUrl = "http://127.0.0.1:8080/";
 
 	static readonly HttpClient s_http = new HttpClient();
-	static readonly Uri s_serverUri = new Uri(string.IsNullOrEmpty(Environment.GetEnvironmentVariable("ONLINE_SERVER_URL")) ? DefaultServerUrl : Environment.GetEnvironmentVariable("ONLINE_SERVER_URL"));
+	// Read when the scene makes the client, so each start talks to the server its setting names
+	readonly Uri m_serverUri = new Uri(string.IsNullOrEmpty(Environment.GetEnvironmentVariable("ONLINE_SERVER_URL")) ? DefaultServerUrl : Environment.GetEnvironmentVariable("ONLINE_SERVER_URL"));
 
 	Dictionary<string, Request> m_cache = new Dictionary<string, Request>();
 	List<Request> m_finished = new List<Request>();
@@ -105,13 +106,13 @@ public class OnlineClient : Singleton<OnlineClient>
 			}
 			return;
 		}
-		Send(new HttpRequestMessage(HttpMethod.Get, new Uri(s_serverUri, url)), new Request() { cacheUrl = url, callback = callback });
+		Send(new HttpRequestMessage(HttpMethod.Get, new Uri(m_serverUri, url)), new Request() { cacheUrl = url, callback = callback });
 	}
 
 	// Posts the data as a JSON object
 	public void Post(string url, Hashtable postData, Action<Result, object, Dictionary<string, string>> callback)
 	{
-		HttpRequestMessage message = new HttpRequestMessage(HttpMethod.Post, new Uri(s_serverUri, url));
+		HttpRequestMessage message = new HttpRequestMessage(HttpMethod.Post, new Uri(m_serverUri, url));
 		message.Content = new StringContent(postData.toJson(), Encoding.UTF8, "application/json");
 		Send(message, new Request() { callback = callback });
 	}

@@ -17,6 +17,10 @@ public abstract class GameTest : IDisposable
 	{
 		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", m_dataPath);
 		EngineLoop.Reset();
+		// screens and pieces register in lists that outlive their scene
+		foreach (Type type in new[] { typeof(GUIScreen), typeof(GUIPiece) })
+			foreach (FieldInfo list in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+				((System.Collections.IList)list.GetValue(null)).Clear();
 	}
 
 	public void Dispose()

@@ -1,0 +1,76 @@
+// The run: from the map's Go to the results, through the host's own start and commands.
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class RunTests : GameTest
+{
+	static void Run(params string[] commands)
+	{
+		foreach (string command in commands)
+			Program.Run(command, TextWriter.Null);
+	}
+
+	[Fact]
+	public void ARunFromTheMapSkisJumpsDoesTricksAndEndsWhenTheThreatCatchesThePlayer()
+	{
+		MainScene.Build();
+		try
+		{
+			Run("wait 8", "tap nextButton", "wait 2", "tap nextButton", "wait 2", "tap continueButton", "wait 3", "tap maleButton", "wait 3",
+				"tap skisButton", "wait 8", "back", "wait 2", "tap homeButton", "wait 1", "tap SureButton", "wait 10", "back", "wait 3",
+				"tap button", "wait 5", "tap continueButton", "wait 4", "tap goButton", "wait 3");
+			Assert.IsType<GUIScreen_Game>(GUIScreenManager.CurrentScreen);
+			Assert.True(Player.Instance.Actor.OnGround);
+
+			// a held press jumps and turns a backflip; a swipe in the air is a trick; both score
+			Run("hold", "wait 1.1", "release", "wait 5", "hold", "wait 0.1", "release", "wait 0.3", "swipe left", "wait 6");
+			Assert.True(Mission.Instance.CurrentDistance > 200);
+			Assert.True(Mission.Instance.Score >= Mission.Instance.CurrentDistance * 10 + 750);
+			// past 500 metres the distance challenge completes, as the backflip one has
+			Run("wait 6");
+			Assert.True(Mission.Instance.challenges.TrueForAll(c => c.IsComplete));
+
+			// held too long, the landing crashes; the tumbling rider is caught and the run ends
+			Run("hold", "wait 1.6", "release");
+			for (int i = 0; i < 60 && !(GUIScreenManager.CurrentScreen is GUIScreen_GameDead); i++)
+				Run("wait 0.5");
+			Assert.IsType<Player_Dead>(Player.Instance);
+			Assert.IsType<GUIScreen_GameDead>(GUIScreenManager.CurrentScreen);
+			Run("wait 10");
+			Assert.IsType<GUIScreen_GameOver>(GUIScreenManager.CurrentScreen);
+			StringWriter screen = new StringWriter();
+			Program.PrintScreen(screen);
+			Assert.Contains("Beyond [FFBD30]", screen.ToString());
+		}
+		finally
+		{
+			MainScene.Shutdown();
+		}
+	}
+
+	[Fact]
+	public void CastsHitTheCollidersOnTheMaskNearestFirst()
+	{
+		// under the origin: a box on the default layer, a floor on layer 8, a ball on the default layer
+		BoxCollider2D box = new GameObject("Box").AddComponent<BoxCollider2D>();
+		box.transform.position = new Vector3(0f, -2f, 0f);
+		EdgeCollider2D floor = new GameObject("Floor").AddComponent<EdgeCollider2D>();
+		floor.transform.position = new Vector3(0f, -5f, 0f);
+		floor.gameObject.layer = 8;
+		new GameObject("Ball").AddComponent<CircleCollider2D>().transform.position = new Vector3(0f, -8f, 0f);
+
+		RaycastHit2D[] hits = new RaycastHit2D[2];
+		Assert.Equal(2, Physics2D.RaycastNonAlloc(Vector2.zero, -Vector2.up, hits, 10f));
+		Assert.Same(box, hits[0].collider);
+		Assert.Equal(0.15f, hits[0].fraction, 4);
+		Assert.Same(floor, hits[1].collider);
+		Assert.Equal(1f, hits[1].normal.y, 4);
+
+		// only the floor's layer; a circle stops its radius short
+		Assert.Equal(1, Physics2D.CircleCastNonAlloc(Vector2.zero, 0.5f, -Vector2.up, hits, 10f, 1 << 8));
+		Assert.Same(floor, hits[0].collider);
+		Assert.Equal(0.45f, hits[0].fraction, 4);
+		Assert.Equal(-5f, hits[0].point.y, 4);
+	}
+}
