@@ -50,16 +50,17 @@ public static class MainScene
 	static readonly string[] Ranks = { "RANK_1 3", "RANK_2 4", "RANK_3 5", "RANK_4 6" };
 	// The coins completing a rank gives: "rank coins"
 	static readonly string[] RankRewards = { "RANK_1 500", "RANK_2 1000", "RANK_3 1500" };
-	// Main missions' starting mounts after the first: "mission name startingMountName requiredStars"; their starting boosters
-	static readonly string[] StartingMounts = { "Mission_Main_JurassicLark mount_sled sled 2" };
+	// Starting mounts besides a main mission's first: "mission name startingMountName requiredStars"; main missions' starting boosters
+	static readonly string[] StartingMounts = { "Mission_Main_JurassicLark mount_sled sled 2", "Mission_Special_Credits mount_none none 0" };
 	static readonly string[] StartingBoosters = { "Mission_Main_JurassicLark booster_magnet booster_blue" };
 	// A main mission's chain of coins: where each coin lies from the chain's ground point, along the ground's slope
 	static readonly Vector2[] Coins = { new Vector2(0f, 0.7f), new Vector2(3f, -0.2f), new Vector2(6f, -1.1f), new Vector2(9f, -2f), new Vector2(12f, -2.9f) };
 	// The players' tricks, one a swipe direction: "direction animation"; the stunts that score: "Type"
 	static readonly string[] Tricks = { "Left trick_grab", "Right trick_spread", "Up trick_tuck", "Down trick_lean" };
 	static readonly string[] Stunts = { "Stunt_Backflip", "Stunt_Trick" };
-	// A crashed rider's drag, so it slides to a stop
+	// A crashed rider's drag, so it slides to a stop; the speed a rider starts with, down the slope ahead of the threat
 	const float TumbleDrag = 1f;
+	static readonly Vector2 StartVelocity = new Vector2(14f, -4.2f);
 	// The credits run's entries: "offset text"
 	static readonly string[] CreditEntries = { "0 CREDITS_GAME", "60 CREDITS_CODE", "120 CREDITS_THANKS" };
 	// English text of the terms the code fills with a value: "term text"
@@ -210,6 +211,7 @@ public static class MainScene
 		foreach (Player player in s_prefabs.GetComponentsInChildren<Player>(true))
 		{
 			player.GetComponent<Actor>().basePhysics.groundRaycastLayerMask = Get<PhysicsManager>().groundLayerMask;
+			player.GetComponent<Actor>().basePhysics.initialVelocity = StartVelocity;
 			player.tricks = Tricks.Select(t => t.Split(' ')).Select(t => new Player.Trick { direction = (Player.TrickDirection)Enum.Parse(typeof(Player.TrickDirection), t[0]), animationName = t[1] }).ToArray();
 			// a crashed rider slides to a stop; a crashed or caught one takes no more damage
 			if (player is Player_Tumble)
@@ -334,15 +336,6 @@ public static class MainScene
 				mount.itemSetName = "equipment";
 				mount.startingMountName = "none";
 				mission.startingMounts = new List<MissionStartingMount> { mount };
-				foreach (string[] m in StartingMounts.Select(m => m.Split(' ')).Where(m => m[0] == mission.name))
-				{
-					MissionStartingMount more = (MissionStartingMount)Child(typeof(MissionStartingMount), m[1], mission.transform);
-					more.mission = mission;
-					more.itemSetName = "equipment";
-					more.startingMountName = m[2];
-					more.requiredStars = int.Parse(m[3]);
-					mission.startingMounts.Add(more);
-				}
 				mission.startingBoosters = StartingBoosters.Select(b => b.Split(' ')).Where(b => b[0] == mission.name).SelectMany(b => b.Skip(1))
 					.Select(b => (Item_Booster)s_made.First(c => c.name == b)).ToList();
 				CollectableChain chain = (CollectableChain)Child(typeof(CollectableChain), mission.name + "_coins", s_prefabs.transform);
@@ -361,6 +354,15 @@ public static class MainScene
 				missions.creditsMission = mission;
 			else
 				missions.multiplayerMissions.Add((Mission_Multiplayer)mission);
+			foreach (string[] m in StartingMounts.Select(m => m.Split(' ')).Where(m => m[0] == mission.name))
+			{
+				MissionStartingMount more = (MissionStartingMount)Child(typeof(MissionStartingMount), m[1], mission.transform);
+				more.mission = mission;
+				more.itemSetName = "equipment";
+				more.startingMountName = m[2];
+				more.requiredStars = int.Parse(m[3]);
+				(mission.startingMounts = mission.startingMounts ?? new List<MissionStartingMount>()).Add(more);
+			}
 		}
 
 		((Mission_Credits)missions.creditsMission).entries = CreditEntries.Select(e => e.Split(' ')).Select(e => {
