@@ -1,5 +1,5 @@
 // Stands in for Unity's 2D physics (Physics2D, Rigidbody2D, colliders, hits): casts hit the enabled edge, box and circle colliders,
-// nearest first; a step moves bodies by their velocity less drag and keeps them out of the colliders they touch (no rotation,
+// nearest first; a step moves bodies by their velocity less drag and keeps them out of the edges and boxes they touch (no rotation,
 // no friction, axis-aligned boxes), sending the collision messages.
 using System.Collections.Generic;
 
@@ -94,8 +94,8 @@ namespace UnityEngine
 			}
 		}
 
-		// One physics step: bodies move by their velocity, then each body's collider is pushed out of the others'
-		// segments it sinks into (from the side it came from) and loses its speed into them
+		// One physics step: bodies move by their velocity, then each body's collider is pushed out of the edges and boxes
+		// it sinks into (from the side it came from) and loses its speed into them
 		internal static void Step(IEnumerable<GameObject> objects, float dt)
 		{
 			HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
