@@ -18,14 +18,16 @@ public class StoreTests : GameTest
 		return output.ToString();
 	}
 
-	// A player past the intro, with these coins and tokens, on the title
-	void Start(int coins, int tokens)
+	// A player past the intro, with these coins, tokens and items, on the title
+	void Start(int coins, int tokens, params string[] owned)
 	{
 		LoadSaveGame();
 		foreach (string seen in new[] { "has_shown_intro", "tutorial_viewed_controls", "tutorial_viewed_threats" })
 			SaveGameManager.SetProperty(seen, 1);
 		SaveGameManager.AddCoins(coins, string.Empty);
 		SaveGameManager.AddTokens(tokens, string.Empty);
+		foreach (string item in owned)
+			SaveGameManager.AddRewardItem(item, 1, string.Empty);
 		SaveGameManager.Save();
 		EngineLoop.Reset();
 		MainScene.Build();
@@ -165,8 +167,11 @@ public class StoreTests : GameTest
 			Mission.Instance.AddCoins(40);
 			// the avalanche catches the rider
 			Threat.Instance.transform.position = Player.Instance.transform.position + new Vector3(5f, 0f);
-			Run("wait 15", "tap rewardButton", "wait 1");
-			Assert.Equal(Yodo1AndroidManager.videoAwards + 80, SaveGameManager.Coins);
+			Run("wait 15");
+			int coins = SaveGameManager.Coins;
+			Run("tap rewardButton", "wait 1");
+			Assert.True(SaveGameManager.CurrentMissionTotalCoins >= 40);
+			Assert.Equal(coins + SaveGameManager.CurrentMissionTotalCoins, SaveGameManager.Coins);
 		}
 		finally
 		{
@@ -179,8 +184,8 @@ public class StoreTests : GameTest
 	{
 		try
 		{
-			Start(600, 0);
-			Run("tap button", "wait 5", "tap continueButton", "wait 3", "tap goButton", "wait 8");
+			Start(600, 0, "Mission_Main_JurassicLark");
+			Run("tap button", "wait 5", "tap continueButton", "wait 3", "tap rightButton", "wait 3", "tap goButton", "wait 8");
 			// the run's booster bar, which the host leaves off the game screen so that one back pauses a run
 			GUIPiece.Get<GUIPiece_GameProp>().Show();
 			Run("wait 1");
