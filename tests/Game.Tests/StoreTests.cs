@@ -215,4 +215,47 @@ public class StoreTests : GameTest
 			MainScene.Shutdown();
 		}
 	}
+
+	[Fact]
+	public void WatchingAVideoRelivesOnTheDeadScreen()
+	{
+		try
+		{
+			Start(0, 0);
+			Run("tap button", "wait 5", "tap continueButton", "wait 3", "tap goButton", "wait 8");
+			Threat.Instance.transform.position = Player.Instance.transform.position + new Vector3(5f, 0f);
+			Run("wait 2");
+			Assert.IsType<GUIScreen_GameDead>(GUIScreenManager.CurrentScreen);
+			UICamera.Tap(GUIScreen.Get<GUIScreen_GameDead>().adBooster.button.gameObject);
+			Run("wait 2");
+			Assert.IsType<GUIScreen_Game>(GUIScreenManager.CurrentScreen);
+			Assert.True(Mission.Instance.HasUsedAdvertRevice);
+			Assert.Equal(1f, Time.timeScale);
+		}
+		finally
+		{
+			MainScene.Shutdown();
+		}
+	}
+
+	[Fact]
+	public void SharingAPhotoThroughEachButtonGivesTheFirstShareRewardOnce()
+	{
+		try
+		{
+			Start(0, 0);
+			ScreenshotManager.Instance.TakeScreenshot(id => { }, 0f, 1f, null);
+			Run("tap button", "wait 5", "back", "wait 5", "tap PhotosButton", "wait 5");
+			foreach (string button in new[] { "shareQqButton", "shareWeichatContactButton", "shareSinaButton", "ShareWechatMomentButton" })
+			{
+				Run("tap " + button, "wait 1");
+				Assert.Equal(100, SaveGameManager.Tokens);
+			}
+			Assert.Equal("wechat_moments", Yodo1AndroidManager.lastShare[2]);
+		}
+		finally
+		{
+			MainScene.Shutdown();
+		}
+	}
 }
