@@ -24,7 +24,7 @@ public static class MainScene
 		typeof(GUIScreenManager),
 	};
 
-	// Items by set: "set Type name icon coinCost tokenCost [id:productId] [req:requiredItem] [give:rewardItem,...]"; the first of a set is its default
+	// Items by set: "set Type name icon coinCost tokenCost [id:productId] [req:requiredItem] [give:rewardItem,...] [field=number]"; the first of a set is its default
 	static readonly string[] Items = {
 		"avatar Item avatar_yeti gui_item_avatar_yeti 0 0 req:costume_yeti", "avatar Item avatar_male gui_item_avatar_male 0 0 req:costume_male", "avatar Item avatar_female gui_item_avatar_female 0 0 req:costume_female",
 		"costume Item_Costume costume_male gui_item_costume_male 0 0", "costume Item_Costume costume_female gui_item_costume_female 0 0", "costume Item_Costume costume_yeti gui_item_costume_yeti 2000 0",
@@ -33,10 +33,10 @@ public static class MainScene
 		"booster Item_CoinMagnet booster_magnet gui_item_magnet 500 0", "booster Item_SuperBlueBoost booster_blue gui_item_blue_boost 1000 0",
 		"product Item_TokenPack token_pack_1 gui_item_tokens_1 0 0 id:product_token_1", "product Item_TokenPack token_pack_2 gui_item_tokens_2 0 0 id:product_token_2",
 		"product Item_CoinPack coin_pack_1 gui_item_coins_1 0 0 id:product_coin_1", "product Item_CoinPack coin_pack_2 gui_item_coins_2 0 0 id:product_coin_2",
-		"product Item_TokenPack relive gui_item_relive 0 0 id:product_relive", "product Item_CoinPack redemption gui_item_redemption 0 0 id:product_redemption",
+		"product Item_TokenPack relive gui_item_relive 0 0 id:product_relive tokenCount=0", "product Item_CoinPack redemption gui_item_redemption 0 0 id:product_redemption",
 		"product Item_Product_Fresh_gift fresh_gift gui_item_gift 0 0 id:product_fresh", "product Item_Product_Daily_gift daily_gift gui_item_gift 0 0 id:product_daily_gift",
 		"product Item_Product_Nobility_gift nobility_gift gui_item_gift 0 0 id:product_nobility_gift",
-		"product Item_Product_Fresh_gift map_1 gui_item_map 0 0 id:product_map_1 give:Mission_Main_JurassicLark", "product Item_Product_Fresh_gift map_2 gui_item_map 0 0 id:product_map_2 give:Mission_Main_TwisterCanyon",
+		"product Item_Product_Fresh_gift map_1 gui_item_map 0 0 id:product_map_1 give:Mission_Main_JurassicLark tokenCount=0 coinsCount=0", "product Item_Product_Fresh_gift map_2 gui_item_map 0 0 id:product_map_2 give:Mission_Main_TwisterCanyon tokenCount=0 coinsCount=0",
 		"product Item_Product_Fresh_gift map_gift_48 gui_item_map 0 0 id:product_map_gift_48 give:Mission_Main_JurassicLark", "product Item_Product_Fresh_gift map_gift_52 gui_item_map 0 0 id:product_map_gift_52 give:Mission_Main_TwisterCanyon",
 	};
 
@@ -360,6 +360,8 @@ public static class MainScene
 					((Item_Product)item).productId = extra.Substring(3);
 				else if (extra.StartsWith("give:"))
 					item.GetType().GetField("rewardItems").SetValue(item, extra.Substring(5).Split(','));
+				else if (extra.Contains('='))
+					item.GetType().GetField(extra.Split('=')[0]).SetValue(item, int.Parse(extra.Split('=')[1]));
 				else
 					requirements.Add(new KeyValuePair<Item, string>(item, extra.Substring(4)));
 			}
