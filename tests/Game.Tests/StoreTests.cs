@@ -1,5 +1,6 @@
 // The store: buying in the shop, the store's answers, bought products, video ads and shares.
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -37,7 +38,7 @@ public class StoreTests : GameTest
 	// Shows the item on the shop's pedestal
 	static void Select(string name)
 	{
-		GUIScreen.Get<GUIScreen_HubShop>().SelectItem(GameObject.Find(name).GetComponent<Item>());
+		GUIScreen.Get<GUIScreen_HubShop>().SelectItem(ItemManager.Instance.itemSets.SelectMany(s => s.items).First(i => i.name == name));
 		Run("wait 2");
 	}
 
@@ -47,7 +48,7 @@ public class StoreTests : GameTest
 	}
 
 	[Fact]
-	public void ShopSellsACostumeForCoinsAndASledForTokensAndKeepsThem()
+	public void ShopSellsACostumeForCoinsASledForTokensAndABoosterAndKeepsThem()
 	{
 		try
 		{
@@ -59,8 +60,10 @@ public class StoreTests : GameTest
 			Select("equipment_sled");
 			Run("tap tokenBuyButton", "wait 8");
 			Assert.Equal("equipment_sled", Equipped("equipment"));
-			Assert.Equal(1000, SaveGameManager.Coins);
 			Assert.Equal(10, SaveGameManager.Tokens);
+			Select("booster_magnet");
+			Run("tap buyButton", "wait 1");
+			Assert.Equal(500, SaveGameManager.Coins);
 			Run("back", "wait 5");
 			MainScene.Shutdown();
 			EngineLoop.Reset();
@@ -68,7 +71,9 @@ public class StoreTests : GameTest
 			Run("wait 8");
 			Assert.Equal("costume_yeti", Equipped("costume"));
 			Assert.Equal("equipment_sled", Equipped("equipment"));
-			Assert.Equal(1000, SaveGameManager.Coins);
+			Assert.Equal(500, SaveGameManager.Coins);
+			// an owned booster keeps its price
+			Assert.Equal(500, ItemManager.Instance.itemSets.SelectMany(s => s.items).First(i => i.name == "booster_magnet").CurrentCost);
 		}
 		finally
 		{
