@@ -79,6 +79,7 @@ public static class MainScene
 	static readonly Dictionary<Type, Type[]> Extras = new Dictionary<Type, Type[]> {
 		{ typeof(MainCamera), new[] { typeof(Camera), typeof(AudioListener) } }, { typeof(UI_Title), new[] { typeof(GUITransition) } },
 		{ typeof(Player), new[] { typeof(Rigidbody2D), typeof(BoxCollider2D) } },
+		{ typeof(GUIElement_RankUpObjective), new[] { typeof(UIWidget) } },
 	};
 
 	// Prefabs the code loads from Resources: "path askedType [component]"; they are filled as the scene's objects are
@@ -91,7 +92,8 @@ public static class MainScene
 		"GUIPiece_HubTokenCount.defaultTokenPack token_pack_1",
 	};
 
-	// The element a list field lays out (by field name, or "Owner.field" where one name serves two);
+	// The element a list field lays out, or the component a PrefabReference's prefab carries (by field name,
+	// or "Owner.field" where one name serves two);
 	// for other fields ("Owner.field" only) the component its placeholder carries
 	static readonly Dictionary<string, Type> Parts = new Dictionary<string, Type> {
 		{ "GiftBag_Button.buttonSrc", typeof(Title_Button) }, { "UI_Title.TitleButton", typeof(Title_Button) },
@@ -103,6 +105,8 @@ public static class MainScene
 		{ "introMapOverlayList", typeof(GUIElement_HubMainMissionOverlay) }, { "newsItemList", typeof(GUIElement_HubNewsItem) }, { "photoList", typeof(GUIElement_HubPhotoThumbnail) },
 		{ "friendList", typeof(GUIElement_HubFriendsPlayer) }, { "starsList", typeof(GUIElement_CommonStar) }, { "challengesList", typeof(GUIElement_HubChallenge) },
 		{ "ChallengesTab.itemList", typeof(GUIElement_HubItemProgress) }, { "tabList", typeof(GUIElement_ShopTab) }, { "itemSetList", typeof(GUIElement_ShopItemSet) },
+		{ "currentStarsList", typeof(GUIElement_CommonStar) }, { "objectiveList", typeof(GUIElement_RankUpObjective) },
+		{ "starRef", typeof(GUIElement_CommonStar) }, { "leaderboardRef", typeof(GUILeaderboard) }, { "GUIElement_HubPhotoThumbnail.newObject", typeof(GUINewSticker) },
 	};
 
 	// Arrays the code indexes: "Owner.field" -> the fewest elements it needs
@@ -148,6 +152,8 @@ public static class MainScene
 			Fill(c, c.gameObject, 1);
 		// NGUI's camera sits on the UI camera
 		Get<GUIScreenManager>().uiCamera.gameObject.AddComponent<UICamera>();
+		// the map's tab buttons toggle
+		Get<GUIScreen_HubMainMissions>().infoTab.button.toggleMode = Get<GUIScreen_HubMainMissions>().leaderboardsTab.button.toggleMode = GUIButton.ToggleMode.Toggle;
 		// the nodes the map is looked up by
 		GameObject map = Get<GUIScreen_HubMainMissions>().mapModel.model.mesh.gameObject;
 		foreach (string[] node in MapNodes.Concat(Get<MissionManager>().mainMissions.SelectMany(m => new[] { "camera_" + m.mapCameraNode, "location_" + m.mapCameraNode })).Select(n => n.Split(' ')))
@@ -443,8 +449,9 @@ public static class MainScene
 		bool prefab = owner == null || PrefabFields.Contains(key) || (type != typeof(GameObject) && owner.GetComponent(type))
 			|| PrefabWords.Take(type == typeof(GameObject) ? 4 : 2).Any(w => name.IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0);
 		Type part;
-		bool hasPart = Parts.TryGetValue(key ?? "", out part) || (type == typeof(GUIElementList) && Parts.TryGetValue(name, out part));
-		Type add = hasPart && type != typeof(GUIElementList) ? part : type == typeof(GameObject) ? null : type;
+		bool holder = type == typeof(GUIElementList) || type == typeof(PrefabReference);
+		bool hasPart = Parts.TryGetValue(key ?? "", out part) || (holder && Parts.TryGetValue(name, out part));
+		Type add = hasPart && !holder ? part : type == typeof(GameObject) ? null : type;
 		// one template a kind, filled afresh as its own asset: that ends prefabs holding their own kind
 		string kind = add == null ? "GameObject " + name : add.Name;
 		GameObject go;
@@ -462,6 +469,8 @@ public static class MainScene
 			AddExtras(c);
 		if (c is GUIElementList && hasPart)
 			((GUIElementList)c).elementPrefab = (GUIElement_Base)NewValue(part, "elementPrefab", go, depth + 1);
+		if (c is PrefabReference && hasPart)
+			((PrefabReference)c).prefab = ((Component)NewValue(part, "prefab", go, depth + 1)).gameObject;
 		// components the one asked for requires are filled too
 		foreach (Component part2 in go.GetComponents(typeof(MonoBehaviour)))
 			if (depth < MaxDepth)

@@ -112,6 +112,7 @@ public class GUIScreen_GameCredits : GUIScreen
         // Subscribed on opening and removed on closing, so repeated openings never stack handlers.
         homeButton.Clicked += OnContinueButtonClicked;
         ShowNormalButtons();
+        ShowNormalTransitions();
     }
 
     public override void OnClosing()

@@ -105,6 +105,8 @@ public class GUIScreen_GameDead : GUIScreen
 
 		// Every opening restarts the slow-down from full speed.
 		m_stateMachine.SetState(State.SlowingDown);
+		tokenBooster.button.Clicked += OnTokenButtonClicked;
+		adBooster.button.Clicked += OnAdvertButtonClicked;
 		
 		Yodo1SDKManager.EventWithJson("SHOW_AD_DOOR", "GAME_DEAD");
 
@@ -168,7 +170,7 @@ public class GUIScreen_GameDead : GUIScreen
 		// handled per attempt.
 		Singleton<StoreManager>.Instance.OnPurchaseProductSucceeded += OnBuyTokenSucess;
 		Singleton<StoreManager>.Instance.OnPurchaseProductFailed += OnBuyTokenFailed;
-		Singleton<StoreManager>.Instance.PurchaseProduct(ItemManager.Instance.FindProduct("token_pack_1"),false, string.Empty);
+		Singleton<StoreManager>.Instance.PurchaseProduct(ItemManager.Instance.FindProduct("product_token_1"),false, string.Empty);
 	}
 
 	public void OnBuyTokenSucess(string s)

@@ -49,11 +49,11 @@ public static class Go
 	}
 }
 
-// Drives Go on the frame loop's scaled time
+// Drives Go on the frame loop's unscaled time: screens tween while the game is paused
 class GoKitDriver : MonoBehaviour
 {
 	void Update()
 	{
-		Go.update(Time.deltaTime);
+		Go.update(Time.unscaledDeltaTime);
 	}
 }
