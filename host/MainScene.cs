@@ -49,6 +49,8 @@ public static class MainScene
 	static readonly string[] Challenges = { "Challenge_Distance CHALLENGE_DISTANCE", "Challenge_Backflip CHALLENGE_BACKFLIP" };
 	static readonly string[] Ranks = { "RANK_1 3", "RANK_2 4", "RANK_3 5", "RANK_4 6" };
 	static readonly string[] TutorialPages = { "controls gui_tutorial_jump TUTORIAL_JUMP", "controls gui_tutorial_flip TUTORIAL_FLIP", "threats gui_tutorial_avalanche TUTORIAL_AVALANCHE" };
+	// The credits mission's entries: "offset text", each a label the run passes
+	static readonly string[] CreditEntries = { "0 Game design", "150 Programming", "150 Art", "150 Music and sound", "150 Thanks for playing" };
 	static readonly string[] UnitStrings = { "Point POINT POINTS", "Metre METRE METRES", "Second SECOND SECONDS" };
 
 	// Hub buttons: "Type name screen background"
@@ -312,7 +314,17 @@ public static class MainScene
 				}
 			}
 			else if (p[0] == "credits")
+			{
 				missions.creditsMission = mission;
+				((Mission_Credits)mission).entries = CreditEntries.Select(e => e.Split(new[] { ' ' }, 2)).Select(e => new Mission_Credits.Entry {
+					offset = int.Parse(e[0]), prefab = CreditLabel(e[1]) }).ToArray();
+				// the credits start on foot too
+				MissionStartingMount foot = (MissionStartingMount)Child(typeof(MissionStartingMount), "mount_none", mission.transform);
+				foot.mission = mission;
+				foot.itemSetName = "equipment";
+				foot.startingMountName = "none";
+				mission.startingMounts = new List<MissionStartingMount> { foot };
+			}
 			else
 				missions.multiplayerMissions.Add((Mission_Multiplayer)mission);
 		}
@@ -342,6 +354,14 @@ public static class MainScene
 		Get<GUIScreenManager>().firstScreen = Get<GUIScreen_Launcher>();
 		// the launcher gives the login this long
 		Get<GUIScreen_Launcher>().onlineLoginMaxDelay = 10f;
+	}
+
+	// A credit entry's prefab: a label holding its text
+	static GameObject CreditLabel(string text)
+	{
+		UILabel label = (UILabel)Child(typeof(UILabel), "creditLabel", s_prefabs.transform);
+		label.text = text;
+		return label.gameObject;
 	}
 
 	static void SetItem(Item item, string icon, int coins, int tokens)
