@@ -142,6 +142,9 @@ public static class MainScene
 		}
 		s_made.Clear();
 		s_templates.Clear();
+		// a scene built again in this process starts, as a fresh start does, with no screens or pieces listed
+		((IList)typeof(GUIScreen).GetField("s_screens", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+		((IList)typeof(GUIPiece).GetField("s_pieces", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
 		s_prefabs = Inactive("Prefabs", null);
 		// the world's root, which the hub scenery joins by name
 		new GameObject("Root");
