@@ -6,9 +6,9 @@ using Xunit;
 
 public class ResultsTests : GameTest
 {
-	// A first start's intro, left for the hub
-	static readonly string[] ToHub = { "wait 8", "tap nextButton", "wait 2", "tap nextButton", "wait 2", "tap continueButton", "wait 3",
-		"tap maleButton", "wait 3", "tap skisButton", "wait 8", "back", "wait 2", "tap homeButton", "wait 1", "tap SureButton", "wait 10" };
+	// A first start's intro, left for the title, then the hub
+	static readonly string[] ToHub = { "wait 8", "tap EnglishButton", "wait 2", "tap nextButton", "wait 2", "tap nextButton", "wait 2", "tap continueButton", "wait 3",
+		"tap maleButton", "wait 3", "tap skisButton", "wait 8", "back", "wait 2", "tap homeButton", "wait 1", "tap SureButton", "wait 10", "tap noThanksButton", "wait 2", "tap button", "wait 5", "back", "wait 5" };
 
 	// Runs the commands and gives what the last `screen` printed
 	static string Run(params string[] commands)
