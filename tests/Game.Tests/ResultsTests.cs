@@ -30,7 +30,7 @@ public class ResultsTests : GameTest
 		try
 		{
 			Run(ToHub);
-			Assert.Contains("Game design", Run("tap SettingsButton", "wait 5", "tap creditsButton", "wait 10", "screen"));
+			Assert.Contains("CREDITS_GAME", Run("tap SettingsButton", "wait 5", "tap creditsButton", "wait 10", "screen"));
 			Assert.Contains("GUIScreen_GameCredits (current)", Run("wait 30", "screen"));
 			Assert.Contains("GUIScreen_Hub (current)", Run("tap homeButton", "wait 10", "screen"));
 		}
