@@ -64,15 +64,6 @@ public static class MainScene
 	static readonly Vector2 StartVelocity = new Vector2(14f, -4.2f);
 	// The credits run's entries: "offset text"
 	static readonly string[] CreditEntries = { "0 CREDITS_GAME", "60 CREDITS_CODE", "120 CREDITS_THANKS" };
-	// English text of the terms the code fills with a value: "term text"
-	static readonly string[] ValueTexts = {
-		"Beyond_Player Beyond {0} of players", "GAME_DEAD_NORMAL_SCORE {0} points to beat your best", "YODO1_BUY_CONFIRM_DES Buy {1} for {0}?",
-		"CHALLENGE_DISTANCE Ski {0} metres in one run", "CHALLENGE_BACKFLIP Land {0} backflips",
-		"TOKEN_PACK_1_DESCRIPTION {0} tokens", "TOKEN_PACK_2_DESCRIPTION {0} tokens", "RELIVE_DESCRIPTION {0} tokens",
-		"COIN_PACK_1_DESCRIPTION {0} coins", "COIN_PACK_2_DESCRIPTION {0} coins", "REDEMPTION_DESCRIPTION {0} coins",
-		"FRESH_GIFT_DESCRIPTION {0} tokens", "DAILY_GIFT_DESCRIPTION {0} tokens", "NOBILITY_GIFT_DESCRIPTION {0} tokens",
-		"MAP_1_DESCRIPTION {0} tokens", "MAP_2_DESCRIPTION {0} tokens", "MAP_GIFT_48_DESCRIPTION {0} tokens", "MAP_GIFT_52_DESCRIPTION {0} tokens",
-	};
 	static readonly string[] TutorialPages = { "controls gui_tutorial_jump TUTORIAL_JUMP", "controls gui_tutorial_flip TUTORIAL_FLIP", "threats gui_tutorial_avalanche TUTORIAL_AVALANCHE" };
 	static readonly string[] UnitStrings = { "Point POINT POINTS", "Metre METRE METRES", "Second SECOND SECONDS" };
 
@@ -100,12 +91,18 @@ public static class MainScene
 	static readonly string[] Languages = { "English", "Chinese (PRC)" };
 	// The ground each location carries: one long straight downhill edge, on the layer of the players' ground mask
 	static readonly Vector2[] Ground = { new Vector2(-1000f, 299f), new Vector2(100000f, -30001f) };
-	// Texts of the terms the title and the hub show: "TERM|text in each language, as Languages lists them"
+	// Texts of the terms the title, the hub and the runs show ({0} where the code fills in a value): "TERM|text in each language, as Languages lists them"
 	static readonly string[] Texts = {
 		"TITLE_EXIT|Exit|退出", "TITLE_ABOUT|About|关于", "TITLE_SHOP|Shop|商店", "TITLE_VERSUS|Versus|对战", "TITLE_MOREGAME_ANDROID|More games|更多游戏",
 		"Gift_QGiftBag|Gift bag|礼包", "Gift_LuxuryGiftBag|Luxury gift bag|豪华礼包",
 		"TUTORIAL_JUMP|Tap to jump|点击跳跃", "TUTORIAL_FLIP|Hold to flip|按住翻转", "TUTORIAL_AVALANCHE|Outrun the avalanche|躲开雪崩",
 		"MISSION_MAIN_PENGUINPEAKS|Penguin Peaks|企鹅峰", "MISSION_MAIN_JURASSICLARK|Jurassic Lark|侏罗纪之旅",
+		"Beyond_Player|Beyond {0} of players|超越了{0}的玩家", "GAME_DEAD_NORMAL_SCORE|{0} points to beat your best|再得{0}分就破纪录", "YODO1_BUY_CONFIRM_DES|Buy {1} for {0}?|花{0}购买{1}？",
+		"CHALLENGE_DISTANCE|Ski {0} metres in one run|一次滑行{0}米", "CHALLENGE_BACKFLIP|Land {0} backflips|完成{0}个后空翻",
+		"TOKEN_PACK_1_DESCRIPTION|{0} tokens|{0}个代币", "TOKEN_PACK_2_DESCRIPTION|{0} tokens|{0}个代币", "RELIVE_DESCRIPTION|{0} tokens|{0}个代币",
+		"COIN_PACK_1_DESCRIPTION|{0} coins|{0}个金币", "COIN_PACK_2_DESCRIPTION|{0} coins|{0}个金币", "REDEMPTION_DESCRIPTION|{0} coins|{0}个金币",
+		"FRESH_GIFT_DESCRIPTION|{0} tokens|{0}个代币", "DAILY_GIFT_DESCRIPTION|{0} tokens|{0}个代币", "NOBILITY_GIFT_DESCRIPTION|{0} tokens|{0}个代币",
+		"MAP_1_DESCRIPTION|{0} tokens|{0}个代币", "MAP_2_DESCRIPTION|{0} tokens|{0}个代币", "MAP_GIFT_48_DESCRIPTION|{0} tokens|{0}个代币", "MAP_GIFT_52_DESCRIPTION|{0} tokens|{0}个代币",
 	};
 	// The photo share texts, picked at random
 	static readonly string[] ShareTexts = { "SHARE_TEXT_1", "SHARE_TEXT_2", "SHARE_TEXT_3" };
@@ -409,15 +406,7 @@ public static class MainScene
 				}
 			}
 			else if (p[0] == "credits")
-			{
 				missions.creditsMission = mission;
-				// the credits start on foot too
-				MissionStartingMount foot = (MissionStartingMount)Child(typeof(MissionStartingMount), "mount_none", mission.transform);
-				foot.mission = mission;
-				foot.itemSetName = "equipment";
-				foot.startingMountName = "none";
-				mission.startingMounts = new List<MissionStartingMount> { foot };
-			}
 			else
 				missions.multiplayerMissions.Add((Mission_Multiplayer)mission);
 			foreach (string[] m in StartingMounts.Select(m => m.Split(' ')).Where(m => m[0] == mission.name))
@@ -471,8 +460,6 @@ public static class MainScene
 		Get<LocManager>().fontMap = Languages.Select(l => new LocManager.LanguageFontData { languageName = l }).ToArray();
 		for (int i = 0; i < Languages.Length; i++)
 			LocalizationManager.Translations[Languages[i]] = Texts.Select(t => t.Split('|')).ToDictionary(t => t[0], t => t[i + 1]);
-		foreach (string[] t in ValueTexts.Select(t => t.Split(new[] { ' ' }, 2)))
-			LocalizationManager.Translations["English"][t[0]] = t[1];
 		// a button a language, named after its first word ("ChineseButton")
 		Get<GUIScreen_Tutorials>().languageButtons = Languages.Select(l => {
 			GUIButton_Language button = (GUIButton_Language)Child(typeof(GUIButton_Language), l.Split(' ')[0] + "Button", Get<GUIScreen_Tutorials>().transform);
