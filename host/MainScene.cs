@@ -64,6 +64,8 @@ public static class MainScene
 	static readonly Vector2 StartVelocity = new Vector2(14f, -4.2f);
 	// The credits run's entries: "offset text"
 	static readonly string[] CreditEntries = { "0 CREDITS_GAME", "60 CREDITS_CODE", "120 CREDITS_THANKS" };
+	// The second chance a relive gives: a mount of this player, lit
+	const string RelivePlayer = "player_skis";
 	static readonly string[] TutorialPages = { "controls gui_tutorial_jump TUTORIAL_JUMP", "controls gui_tutorial_flip TUTORIAL_FLIP", "threats gui_tutorial_avalanche TUTORIAL_AVALANCHE" };
 	static readonly string[] UnitStrings = { "Point POINT POINTS", "Metre METRE METRES", "Second SECOND SECONDS" };
 
@@ -117,7 +119,7 @@ public static class MainScene
 	// Components a manager's object carries besides the manager
 	static readonly Dictionary<Type, Type[]> Extras = new Dictionary<Type, Type[]> {
 		{ typeof(MainCamera), new[] { typeof(Camera), typeof(AudioListener) } }, { typeof(UI_Title), new[] { typeof(GUITransition) } },
-		{ typeof(Player), new[] { typeof(Rigidbody2D), typeof(BoxCollider2D) } },
+		{ typeof(Player), new[] { typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(FlamePowerup) } },
 		{ typeof(GUIElement_RankUpObjective), new[] { typeof(UIWidget) } },
 		{ typeof(GUIPiece_GameCoinCount), new[] { typeof(UIPanel) } },
 	};
@@ -153,6 +155,7 @@ public static class MainScene
 	// Arrays the code indexes: "Owner.field" -> the fewest elements it needs
 	static readonly Dictionary<string, int> ArraySizes = new Dictionary<string, int> {
 		{ "GUIButton.contentLabels", 1 },
+		{ "FlamePowerup.levels", 2 },
 		{ "GUIElement_HubNewsItem.linkButtonLabels", 1 },
 	};
 
@@ -216,6 +219,8 @@ public static class MainScene
 				go.AddComponent(TypeNamed(node[1]));
 			go.SetActive(true);
 		}
+		// the dead screen's relives use it
+		Get<GUIScreen_GameDead>().tokenBooster.boosterItem = Get<GUIScreen_GameDead>().adBooster.boosterItem = Get<Item_InstantMount>();
 		// with the players and locations the content names
 		foreach (string[] p in ResourcePrefabs.Concat(s_made.OfType<Item_Equipment>().Select(e => "Players/" + e.playerReferenceName + " PlayerReference"))
 			.Concat(s_made.OfType<Mission>().Select(m => "Locations/" + m.locationName + " Location")).Distinct().Select(r => r.Split(' ')))
@@ -425,6 +430,12 @@ public static class MainScene
 			text.text = e[1];
 			return new Mission_Credits.Entry { prefab = text.gameObject, offset = int.Parse(e[0]) };
 		}).ToArray();
+		// a relive, by tokens, a video or a purchase, mounts the caught rider again, lit
+		Item_InstantMount relive = (Item_InstantMount)Child(typeof(Item_InstantMount), "booster_relive", s_prefabs.transform);
+		SetItem(relive, "gui_item_relive", 0, 0);
+		relive.playerReferenceName = RelivePlayer;
+		relive.startIgnited = true;
+		missions.mainMissions.ForEach(m => m.secondChanceBoosters = new List<Item_Booster> { relive });
 		Get<RankManager>().rankDescriptors = Ranks.Select(r => r.Split(' ')).Select(r => new RankManager.RankDescriptor { name = r[0], starsToComplete = int.Parse(r[1]), rewards = new Reward[0] }).ToArray();
 		foreach (string[] r in RankRewards.Select(r => r.Split(' ')))
 		{

@@ -151,9 +151,12 @@ public class Player : MonoBehaviour
 	#endregion
 
 	#region Public Methods
+	/// <summary>
+	/// A lit rider, like one that takes no damage, is not caught (a relive mounts the caught rider lit).
+	/// </summary>
 	public virtual bool CanDieByAvalanche()
 	{
-		return true;
+		return IgnitionLevel == FlamePowerup.Level.None;
 	}
 
 	/// <summary>

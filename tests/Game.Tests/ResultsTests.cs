@@ -2,13 +2,25 @@
 // and the credits.
 using System.IO;
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
 public class ResultsTests : GameTest
 {
-	// A first start's intro, left for the title, then the hub
-	static readonly string[] ToHub = { "wait 8", "tap EnglishButton", "wait 2", "tap nextButton", "wait 2", "tap nextButton", "wait 2", "tap continueButton", "wait 3",
-		"tap maleButton", "wait 3", "tap skisButton", "wait 8", "back", "wait 2", "tap homeButton", "wait 1", "tap SureButton", "wait 10", "tap noThanksButton", "wait 2", "tap button", "wait 5", "back", "wait 5" };
+	// A first start's intro, left for the title
+	static readonly string[] Intro = { "wait 8", "tap EnglishButton", "wait 2", "tap nextButton", "wait 2", "tap nextButton", "wait 2", "tap continueButton", "wait 3",
+		"tap maleButton", "wait 3", "tap skisButton", "wait 8", "back", "wait 2", "tap homeButton", "wait 1", "tap SureButton", "wait 10", "tap noThanksButton", "wait 2" };
+	// From the title, a run on the first mission that crashes at once, so the threat catches the tumbling rider
+	static readonly string[] CaughtRun = { "tap button", "wait 5", "tap continueButton", "wait 4", "tap goButton", "wait 3", "hold", "wait 1.6", "release" };
+
+	// Waits until the screen is current (and, with open, done opening)
+	static void WaitFor<T>(float open = 0f) where T : GUIScreen
+	{
+		for (int i = 0; i < 60 && !(GUIScreenManager.CurrentScreen is T); i++)
+			Program.Run("wait 0.5", TextWriter.Null);
+		Assert.IsType<T>(GUIScreenManager.CurrentScreen);
+		Run("wait " + open);
+	}
 
 	// Runs the commands and gives what the last `screen` printed
 	static string Run(params string[] commands)
@@ -29,10 +41,85 @@ public class ResultsTests : GameTest
 		MainScene.Build();
 		try
 		{
-			Run(ToHub);
+			Run(Intro);
+			Run("tap button", "wait 5", "back", "wait 5");
 			Assert.Contains("CREDITS_GAME", Run("tap SettingsButton", "wait 5", "tap creditsButton", "wait 10", "screen"));
 			Assert.Contains("GUIScreen_GameCredits (current)", Run("wait 30", "screen"));
 			Assert.Contains("GUIScreen_Hub (current)", Run("tap homeButton", "wait 10", "screen"));
+		}
+		finally
+		{
+			MainScene.Shutdown();
+		}
+	}
+
+	[Fact]
+	public void TheDeadScreenCountsDownAndATokenReliveGoesOnWithTheRun()
+	{
+		MainScene.Build();
+		try
+		{
+			Run(Intro);
+			SaveGameManager.AddTokens(10);
+			Run(CaughtRun);
+			WaitFor<GUIScreen_GameDead>();
+			Run("wait 2");
+			Assert.InRange(GUIScreen.Get<GUIScreen_GameDead>().fillSpriteAndroid.fillAmount, 0.1f, 0.9f);
+			int distance = Mission.Instance.CurrentDistance;
+			Run("tap tokenBooster/button", "wait 5");
+			Assert.IsType<GUIScreen_Game>(GUIScreenManager.CurrentScreen);
+			Assert.Equal(0, SaveGameManager.Tokens);
+			Assert.IsNotType<Player_Dead>(Player.Instance);
+			Assert.True(Mission.Instance.CurrentDistance > distance + 50);
+		}
+		finally
+		{
+			MainScene.Shutdown();
+		}
+	}
+
+	[Fact]
+	public void WithoutTokensTheRunEndsInResultsWithTheSubmittedEntryAndReplayStartsANewRun()
+	{
+		MainScene.Build();
+		try
+		{
+			Run(Intro);
+			Run(CaughtRun);
+			WaitFor<GUIScreen_GameOver>(2);
+			int score = Mission.Instance.Score;
+			Assert.Contains("BestLabel: " + score, Run("screen"));
+			// a top-10 score is submitted, then shown on the leaderboard
+			Run("tap submitButton", "wait 3");
+			Assert.Contains(EngineLoop.AllGameObjects.Select(g => g.GetComponent<GUIElement_CommonLeaderboardEntry>()).Where(e => e && e.gameObject.activeInHierarchy),
+				e => e.scoreLabel.text == GUIScreen.Get<GUIScreen_GameOver>().scoreLabel.text);
+			Run("tap nextButton", "wait 12", "tap restartButton", "wait 5");
+			Assert.IsType<GUIScreen_Game>(GUIScreenManager.CurrentScreen);
+			Assert.InRange(Mission.Instance.Score, 1, score - 1);
+		}
+		finally
+		{
+			MainScene.Shutdown();
+		}
+	}
+
+	[Fact]
+	public void FinishedMedalsGoThroughTheRankScreenWhichFinalisesThemAndCountsTheirStars()
+	{
+		MainScene.Build();
+		try
+		{
+			Run(Intro);
+			Run(CaughtRun);
+			WaitFor<GUIScreen_GameOver>(2);
+			// the submitted score reaches the bronze medal, which waits to be finalised
+			Run("tap submitButton", "wait 3");
+			Assert.False(GUIScreen_Rank.CanSkipScreen());
+			int stars = RankManager.Instance.StarsForCurrentRank;
+			Run("tap nextButton", "wait 12");
+			Assert.IsType<GUIScreen_Rank>(GUIScreenManager.CurrentScreen);
+			Assert.True(GUIScreen_Rank.CanSkipScreen());
+			Assert.Equal(stars + 1, RankManager.Instance.StarsForCurrentRank);
 		}
 		finally
 		{
