@@ -220,7 +220,7 @@ public static class MainScene
 			go.SetActive(true);
 		}
 		// the dead screen's relives use it
-		Get<GUIScreen_GameDead>().tokenBooster.boosterItem = Get<GUIScreen_GameDead>().adBooster.boosterItem = Get<Item_InstantMount>();
+		Get<GUIScreen_GameDead>().tokenBooster.boosterItem = Get<GUIScreen_GameDead>().adBooster.boosterItem = Get<MissionManager>().mainMissions[0].secondChanceBoosters[0];
 		// with the players and locations the content names
 		foreach (string[] p in ResourcePrefabs.Concat(s_made.OfType<Item_Equipment>().Select(e => "Players/" + e.playerReferenceName + " PlayerReference"))
 			.Concat(s_made.OfType<Mission>().Select(m => "Locations/" + m.locationName + " Location")).Distinct().Select(r => r.Split(' ')))
