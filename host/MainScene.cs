@@ -44,6 +44,7 @@ public static class MainScene
 	static readonly string[] Missions = {
 		"main Mission_Escape Mission_Main_PenguinPeaks location_penguin_peaks 0 0", "main Mission_Escape Mission_Main_JurassicLark location_jurassic_lark 5000 0",
 		"credits Mission_Credits Mission_Special_Credits location_penguin_peaks 0 0", "multiplayer Mission_MultiplayerPointRush Mission_Multiplayer_PointRush location_penguin_peaks 0 0",
+		"event Mission_Escape Mission_Event_YetiRun location_penguin_peaks 0 0",
 	};
 	// Medals of a main mission: "name score stars"; its challenges: "Type description"
 	static readonly string[] Medals = { "bronze 1000 1", "silver 2500 1", "gold 5000 1" };
@@ -93,6 +94,9 @@ public static class MainScene
 	static readonly string[] Languages = { "English", "Chinese (PRC)" };
 	// The ground each location carries: one long straight downhill edge, on the layer of the players' ground mask
 	static readonly Vector2[] Ground = { new Vector2(-1000f, 299f), new Vector2(100000f, -30001f) };
+	// Versus: the points that win, and a chain of this many points laid along the ground
+	const int PointsToWin = 10;
+	const int PointChainLength = 5;
 	// Texts of the terms the title, the hub and the runs show ({0} where the code fills in a value): "TERM|text in each language, as Languages lists them"
 	static readonly string[] Texts = {
 		"TITLE_EXIT|Exit|退出", "TITLE_ABOUT|About|关于", "TITLE_SHOP|Shop|商店", "TITLE_VERSUS|Versus|对战", "TITLE_MOREGAME_ANDROID|More games|更多游戏",
@@ -121,6 +125,7 @@ public static class MainScene
 		{ typeof(MainCamera), new[] { typeof(Camera), typeof(AudioListener) } }, { typeof(UI_Title), new[] { typeof(GUITransition) } },
 		{ typeof(Player), new[] { typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(FlamePowerup) } },
 		{ typeof(GUIElement_RankUpObjective), new[] { typeof(UIWidget) } },
+		{ typeof(GUIElement_HubNetLobbyPlayer), new[] { typeof(GUISpeechBubble) } },
 		{ typeof(GUIPiece_GameCoinCount), new[] { typeof(UIPanel) } },
 	};
 
@@ -150,6 +155,7 @@ public static class MainScene
 		{ "Player.damagePlayer", typeof(Player_Tumble) }, { "Location.deadPlayerPrefab", typeof(Player_Dead) }, { "tabList", typeof(GUIElement_ShopTab) }, { "itemSetList", typeof(GUIElement_ShopItemSet) },
 		{ "currentStarsList", typeof(GUIElement_CommonStar) }, { "objectiveList", typeof(GUIElement_RankUpObjective) },
 		{ "starRef", typeof(GUIElement_CommonStar) }, { "leaderboardRef", typeof(GUILeaderboard) }, { "GUIElement_HubPhotoThumbnail.newObject", typeof(GUINewSticker) },
+		{ "playerList", typeof(GUIElement_HubNetLobbyPlayer) }, { "netAddressList", typeof(GUIElement_NetAddress) },
 	};
 
 	// Arrays the code indexes: "Owner.field" -> the fewest elements it needs
@@ -185,6 +191,9 @@ public static class MainScene
 			s_server = new GameServer();
 			s_server.News.Add(new GameServer.NewsItem { Id = "1", Posted = DateTime.UtcNow.AddDays(-1), Title = "Welcome", Message = "The slopes are open." });
 			s_server.News.Add(new GameServer.NewsItem { Id = "2", Posted = DateTime.UtcNow, Title = "New costume", Message = "A yeti costume is in the shop." });
+			s_server.News.Add(new GameServer.NewsItem { Id = "3", Posted = DateTime.UtcNow, Title = "Versus", Message = "Tokens to play versus.", LinkName = "CLAIM", LinkUrl = "gift://welcome_tokens/tokens/5" });
+			// an open event, played as the event mission of its name
+			s_server.Events.Add(new GameServer.Event { Id = "Mission_Event_YetiRun", Opens = DateTime.UtcNow.AddDays(-1), Closes = DateTime.UtcNow.AddDays(6) });
 			s_server.Start(0);
 			Environment.SetEnvironmentVariable("ONLINE_SERVER_URL", s_server.Url);
 		}
@@ -412,8 +421,19 @@ public static class MainScene
 			}
 			else if (p[0] == "credits")
 				missions.creditsMission = mission;
+			else if (p[0] == "event")
+				missions.eventMissions.Add(mission);
 			else
-				missions.multiplayerMissions.Add((Mission_Multiplayer)mission);
+			{
+				Mission_Multiplayer versus = (Mission_Multiplayer)mission;
+				versus.pointsToWin = PointsToWin;
+				CollectableChain chain = (CollectableChain)Child(typeof(CollectableChain), "chain_points", s_prefabs.transform);
+				float slope = (Ground[1].y - Ground[0].y) / (Ground[1].x - Ground[0].x);
+				for (int i = 0; i < PointChainLength; i++)
+					Child(typeof(Collectable_Point), "point" + i, chain.transform).transform.localPosition = new Vector3(i, i * slope + 0.5f, 0f);
+				versus.collectableChains = new List<CollectableChain> { chain };
+				missions.multiplayerMissions.Add(versus);
+			}
 			foreach (string[] m in StartingMounts.Select(m => m.Split(' ')).Where(m => m[0] == mission.name))
 			{
 				MissionStartingMount more = (MissionStartingMount)Child(typeof(MissionStartingMount), m[1], mission.transform);
@@ -481,6 +501,9 @@ public static class MainScene
 			languageName = l, languageButton = (GUIButton)Child(typeof(GUIButton), l.Split(' ')[0] + "Button", Get<GUIScreen_HubSettings>().transform) }).ToArray() };
 		Get<GUIScreen_HubPhotos>().shareTextArray = ShareTexts;
 		Get<GUIScreenManager>().firstScreen = Get<GUIScreen_Launcher>();
+		// a poke in the versus lobby says one of these over the player who poked ({0} names the one poked)
+		Get<GUIScreen_HubVersus>().speechOnPokeSelf = new SpeechBag { lines = new[] { new CommentMessage { term = "MP_POKE_SELF" } } };
+		Get<GUIScreen_HubVersus>().speechOnPokePlayer = new SpeechBag { lines = new[] { new CommentMessage { term = "MP_POKE_PLAYER" } } };
 		// the launcher gives the login this long
 		Get<GUIScreen_Launcher>().onlineLoginMaxDelay = 10f;
 	}
