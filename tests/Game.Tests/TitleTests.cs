@@ -208,7 +208,7 @@ public class TitleTests : GameTest
 		finally { Stop(); }
 	}
 
-	[Fact(Skip = "the gallery's thumbnails throw at GUIElement_HubPhotoThumbnail.cs:61 until issue 7 gap 6 (prefab references) lands")]
+	[Fact]
 	public void SharingAPhotoThrowsNothing()
 	{
 		Start();
