@@ -65,6 +65,8 @@ public static class MainScene
 	static readonly Vector2 StartVelocity = new Vector2(14f, -4.2f);
 	// The credits run's entries: "offset text"
 	static readonly string[] CreditEntries = { "0 CREDITS_GAME", "60 CREDITS_CODE", "120 CREDITS_THANKS" };
+	// The second chance a relive gives: a mount of this player, lit
+	const string RelivePlayer = "player_skis";
 	static readonly string[] TutorialPages = { "controls gui_tutorial_jump TUTORIAL_JUMP", "controls gui_tutorial_flip TUTORIAL_FLIP", "threats gui_tutorial_avalanche TUTORIAL_AVALANCHE" };
 	static readonly string[] UnitStrings = { "Point POINT POINTS", "Metre METRE METRES", "Second SECOND SECONDS" };
 
@@ -121,7 +123,8 @@ public static class MainScene
 	// Components a manager's object carries besides the manager
 	static readonly Dictionary<Type, Type[]> Extras = new Dictionary<Type, Type[]> {
 		{ typeof(MainCamera), new[] { typeof(Camera), typeof(AudioListener) } }, { typeof(UI_Title), new[] { typeof(GUITransition) } },
-		{ typeof(Player), new[] { typeof(Rigidbody2D), typeof(BoxCollider2D) } },
+		{ typeof(Player), new[] { typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(FlamePowerup) } },
+		{ typeof(GUIElement_RankUpObjective), new[] { typeof(UIWidget) } },
 		{ typeof(GUIElement_HubNetLobbyPlayer), new[] { typeof(GUISpeechBubble) } },
 		{ typeof(GUIPiece_GameCoinCount), new[] { typeof(UIPanel) } },
 	};
@@ -136,7 +139,8 @@ public static class MainScene
 		"GUIPiece_HubTokenCount.defaultTokenPack token_pack_1",
 	};
 
-	// The element a list field lays out (by field name, or "Owner.field" where one name serves two);
+	// The element a list field lays out, or the component a PrefabReference's prefab carries (by field name,
+	// or "Owner.field" where one name serves two);
 	// for other fields ("Owner.field" only) the component its placeholder carries
 	static readonly Dictionary<string, Type> Parts = new Dictionary<string, Type> {
 		{ "GiftBag_Button.buttonSrc", typeof(Title_Button) }, { "UI_Title.TitleButton", typeof(Title_Button) },
@@ -149,6 +153,8 @@ public static class MainScene
 		{ "friendList", typeof(GUIElement_HubFriendsPlayer) }, { "starsList", typeof(GUIElement_CommonStar) }, { "challengesList", typeof(GUIElement_HubChallenge) },
 		{ "ChallengesTab.itemList", typeof(GUIElement_HubItemProgress) },
 		{ "Player.damagePlayer", typeof(Player_Tumble) }, { "Location.deadPlayerPrefab", typeof(Player_Dead) }, { "tabList", typeof(GUIElement_ShopTab) }, { "itemSetList", typeof(GUIElement_ShopItemSet) },
+		{ "currentStarsList", typeof(GUIElement_CommonStar) }, { "objectiveList", typeof(GUIElement_RankUpObjective) },
+		{ "starRef", typeof(GUIElement_CommonStar) }, { "leaderboardRef", typeof(GUILeaderboard) }, { "GUIElement_HubPhotoThumbnail.newObject", typeof(GUINewSticker) },
 		{ "playerList", typeof(GUIElement_HubNetLobbyPlayer) }, { "netAddressList", typeof(GUIElement_NetAddress) },
 	};
 
@@ -156,6 +162,7 @@ public static class MainScene
 	static readonly Dictionary<string, int> ArraySizes = new Dictionary<string, int> {
 		{ "GUIButton.contentLabels", 1 },
 		{ "GUIShopItemPedestal.iceHitSounds", 1 },
+		{ "FlamePowerup.levels", 2 },
 		{ "GUIElement_HubNewsItem.linkButtonLabels", 1 },
 	};
 
@@ -222,6 +229,8 @@ public static class MainScene
 				go.AddComponent(TypeNamed(node[1]));
 			go.SetActive(true);
 		}
+		// the dead screen's relives use it
+		Get<GUIScreen_GameDead>().tokenBooster.boosterItem = Get<GUIScreen_GameDead>().adBooster.boosterItem = Get<MissionManager>().mainMissions[0].secondChanceBoosters[0];
 		// with the players and locations the content names
 		foreach (string[] p in ResourcePrefabs.Concat(s_made.OfType<Item_Equipment>().Select(e => "Players/" + e.playerReferenceName + " PlayerReference"))
 			.Concat(s_made.OfType<Mission>().Select(m => "Locations/" + m.locationName + " Location")).Distinct().Select(r => r.Split(' ')))
@@ -446,6 +455,12 @@ public static class MainScene
 			text.text = e[1];
 			return new Mission_Credits.Entry { prefab = text.gameObject, offset = int.Parse(e[0]) };
 		}).ToArray();
+		// a relive, by tokens, a video or a purchase, mounts the caught rider again, lit
+		Item_InstantMount relive = (Item_InstantMount)Child(typeof(Item_InstantMount), "booster_relive", s_prefabs.transform);
+		SetItem(relive, "gui_item_relive", 0, 0);
+		relive.playerReferenceName = RelivePlayer;
+		relive.startIgnited = true;
+		missions.mainMissions.ForEach(m => m.secondChanceBoosters = new List<Item_Booster> { relive });
 		Get<RankManager>().rankDescriptors = Ranks.Select(r => r.Split(' ')).Select(r => new RankManager.RankDescriptor { name = r[0], starsToComplete = int.Parse(r[1]), rewards = new Reward[0] }).ToArray();
 		foreach (string[] r in RankRewards.Select(r => r.Split(' ')))
 		{
@@ -618,8 +633,9 @@ public static class MainScene
 		bool prefab = owner == null || PrefabFields.Contains(key) || (type != typeof(GameObject) && type != typeof(Transform) && owner.GetComponent(type))
 			|| PrefabWords.Take(type == typeof(GameObject) ? 4 : 2).Any(w => name.IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0);
 		Type part;
-		bool hasPart = Parts.TryGetValue(key ?? "", out part) || (type == typeof(GUIElementList) && Parts.TryGetValue(name, out part));
-		Type add = hasPart && type != typeof(GUIElementList) ? part : type == typeof(GameObject) ? null : type;
+		bool holder = type == typeof(GUIElementList) || type == typeof(PrefabReference);
+		bool hasPart = Parts.TryGetValue(key ?? "", out part) || (holder && Parts.TryGetValue(name, out part));
+		Type add = hasPart && !holder ? part : type == typeof(GameObject) ? null : type;
 		// one template a kind, filled afresh as its own asset: that ends prefabs holding their own kind
 		string kind = add == null ? "GameObject " + name : add.Name;
 		GameObject go;
@@ -643,6 +659,8 @@ public static class MainScene
 			go.AddComponent(extra);
 		if (c is GUIElementList && hasPart)
 			((GUIElementList)c).elementPrefab = (GUIElement_Base)NewValue(part, "elementPrefab", go, depth + 1);
+		if (c is PrefabReference && hasPart)
+			((PrefabReference)c).prefab = ((Component)NewValue(part, "prefab", go, depth + 1)).gameObject;
 		// components the one asked for requires are filled too
 		foreach (Component part2 in go.GetComponents(typeof(MonoBehaviour)))
 			if (depth < MaxDepth)

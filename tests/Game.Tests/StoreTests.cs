@@ -221,7 +221,7 @@ public class StoreTests : GameTest
 		}
 	}
 
-	[Fact(Skip = "the dead screen's booster buttons are wired by the results branch (GUIScreen_GameDead.cs:98-99 only unsubscribes); passes merged with it")]
+	[Fact]
 	public void WatchingAVideoRelivesOnTheDeadScreen()
 	{
 		try
@@ -243,7 +243,7 @@ public class StoreTests : GameTest
 		}
 	}
 
-	[Fact(Skip = "the gallery's thumbnails throw at GUIElement_HubPhotoThumbnail.cs:61 until the prefab references of the results branch land; passes merged with it")]
+	[Fact]
 	public void SharingAPhotoThroughEachButtonGivesTheFirstShareRewardOnce()
 	{
 		try
