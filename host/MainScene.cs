@@ -81,7 +81,7 @@ public static class MainScene
 	static readonly string[] ScreenPieces = {
 		"GUIScreen_Hub GUIPiece_Hub GUIPiece_HubCoinCount GUIPiece_HubTokenCount",
 		"GUIScreen_Game GUIPiece_GameScore GUIPiece_GameDistance GUIPiece_GameCoinCount GUIPiece_GameNotification",
-		"GUIScreen_Game GUIPiece_GameChallengeList",
+		"GUIScreen_Game GUIPiece_GameChallengeList GUIPiece_GameProp",
 	};
 	// Shop tabs: "icon itemSet..."
 	static readonly string[] ShopTabs = { "gui_tab_costumes costume avatar", "gui_tab_equipment equipment vehicle", "gui_tab_boosters booster", "gui_tab_products product" };

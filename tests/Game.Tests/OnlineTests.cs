@@ -9,7 +9,7 @@ public class OnlineTests : GameTest
 {
 	// The intro's first run, left for the hub (or the rating prompt) and back to the title
 	static readonly string[] Intro = { "wait 8", "tap EnglishButton", "wait 2", "tap nextButton", "wait 2", "tap nextButton", "wait 2", "tap continueButton", "wait 3",
-		"tap maleButton", "wait 3", "tap skisButton", "wait 8", "back", "wait 2", "tap homeButton", "wait 1", "tap SureButton", "wait 10", "tap notNowButton", "back", "wait 3" };
+		"tap maleButton", "wait 3", "tap skisButton", "wait 8", "back", "back", "wait 2", "tap homeButton", "wait 1", "tap SureButton", "wait 10", "tap notNowButton", "back", "wait 3" };
 
 	readonly GameServer m_server = new GameServer();
 

@@ -9,7 +9,7 @@ public class ResultsTests : GameTest
 {
 	// A first start's intro, left for the title
 	static readonly string[] Intro = { "wait 8", "tap EnglishButton", "wait 2", "tap nextButton", "wait 2", "tap nextButton", "wait 2", "tap continueButton", "wait 3",
-		"tap maleButton", "wait 3", "tap skisButton", "wait 8", "back", "wait 2", "tap homeButton", "wait 1", "tap SureButton", "wait 10", "tap noThanksButton", "wait 2" };
+		"tap maleButton", "wait 3", "tap skisButton", "wait 8", "back", "back", "wait 2", "tap homeButton", "wait 1", "tap SureButton", "wait 10", "tap noThanksButton", "wait 2" };
 	// From the title, a run on the first mission that crashes at once, so the threat catches the tumbling rider
 	static readonly string[] CaughtRun = { "tap button", "wait 5", "tap continueButton", "wait 4", "tap goButton", "wait 3", "hold", "wait 1.6", "release" };
 

@@ -18,7 +18,7 @@ public class RunTests : GameTest
 		try
 		{
 			Run("wait 8", "tap EnglishButton", "wait 2", "tap nextButton", "wait 2", "tap nextButton", "wait 2", "tap continueButton", "wait 3",
-				"tap maleButton", "wait 3", "tap skisButton", "wait 8", "back", "wait 2", "tap homeButton", "wait 1", "tap SureButton", "wait 10",
+				"tap maleButton", "wait 3", "tap skisButton", "wait 8", "back", "back", "wait 2", "tap homeButton", "wait 1", "tap SureButton", "wait 10",
 				"tap notNowButton", "back", "wait 3",
 				"tap button", "wait 5", "tap continueButton", "wait 4", "tap goButton", "wait 3");
 			Assert.IsType<GUIScreen_Game>(GUIScreenManager.CurrentScreen);

@@ -14,7 +14,7 @@ public class StartTests : GameTest
 			// run, left from its pause screen for the hub (or the rating prompt, once its runs are
 			// counted), and back to the title
 			foreach (string command in new[] { "wait 8", "tap EnglishButton", "wait 2", "tap nextButton", "wait 2", "tap nextButton", "wait 2", "tap continueButton", "wait 3",
-				"tap maleButton", "wait 3", "tap skisButton", "wait 8", "back", "wait 2", "tap homeButton", "wait 1", "tap SureButton", "wait 10", "tap notNowButton", "back", "wait 3" })
+				"tap maleButton", "wait 3", "tap skisButton", "wait 8", "back", "back", "wait 2", "tap homeButton", "wait 1", "tap SureButton", "wait 10", "tap notNowButton", "back", "wait 3" })
 			{
 				Program.Run(command, TextWriter.Null);
 			}

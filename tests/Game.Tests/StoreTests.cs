@@ -191,9 +191,6 @@ public class StoreTests : GameTest
 		{
 			Start(600, 0, "Mission_Main_JurassicLark");
 			Run("tap button", "wait 5", "tap continueButton", "wait 3", "tap rightButton", "wait 3", "tap goButton", "wait 8");
-			// the run's booster bar, which the host leaves off the game screen so that one back pauses a run
-			GUIPiece.Get<GUIPiece_GameProp>().Show();
-			Run("wait 1");
 			GUIElementList boosters = GUIPiece.Get<GUIPiece_GameProp>().boosterList;
 			GUIPiece_Tip tip = GUIPiece.Get<GUIPiece_Tip>();
 			// short of coins for the blue boost: the store is offered, refuses, and the run waits for a tap

@@ -34,7 +34,7 @@ public class VersusTests : GameTest
 		try
 		{
 			Run("wait 8", "tap EnglishButton", "wait 2", "tap nextButton", "wait 2", "tap nextButton", "wait 2", "tap continueButton", "wait 3",
-				"tap maleButton", "wait 3", "tap skisButton", "wait 8", "back", "wait 2", "tap homeButton", "wait 1", "tap SureButton", "wait 10", "tap notNowButton", "back", "wait 3");
+				"tap maleButton", "wait 3", "tap skisButton", "wait 8", "back", "back", "wait 2", "tap homeButton", "wait 1", "tap SureButton", "wait 10", "tap notNowButton", "back", "wait 3");
 			// a game takes a token in hand; the other player starts from a copy of this save
 			SaveGameManager.AddTokens(1);
 			SaveGameManager.Save();
