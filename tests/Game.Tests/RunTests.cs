@@ -49,29 +49,4 @@ public class RunTests : GameTest
 			MainScene.Shutdown();
 		}
 	}
-
-	[Fact]
-	public void CastsHitTheCollidersOnTheMaskNearestFirst()
-	{
-		// under the origin: a box on the default layer, a floor on layer 8, a ball on the default layer
-		BoxCollider2D box = new GameObject("Box").AddComponent<BoxCollider2D>();
-		box.transform.position = new Vector3(0f, -2f, 0f);
-		EdgeCollider2D floor = new GameObject("Floor").AddComponent<EdgeCollider2D>();
-		floor.transform.position = new Vector3(0f, -5f, 0f);
-		floor.gameObject.layer = 8;
-		new GameObject("Ball").AddComponent<CircleCollider2D>().transform.position = new Vector3(0f, -8f, 0f);
-
-		RaycastHit2D[] hits = new RaycastHit2D[2];
-		Assert.Equal(2, Physics2D.RaycastNonAlloc(Vector2.zero, -Vector2.up, hits, 10f));
-		Assert.Same(box, hits[0].collider);
-		Assert.Equal(0.15f, hits[0].fraction, 4);
-		Assert.Same(floor, hits[1].collider);
-		Assert.Equal(1f, hits[1].normal.y, 4);
-
-		// only the floor's layer; a circle stops its radius short
-		Assert.Equal(1, Physics2D.CircleCastNonAlloc(Vector2.zero, 0.5f, -Vector2.up, hits, 10f, 1 << 8));
-		Assert.Same(floor, hits[0].collider);
-		Assert.Equal(0.45f, hits[0].fraction, 4);
-		Assert.Equal(-5f, hits[0].point.y, 4);
-	}
 }

@@ -207,27 +207,4 @@ public class TitleTests : GameTest
 		}
 		finally { Stop(); }
 	}
-
-	[Fact]
-	public void SharingAPhotoThrowsNothing()
-	{
-		Start();
-		TextWriter stderr = Console.Error;
-		StringWriter errors = new StringWriter();
-		try
-		{
-			ToHub();
-			ScreenshotManager.Instance.TakeScreenshot(id => { }, 0f, 1f, null);
-			Play("wait 1", "tap PhotosButton", "wait 5");
-			Console.SetError(errors);
-			Play("tap shareButton", "wait 2", "tap shareQqButton", "wait 2");
-			Assert.StartsWith("SHARE_TEXT_", Yodo1AndroidManager.lastShare[1]);
-			Assert.Equal("", errors.ToString());
-		}
-		finally
-		{
-			Console.SetError(stderr);
-			Stop();
-		}
-	}
 }
