@@ -1,6 +1,5 @@
 // The run: from the map's Go to the results, through the host's own start and commands.
 using System.IO;
-using UnityEngine;
 using Xunit;
 
 public class RunTests : GameTest
