@@ -80,8 +80,7 @@ public static class MainScene
 	// The pieces each screen shows while open: "screen piece..."
 	static readonly string[] ScreenPieces = {
 		"GUIScreen_Hub GUIPiece_Hub GUIPiece_HubCoinCount GUIPiece_HubTokenCount",
-		"GUIScreen_Game GUIPiece_GameScore GUIPiece_GameDistance GUIPiece_GameCoinCount GUIPiece_GameNotification",
-		"GUIScreen_Game GUIPiece_GameChallengeList GUIPiece_GameProp",
+		"GUIScreen_Game GUIPiece_GameScore GUIPiece_GameDistance GUIPiece_GameCoinCount GUIPiece_GameNotification GUIPiece_GameChallengeList GUIPiece_GameProp",
 	};
 	// Shop tabs: "icon itemSet..."
 	static readonly string[] ShopTabs = { "gui_tab_costumes costume avatar", "gui_tab_equipment equipment vehicle", "gui_tab_boosters booster", "gui_tab_products product" };
@@ -489,10 +488,7 @@ public static class MainScene
 		Get<GUIScreen_HubShop>().tabs = ShopTabs.Select(t => t.Split(' ')).Select(t => new GUIScreen_HubShop.Tab { iconName = t[0], itemSetNames = t.Skip(1).ToArray() }).ToArray();
 		// hub screens show the title bar and the counts
 		foreach (string[] p in ScreenPieces.Concat(HubScreens.Select(h => h + " GUIPiece_HubScreenTitle GUIPiece_HubCoinCount GUIPiece_HubTokenCount")).Select(r => r.Split(' ')))
-			{
-			GUIScreen screen = (GUIScreen)s_made.First(c => c.name == p[0]);
-			screen.pieces = (screen.pieces ?? new GUIPiece[0]).Concat(p.Skip(1).Select(n => (GUIPiece)s_made.First(c => c.name == n))).ToArray();
-		}
+			((GUIScreen)s_made.First(c => c.name == p[0])).pieces = p.Skip(1).Select(n => (GUIPiece)s_made.First(c => c.name == n)).ToArray();
 		Get<LocManager>().fontMap = Languages.Select(l => new LocManager.LanguageFontData { languageName = l }).ToArray();
 		for (int i = 0; i < Languages.Length; i++)
 			LocalizationManager.Translations[Languages[i]] = Texts.Select(t => t.Split('|')).ToDictionary(t => t[0], t => t[i + 1]);

@@ -26,6 +26,20 @@ public abstract class GameTest : IDisposable
 		Directory.Delete(m_dataPath, true);
 	}
 
+	// A first start's intro: the language, the tutorial pages, costume and equipment, then the first run,
+	// left from its pause screen (the first back hides the booster bar) for the hub
+	protected static readonly string[] Intro = { "wait 8", "tap EnglishButton", "wait 2", "tap nextButton", "wait 2", "tap nextButton", "wait 2", "tap continueButton", "wait 3",
+		"tap maleButton", "wait 3", "tap skisButton", "wait 8", "back", "back", "wait 2", "tap homeButton", "wait 1", "tap SureButton", "wait 10" };
+
+	// Carries out the host's commands; what they printed
+	protected static string Play(params string[] commands)
+	{
+		StringWriter output = new StringWriter();
+		foreach (string command in commands)
+			Program.Run(command, output);
+		return output.ToString();
+	}
+
 	// A component on an inactive object, so the scene's values can be set before Awake and OnEnable
 	protected static T Make<T>(string name) where T : Component
 	{

@@ -7,17 +7,7 @@ using Xunit;
 
 public class OnlineTests : GameTest
 {
-	// The intro's first run, left for the hub (or the rating prompt) and back to the title
-	static readonly string[] Intro = { "wait 8", "tap EnglishButton", "wait 2", "tap nextButton", "wait 2", "tap nextButton", "wait 2", "tap continueButton", "wait 3",
-		"tap maleButton", "wait 3", "tap skisButton", "wait 8", "back", "back", "wait 2", "tap homeButton", "wait 1", "tap SureButton", "wait 10", "tap notNowButton", "back", "wait 3" };
-
 	readonly GameServer m_server = new GameServer();
-
-	static void Play(params string[] commands)
-	{
-		foreach (string command in commands)
-			Program.Run(command, TextWriter.Null);
-	}
 
 	// A start of the game (a new process) with its data folder, against the server at url
 	void Start(string url, string folder)
@@ -51,6 +41,7 @@ public class OnlineTests : GameTest
 		{
 			Start(m_server.Url, "first");
 			Play(Intro);
+			Play("tap notNowButton", "back", "wait 3");
 			// on to the map: the hub syncs
 			Play("tap button", "wait 5", "back", "wait 3");
 			// the server holds the save as the run left it, and the profile
@@ -76,6 +67,7 @@ public class OnlineTests : GameTest
 		{
 			Start(m_server.Url, "device");
 			Play(Intro);
+			Play("tap notNowButton", "back", "wait 3");
 			// the save on disk becomes another player's
 			string path = Path.Combine(m_dataPath, "device", "default.savegame");
 			SaveGame other = new SaveGame();
@@ -111,6 +103,7 @@ public class OnlineTests : GameTest
 			// the launcher gives the login its time first
 			Play("wait 10");
 			Play(Intro);
+			Play("tap notNowButton", "back", "wait 3");
 			Assert.IsType<GUIScreen_Title>(GUIScreenManager.CurrentScreen);
 			Assert.False(OnlineManager.Instance.IsLoggedIn);
 			Assert.Contains(OnlineClient.Result.CouldNotConnect, failures);
@@ -133,6 +126,7 @@ public class OnlineTests : GameTest
 			MissionManager.Instance.EventsLoaded += (events, result) => { loaded = events; eventsResult = result; };
 			OnlineManager.Instance.NewsItemsLoaded += result => newsResult = result;
 			Play(Intro);
+			Play("tap notNowButton", "back", "wait 3");
 			// a run's start left online requests open
 			Assert.Equal(OnlineClient.Result.OK, newsResult);
 			Assert.Equal(OnlineClient.Result.OK, eventsResult);

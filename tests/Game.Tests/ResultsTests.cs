@@ -7,9 +7,6 @@ using Xunit;
 
 public class ResultsTests : GameTest
 {
-	// A first start's intro, left for the title
-	static readonly string[] Intro = { "wait 8", "tap EnglishButton", "wait 2", "tap nextButton", "wait 2", "tap nextButton", "wait 2", "tap continueButton", "wait 3",
-		"tap maleButton", "wait 3", "tap skisButton", "wait 8", "back", "back", "wait 2", "tap homeButton", "wait 1", "tap SureButton", "wait 10", "tap noThanksButton", "wait 2" };
 	// From the title, a run on the first mission that crashes at once, so the threat catches the tumbling rider
 	static readonly string[] CaughtRun = { "tap button", "wait 5", "tap continueButton", "wait 4", "tap goButton", "wait 3", "hold", "wait 1.6", "release" };
 
@@ -42,6 +39,7 @@ public class ResultsTests : GameTest
 		try
 		{
 			Run(Intro);
+			Run("tap noThanksButton", "wait 2");
 			Run("tap button", "wait 5", "back", "wait 5");
 			Assert.Contains("CREDITS_GAME", Run("tap SettingsButton", "wait 5", "tap creditsButton", "wait 10", "screen"));
 			Assert.Contains("GUIScreen_GameCredits (current)", Run("wait 30", "screen"));
@@ -60,6 +58,7 @@ public class ResultsTests : GameTest
 		try
 		{
 			Run(Intro);
+			Run("tap noThanksButton", "wait 2");
 			SaveGameManager.AddTokens(10);
 			Run(CaughtRun);
 			WaitFor<GUIScreen_GameDead>();
@@ -85,6 +84,7 @@ public class ResultsTests : GameTest
 		try
 		{
 			Run(Intro);
+			Run("tap noThanksButton", "wait 2");
 			Run(CaughtRun);
 			WaitFor<GUIScreen_GameOver>(2);
 			int score = Mission.Instance.Score;
@@ -110,6 +110,7 @@ public class ResultsTests : GameTest
 		try
 		{
 			Run(Intro);
+			Run("tap noThanksButton", "wait 2");
 			Run(CaughtRun);
 			WaitFor<GUIScreen_GameOver>(2);
 			// the submitted score reaches the bronze medal, which waits to be finalised

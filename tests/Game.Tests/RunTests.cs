@@ -4,40 +4,33 @@ using Xunit;
 
 public class RunTests : GameTest
 {
-	static void Run(params string[] commands)
-	{
-		foreach (string command in commands)
-			Program.Run(command, TextWriter.Null);
-	}
-
 	[Fact]
 	public void ARunFromTheMapSkisJumpsDoesTricksAndEndsWhenTheThreatCatchesThePlayer()
 	{
 		MainScene.Build();
 		try
 		{
-			Run("wait 8", "tap EnglishButton", "wait 2", "tap nextButton", "wait 2", "tap nextButton", "wait 2", "tap continueButton", "wait 3",
-				"tap maleButton", "wait 3", "tap skisButton", "wait 8", "back", "back", "wait 2", "tap homeButton", "wait 1", "tap SureButton", "wait 10",
-				"tap notNowButton", "back", "wait 3",
+			Play(Intro);
+			Play("tap notNowButton", "back", "wait 3",
 				"tap button", "wait 5", "tap continueButton", "wait 4", "tap goButton", "wait 3");
 			Assert.IsType<GUIScreen_Game>(GUIScreenManager.CurrentScreen);
 			Assert.True(Player.Instance.Actor.OnGround);
 
 			// a held press jumps and turns a backflip; a swipe in the air is a trick; both score
-			Run("hold", "wait 1.1", "release", "wait 5", "hold", "wait 0.1", "release", "wait 0.3", "swipe left", "wait 6");
+			Play("hold", "wait 1.1", "release", "wait 5", "hold", "wait 0.1", "release", "wait 0.3", "swipe left", "wait 6");
 			Assert.True(Mission.Instance.CurrentDistance > 200);
 			Assert.True(Mission.Instance.Score >= Mission.Instance.CurrentDistance * 10 + 750);
 			// past 500 metres the distance challenge completes, as the backflip one has
-			Run("wait 6");
+			Play("wait 6");
 			Assert.True(Mission.Instance.challenges.TrueForAll(c => c.IsComplete));
 
 			// held too long, the landing crashes; the tumbling rider is caught and the run ends
-			Run("hold", "wait 1.6", "release");
+			Play("hold", "wait 1.6", "release");
 			for (int i = 0; i < 60 && !(GUIScreenManager.CurrentScreen is GUIScreen_GameDead); i++)
-				Run("wait 0.5");
+				Play("wait 0.5");
 			Assert.IsType<Player_Dead>(Player.Instance);
 			Assert.IsType<GUIScreen_GameDead>(GUIScreenManager.CurrentScreen);
-			Run("wait 10");
+			Play("wait 10");
 			Assert.IsType<GUIScreen_GameOver>(GUIScreenManager.CurrentScreen);
 			StringWriter screen = new StringWriter();
 			Program.PrintScreen(screen);

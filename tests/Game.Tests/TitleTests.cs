@@ -9,21 +9,9 @@ using Xunit;
 
 public class TitleTests : GameTest
 {
-	// A first start's intro, from the language page to the end of its run
-	static readonly string[] Intro = { "wait 8", "tap EnglishButton", "wait 2", "tap nextButton", "wait 2", "tap nextButton", "wait 2", "tap continueButton", "wait 3",
-		"tap maleButton", "wait 3", "tap skisButton", "wait 8", "back", "back", "wait 2", "tap homeButton", "wait 1", "tap SureButton", "wait 10" };
-
 	GameServer m_server;
 
 	// What the commands print
-	static string Play(params string[] commands)
-	{
-		StringWriter output = new StringWriter();
-		foreach (string command in commands)
-			Program.Run(command, output);
-		return output.ToString();
-	}
-
 	// The scene, against a server of the test's own when it asks for one
 	void Start(bool ownServer = false)
 	{

@@ -9,19 +9,13 @@ using Xunit;
 
 public class VersusTests : GameTest
 {
-	static void Run(params string[] commands)
-	{
-		foreach (string command in commands)
-			Program.Run(command, TextWriter.Null);
-	}
-
 	// Runs both hosts a fifth of a second at a time until the condition holds
 	static bool RunBothUntil(Process other, Func<bool> condition)
 	{
 		for (int i = 0; i < 300 && !condition(); i++)
 		{
 			other.StandardInput.WriteLine("wait 0.2");
-			Run("wait 0.2");
+			Play("wait 0.2");
 		}
 		return condition();
 	}
@@ -33,8 +27,8 @@ public class VersusTests : GameTest
 		Process other = null;
 		try
 		{
-			Run("wait 8", "tap EnglishButton", "wait 2", "tap nextButton", "wait 2", "tap nextButton", "wait 2", "tap continueButton", "wait 3",
-				"tap maleButton", "wait 3", "tap skisButton", "wait 8", "back", "back", "wait 2", "tap homeButton", "wait 1", "tap SureButton", "wait 10", "tap notNowButton", "back", "wait 3");
+			Play(Intro);
+			Play("tap notNowButton", "back", "wait 3");
 			// a game takes a token in hand; the other player starts from a copy of this save
 			SaveGameManager.AddTokens(1);
 			SaveGameManager.Save();
@@ -43,7 +37,7 @@ public class VersusTests : GameTest
 			foreach (string file in Directory.GetFiles(m_dataPath))
 				File.Copy(file, Path.Combine(otherPath, Path.GetFileName(file)));
 
-			Run("tap versus_Button", "wait 5", "tap hostButton", "wait 1");
+			Play("tap versus_Button", "wait 5", "tap hostButton", "wait 1");
 			Assert.True(NetServer.Instance.IsHosting);
 
 			ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\"") { RedirectStandardInput = true, UseShellExecute = false };
@@ -60,7 +54,7 @@ public class VersusTests : GameTest
 			Assert.NotEqual(0, versus.playerList.GetElementAt<GUIElement_HubNetLobbyPlayer>(1).PlayerUID);
 			Assert.False(versus.goButton.IsDisabled);
 
-			Run("tap goButton");
+			Play("tap goButton");
 			Assert.True(RunBothUntil(other, () => GUIScreenManager.CurrentScreen is GUIScreen_Game && blackboard.Players.All(p => p.state == BlackboardPlayer.State.Playing)));
 			Assert.True(RunBothUntil(other, () => GUIScreenManager.CurrentScreen is GUIScreen_GameNetPodium));
 			Assert.Contains(blackboard.Players, p => p.placement == 1 && p.points >= ((Mission_Multiplayer)Mission.Instance).pointsToWin);
