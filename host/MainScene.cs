@@ -44,11 +44,17 @@ public static class MainScene
 	static readonly string[] Missions = {
 		"main Mission_Escape Mission_Main_PenguinPeaks location_penguin_peaks 0 0", "main Mission_Escape Mission_Main_JurassicLark location_jurassic_lark 5000 0",
 		"credits Mission_Credits Mission_Special_Credits location_penguin_peaks 0 0", "multiplayer Mission_MultiplayerPointRush Mission_Multiplayer_PointRush location_penguin_peaks 0 0",
+		"multiplayer Mission_MultiplayerChallengeAttack Mission_Multiplayer_ChallengeAttack location_penguin_peaks 0 0",
 		"event Mission_Escape Mission_Event_YetiRun location_penguin_peaks 0 0",
 	};
 	// Medals of a main mission: "name score stars"; its challenges: "Type description"
 	static readonly string[] Medals = { "bronze 1000 1", "silver 2500 1", "gold 5000 1" };
 	static readonly string[] Challenges = { "Challenge_Distance CHALLENGE_DISTANCE", "Challenge_Backflip CHALLENGE_BACKFLIP" };
+	// The challenges a versus mission deals out, in order: "mission Type description startTime activeDuration failOnComplete"
+	static readonly string[] VersusChallenges = {
+		"Mission_Multiplayer_ChallengeAttack Challenge_Distance CHALLENGE_DISTANCE 5 25 false", "Mission_Multiplayer_ChallengeAttack Challenge_Backflip CHALLENGE_BACKFLIP 0 15 false",
+		"Mission_Multiplayer_ChallengeAttack Challenge_Die CHALLENGE_NO_CRASH 0 15 true",
+	};
 	static readonly string[] Ranks = { "RANK_1 3", "RANK_2 4", "RANK_3 5", "RANK_4 6" };
 	// The coins completing a rank gives: "rank coins"
 	static readonly string[] RankRewards = { "RANK_1 500", "RANK_2 1000", "RANK_3 1500" };
@@ -104,6 +110,14 @@ public static class MainScene
 		"MISSION_MAIN_PENGUINPEAKS|Penguin Peaks|企鹅峰", "MISSION_MAIN_JURASSICLARK|Jurassic Lark|侏罗纪之旅",
 		"Beyond_Player|Beyond {0} of players|超越了{0}的玩家", "GAME_DEAD_NORMAL_SCORE|{0} points to beat your best|再得{0}分就破纪录", "YODO1_BUY_CONFIRM_DES|Buy {1} for {0}?|花{0}购买{1}？",
 		"CHALLENGE_DISTANCE|Ski {0} metres in one run|一次滑行{0}米", "CHALLENGE_BACKFLIP|Land {0} backflips|完成{0}个后空翻",
+		"CHALLENGE_NO_CRASH|Don't crash|不要摔倒", "MP_GAME_CODE|Game code: |游戏代码：",
+		"MISSION_MULTIPLAYER_POINTRUSH|Point Rush|积分冲刺", "MISSION_MULTIPLAYER_POINTRUSH_DESCRIPTION|Collect points on the way down: the first to the target wins|沿途收集积分，先达到目标者获胜",
+		"MISSION_MULTIPLAYER_CHALLENGEATTACK|Challenge Attack|挑战突袭", "MISSION_MULTIPLAYER_CHALLENGEATTACK_DESCRIPTION|Beat the others to each challenge: the most points win|抢先完成每个挑战，得分最多者获胜",
+		"MP_NOT_ENOUGH_PLAYERS|Waiting for more players|等待更多玩家", "MP_NOT_ALL_READY|Not everyone is ready|还有玩家没有准备好",
+		"MP_MISSION_IS_LOCKED|Unlock {0} to play|解锁{0}后才能玩", "MP_UNLOCK_TO_PLAY|Unlock {0} to play|解锁{0}后才能玩", "MP_COULD_NOT_DETECT_WIFI_SSID|No Wi-Fi network found|未检测到Wi-Fi网络",
+		"MP_ERROR_CANNOT_HOST|This device cannot host a game|此设备无法创建游戏", "MP_POKE_SELF|Stop poking yourself, {0}!|{0}，别戳自己了！", "MP_POKE_PLAYER|Hey {0}, let's go!|{0}，快开始吧！",
+		"MP_DISCONNECTED_TITLE|Disconnected|连接已断开", "MP_DISCONNECTED_UNKNOWN|The game was lost|游戏已断开", "MP_DISCONNECTED_SERVERSHUTDOWN|The host ended the game|主机结束了游戏",
+		"MP_DISCONNECTED_SERVERFULL|The game is full|游戏人数已满", "MP_DISCONNECTED_CONNECTIONFAILED|Could not join the game|无法加入游戏", "MP_DISCONNECTED_CONNECTIONLOST|The connection was lost|连接已丢失",
 		"TOKEN_PACK_1_DESCRIPTION|{0} tokens|{0}个代币", "TOKEN_PACK_2_DESCRIPTION|{0} tokens|{0}个代币", "RELIVE_DESCRIPTION|{0} tokens|{0}个代币",
 		"COIN_PACK_1_DESCRIPTION|{0} coins|{0}个金币", "COIN_PACK_2_DESCRIPTION|{0} coins|{0}个金币", "REDEMPTION_DESCRIPTION|{0} coins|{0}个金币",
 		"FRESH_GIFT_DESCRIPTION|{0} tokens|{0}个代币", "DAILY_GIFT_DESCRIPTION|{0} tokens|{0}个代币", "NOBILITY_GIFT_DESCRIPTION|{0} tokens|{0}个代币",
@@ -430,13 +444,23 @@ public static class MainScene
 			else
 			{
 				Mission_Multiplayer versus = (Mission_Multiplayer)mission;
+				missions.multiplayerMissions.Add(versus);
+				foreach (string[] c in VersusChallenges.Select(c => c.Split(' ')).Where(c => c[0] == mission.name))
+				{
+					Challenge challenge = (Challenge)Child(TypeNamed(c[1]), mission.name + "_" + c[1], s_prefabs.transform);
+					challenge.description = c[2];
+					challenge.multiplayerRequirements = new Challenge.MultiplayerRequirements { startTime = float.Parse(c[3]), activeDuration = float.Parse(c[4]), failOnComplete = bool.Parse(c[5]) };
+					mission.challenges.Add(challenge);
+				}
+				// only the point rush scores points collected on the way
+				if (!(versus is Mission_MultiplayerPointRush))
+					continue;
 				versus.pointsToWin = PointsToWin;
 				CollectableChain chain = (CollectableChain)Child(typeof(CollectableChain), "chain_points", s_prefabs.transform);
 				float slope = (Ground[1].y - Ground[0].y) / (Ground[1].x - Ground[0].x);
 				for (int i = 0; i < PointChainLength; i++)
 					Child(typeof(Collectable_Point), "point" + i, chain.transform).transform.localPosition = new Vector3(i, i * slope + 0.5f, 0f);
 				versus.collectableChains = new List<CollectableChain> { chain };
-				missions.multiplayerMissions.Add(versus);
 			}
 			foreach (string[] m in StartingMounts.Select(m => m.Split(' ')).Where(m => m[0] == mission.name))
 			{
