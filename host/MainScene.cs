@@ -26,11 +26,11 @@ public static class MainScene
 
 	// Items by set: "set Type name icon coinCost tokenCost [id:productId] [req:requiredItem] [give:rewardItem,...] [field=number]"; the first of a set is its default
 	static readonly string[] Items = {
-		"avatar Item avatar_yeti gui_item_avatar_yeti 0 0 req:costume_yeti", "avatar Item avatar_male gui_item_avatar_male 0 0 req:costume_male", "avatar Item avatar_female gui_item_avatar_female 0 0 req:costume_female",
+		"avatar Item avatar_male gui_item_avatar_male 0 0 req:costume_male", "avatar Item avatar_yeti gui_item_avatar_yeti 0 0 req:costume_yeti", "avatar Item avatar_female gui_item_avatar_female 0 0 req:costume_female",
 		"costume Item_Costume costume_male gui_item_costume_male 0 0", "costume Item_Costume costume_female gui_item_costume_female 0 0", "costume Item_Costume costume_yeti gui_item_costume_yeti 2000 0",
 		"equipment Item_Equipment equipment_skis gui_item_skis 0 0", "equipment Item_Equipment equipment_snowboard gui_item_snowboard 0 0", "equipment Item_Equipment equipment_sled gui_item_sled 0 20",
 		"vehicle Item_Equipment vehicle_snowmobile gui_item_snowmobile 0 0", "vehicle Item_Equipment vehicle_buggy gui_item_buggy 5000 0",
-		"booster Item_CoinMagnet booster_magnet gui_item_magnet 500 0", "booster Item_SuperBlueBoost booster_blue gui_item_blue_boost 1000 0",
+		"booster Item_CoinMagnet Item_Booster_CoinMagnet gui_item_magnet 500 0", "booster Item_SuperBlueBoost Item_Booster_SuperBlueBoost gui_item_blue_boost 1000 0",
 		"product Item_TokenPack token_pack_1 gui_item_tokens_1 0 0 id:product_token_1", "product Item_TokenPack token_pack_2 gui_item_tokens_2 0 0 id:product_token_2",
 		"product Item_CoinPack coin_pack_1 gui_item_coins_1 0 0 id:product_coin_1", "product Item_CoinPack coin_pack_2 gui_item_coins_2 0 0 id:product_coin_2",
 		"product Item_TokenPack relive gui_item_relive 0 0 id:product_relive tokenCount=0", "product Item_CoinPack redemption gui_item_redemption 0 0 id:product_redemption",
@@ -43,6 +43,7 @@ public static class MainScene
 	// Missions: "list Type name location coinCost tokenCost"; main ones get medals and challenges
 	static readonly string[] Missions = {
 		"main Mission_Escape Mission_Main_PenguinPeaks location_penguin_peaks 0 0", "main Mission_Escape Mission_Main_JurassicLark location_jurassic_lark 5000 0",
+		"main Mission_Escape Mission_Main_TwisterCanyon location_twister_canyon 10000 0",
 		"credits Mission_Credits Mission_Special_Credits location_penguin_peaks 0 0", "multiplayer Mission_MultiplayerPointRush Mission_Multiplayer_PointRush location_penguin_peaks 0 0",
 		"event Mission_Escape Mission_Event_YetiRun location_penguin_peaks 0 0",
 	};
@@ -53,8 +54,8 @@ public static class MainScene
 	// The coins completing a rank gives: "rank coins"
 	static readonly string[] RankRewards = { "RANK_1 500", "RANK_2 1000", "RANK_3 1500" };
 	// Starting mounts besides a main mission's first: "mission name startingMountName requiredStars"; main missions' starting boosters
-	static readonly string[] StartingMounts = { "Mission_Main_JurassicLark mount_sled sled 2", "Mission_Special_Credits mount_none none 0" };
-	static readonly string[] StartingBoosters = { "Mission_Main_JurassicLark booster_magnet booster_blue" };
+	static readonly string[] StartingMounts = { "Mission_Main_JurassicLark mount_sled sled 2", "Mission_Main_TwisterCanyon mount_sled sled 4", "Mission_Special_Credits mount_none none 0" };
+	static readonly string[] StartingBoosters = { "Mission_Main_JurassicLark Item_Booster_CoinMagnet Item_Booster_SuperBlueBoost", "Mission_Main_TwisterCanyon Item_Booster_CoinMagnet Item_Booster_SuperBlueBoost" };
 	// A main mission's chain of coins: where each coin lies from the chain's ground point, along the ground's slope
 	static readonly Vector2[] Coins = { new Vector2(0f, 0.7f), new Vector2(3f, -0.2f), new Vector2(6f, -1.1f), new Vector2(9f, -2f), new Vector2(12f, -2.9f) };
 	// The players' tricks, one a swipe direction: "direction animation"; the stunts that score: "Type"
@@ -81,13 +82,16 @@ public static class MainScene
 	static readonly string[] ScreenPieces = {
 		"GUIScreen_Hub GUIPiece_Hub GUIPiece_HubCoinCount GUIPiece_HubTokenCount",
 		"GUIScreen_Game GUIPiece_GameScore GUIPiece_GameDistance GUIPiece_GameCoinCount GUIPiece_GameNotification GUIPiece_GameChallengeList GUIPiece_GameProp",
+		"GUIScreen_HubSupport GUIPiece_HubCoinCount GUIPiece_HubTokenCount",
 	};
 	// Shop tabs: "icon itemSet..."
 	static readonly string[] ShopTabs = { "gui_tab_costumes costume avatar", "gui_tab_equipment equipment vehicle", "gui_tab_boosters booster", "gui_tab_products product" };
 	// Nodes of the map model: "name [component]", and camera_ and location_ nodes for each main mission
 	static readonly string[] MapNodes = { "camera", "camera_none", "camera_offset Camera", "camera_intro" };
 	static readonly string[] SupportCategories = { "bug SUPPORT_BUG", "purchase SUPPORT_PURCHASE", "other SUPPORT_OTHER" };
-	static readonly string[] HubScreens = { "GUIScreen_HubShop", "GUIScreen_HubProfile", "GUIScreen_HubPhotos", "GUIScreen_HubSettings", "GUIScreen_HubNews", "GUIScreen_HubSupport", "GUIScreen_HubVersus" };
+	static readonly string[] HubScreens = { "GUIScreen_HubShop", "GUIScreen_HubProfile", "GUIScreen_HubPhotos", "GUIScreen_HubSettings", "GUIScreen_HubNews", "GUIScreen_HubVersus" };
+	// Labels of a fixed term, which the settings refresh on a language change: "owner name term" (the support screen has its own title)
+	static readonly string[] TermLabels = { "GUIScreen_HubSupport titleLabel SUPPORT_TITLE" };
 	static readonly string[] Backgrounds = { "overlay", "map", "shop", "profile", "photos", "news", "settings", "versus" };
 	// Languages with font settings
 	static readonly string[] Languages = { "English", "Chinese (PRC)" };
@@ -101,7 +105,8 @@ public static class MainScene
 		"TITLE_EXIT|Exit|退出", "TITLE_ABOUT|About|关于", "TITLE_SHOP|Shop|商店", "TITLE_VERSUS|Versus|对战", "TITLE_MOREGAME_ANDROID|More games|更多游戏",
 		"Gift_QGiftBag|Gift bag|礼包", "Gift_LuxuryGiftBag|Luxury gift bag|豪华礼包",
 		"TUTORIAL_JUMP|Tap to jump|点击跳跃", "TUTORIAL_FLIP|Hold to flip|按住翻转", "TUTORIAL_AVALANCHE|Outrun the avalanche|躲开雪崩",
-		"MISSION_MAIN_PENGUINPEAKS|Penguin Peaks|企鹅峰", "MISSION_MAIN_JURASSICLARK|Jurassic Lark|侏罗纪之旅",
+		"MISSION_MAIN_PENGUINPEAKS|Penguin Peaks|企鹅峰", "MISSION_MAIN_JURASSICLARK|Jurassic Lark|侏罗纪之旅", "MISSION_MAIN_TWISTERCANYON|Twister Canyon|旋风峡谷",
+		"COSTUME_MALE|Ski Boy|滑雪男孩", "COSTUME_FEMALE|Ski Girl|滑雪女孩", "COSTUME_YETI|Yeti|雪怪", "ERROR_CODE|Error: {0}|错误：{0}", "SUPPORT_TITLE|Support|客服",
 		"Beyond_Player|Beyond {0} of players|超越了{0}的玩家", "GAME_DEAD_NORMAL_SCORE|{0} points to beat your best|再得{0}分就破纪录", "YODO1_BUY_CONFIRM_DES|Buy {1} for {0}?|花{0}购买{1}？",
 		"CHALLENGE_DISTANCE|Ski {0} metres in one run|一次滑行{0}米", "CHALLENGE_BACKFLIP|Land {0} backflips|完成{0}个后空翻",
 		"TOKEN_PACK_1_DESCRIPTION|{0} tokens|{0}个代币", "TOKEN_PACK_2_DESCRIPTION|{0} tokens|{0}个代币", "RELIVE_DESCRIPTION|{0} tokens|{0}个代币",
@@ -499,7 +504,12 @@ public static class MainScene
 			return button;
 		}).ToArray();
 		Get<GUIScreen_HubSettings>().languageSettingsTab = new GUIScreen_HubSettings.LanguageSettingsTab { languageButtons = Languages.Select(l => new GUIScreen_HubSettings.LanguageButtonData {
-			languageName = l, languageButton = (GUIButton)Child(typeof(GUIButton), l.Split(' ')[0] + "Button", Get<GUIScreen_HubSettings>().transform) }).ToArray() };
+			languageName = l, languageButton = (GUIButton)Child(typeof(GUIButton), l.Split(' ')[0] + "Button", Get<GUIScreen_HubSettings>().transform) }).ToArray(),
+			refreshOnLanguageChanged = TermLabels.Select(l => l.Split(' ')).Select(l => {
+				Localize text = Child(typeof(UILabel), l[1], s_made.First(c => c.name == l[0]).transform).gameObject.AddComponent<Localize>();
+				text.Term = l[2];
+				return text;
+			}).ToArray() };
 		Get<GUIScreen_HubPhotos>().shareTextArray = ShareTexts;
 		Get<GUIScreenManager>().firstScreen = Get<GUIScreen_Launcher>();
 		// a poke in the versus lobby says one of these over the player who poked ({0} names the one poked)

@@ -55,7 +55,7 @@ public class StoreTests : GameTest
 			Play("tap tokenBuyButton", "wait 8");
 			Assert.Equal("equipment_sled", Equipped("equipment"));
 			Assert.Equal(10, SaveGameManager.Tokens);
-			Select("booster_magnet");
+			Select("Item_Booster_CoinMagnet");
 			Play("tap buyButton", "wait 1");
 			Assert.Equal(500, SaveGameManager.Coins);
 			Play("back", "wait 5");
@@ -67,7 +67,7 @@ public class StoreTests : GameTest
 			Assert.Equal("equipment_sled", Equipped("equipment"));
 			Assert.Equal(500, SaveGameManager.Coins);
 			// an owned booster keeps its price
-			Assert.Equal(500, ItemManager.Instance.itemSets.SelectMany(s => s.items).First(i => i.name == "booster_magnet").CurrentCost);
+			Assert.Equal(500, ItemManager.Instance.itemSets.SelectMany(s => s.items).First(i => i.name == "Item_Booster_CoinMagnet").CurrentCost);
 		}
 		finally
 		{
@@ -187,8 +187,10 @@ public class StoreTests : GameTest
 			Play("tap button", "wait 5", "tap continueButton", "wait 3", "tap rightButton", "wait 3", "tap goButton", "wait 8");
 			GUIElementList boosters = GUIPiece.Get<GUIPiece_GameProp>().boosterList;
 			GUIPiece_Tip tip = GUIPiece.Get<GUIPiece_Tip>();
+			// the run offers the blue boost and never the magnet
+			Assert.Equal(1, boosters.ElementCount);
 			// short of coins for the blue boost: the store is offered, refuses, and the run waits for a tap
-			UICamera.Tap(boosters.GetElementAt<GUIElement_GameBooster>(1).button.gameObject);
+			UICamera.Tap(boosters.GetElementAt<GUIElement_GameBooster>(0).button.gameObject);
 			Play("wait 1", "tap Buy", "wait 1", "tap SureButton", "wait 3");
 			Assert.Equal("DES_TOKEN_BUY_FAILED", tip.desLabel.text);
 			Assert.True(tip.IsShown);
@@ -196,15 +198,16 @@ public class StoreTests : GameTest
 			Play("tap doButton", "wait 1");
 			Assert.Equal(1f, Time.timeScale);
 			Assert.True(Mission.Instance.IsRunningOrStopped);
-			// the magnet is bought with coins, then used
+			// with coins enough, the blue boost is bought, then used
+			SaveGameManager.AddCoins(500);
 			UICamera.Tap(boosters.GetElementAt<GUIElement_GameBooster>(0).button.gameObject);
 			Play("wait 1", "tap Buy", "wait 1");
 			Assert.Equal(100, SaveGameManager.Coins);
-			Assert.Equal(1, SaveGameManager.GetItem("booster_magnet").Count);
+			Assert.Equal(1, SaveGameManager.GetItem("Item_Booster_SuperBlueBoost").Count);
 			UICamera.Tap(boosters.GetElementAt<GUIElement_GameBooster>(0).button.gameObject);
 			Play("wait 1");
-			Assert.Equal(0, SaveGameManager.GetItem("booster_magnet").Count);
-			Assert.Equal("booster_magnet(Clone)", Item_Booster.Instance.name);
+			Assert.Equal(0, SaveGameManager.GetItem("Item_Booster_SuperBlueBoost").Count);
+			Assert.Equal("Item_Booster_SuperBlueBoost(Clone)", Item_Booster.Instance.name);
 		}
 		finally
 		{

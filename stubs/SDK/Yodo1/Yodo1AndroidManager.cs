@@ -19,9 +19,6 @@ public class Yodo1AndroidManager
 	// Only a test sets this: payments then succeed instead of failing
 	public static bool TestAnswerPaid;
 
-	// The billing service's price text per product id
-	public Dictionary<string, string> prices = new Dictionary<string, string>();
-
 	// What the ad network grants for a watched video
 	public static int videoAwards = 50;
 
@@ -41,11 +38,10 @@ public class Yodo1AndroidManager
 		});
 	}
 
-	// Empty when the billing service knows no price for the product
+	// The billing service's price of the product, in yuan, from the settings ("price_" and its id); empty when it knows none
 	public string GetPrice(string productId)
 	{
-		string price;
-		return prices.TryGetValue(productId, out price) ? price : string.Empty;
+		return GetOnlineParams("price_" + productId);
 	}
 
 	// The publisher's remote settings, read from online-settings.txt beside the program: "key = value" lines
