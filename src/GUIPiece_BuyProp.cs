@@ -90,7 +90,7 @@ public class GUIPiece_BuyProp : GUIPiece
 
     public override bool OnBack()
     {
-        Hide();
+        CloseClick(Close);
         return true;
     }
 

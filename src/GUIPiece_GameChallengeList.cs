@@ -34,7 +34,7 @@ public class GUIPiece_GameChallengeList : GUIPiece
 	{
 		base.OnShowing();
 
-		m_challenges = Mission.Instance.GenerateChallengeList();
+		m_challenges = Mission.Instance.LiveChallenges;
 		m_completionRatios = m_challenges.ConvertAll(c => c.CompletionRatio);
 
 		challengeList.ClearElements();

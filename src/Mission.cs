@@ -401,6 +401,9 @@ public abstract class Mission : Item
     return new List<Challenge>();
   }
 
+  // The challenges that count during the run
+  public virtual List<Challenge> LiveChallenges { get { return GenerateChallengeList(); } }
+
   public override void LoadAssets()
   {
     // Loads happen inside a scope named after this mission so they are grouped under it. Booster
@@ -535,6 +538,7 @@ public abstract class Mission : Item
     Yodo1SDKManager.EventWithJson("RELIVE_COUNT", GetSecondchanceCost().ToString());
     // Cost is read from the count before the increment below, so the first token revive costs 10.
     SaveGameManager.RemoveTokens(GetSecondchanceCost());
+    GUIPiece.Get<GUIPiece_GameCoinCount>().SetTokenCount(SaveGameManager.Tokens + m_pendingTokenCount);
     secondChanceBooster.FreeUse();
 
    

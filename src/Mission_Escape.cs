@@ -39,6 +39,9 @@ public class Mission_Escape : Mission_Singleplayer
 		return list;
 	}
 
+	// The copies made at the start, which count during the run
+	public override List<Challenge> LiveChallenges { get { return new List<Challenge>(m_challengeInstances); } }
+
 	protected override void OnStartMission()
 	{
 		base.OnStartMission();

@@ -41,4 +41,27 @@ public class RunTests : GameTest
 			MainScene.Shutdown();
 		}
 	}
+
+	[Fact]
+	public void BackOnTheRunsBuyPanelClosesItAndTheRunGoesOn()
+	{
+		MainScene.Build();
+		try
+		{
+			Play(Intro);
+			SaveGameManager.AddRewardItem("Mission_Main_JurassicLark", 1, string.Empty);
+			Play("tap notNowButton", "back", "wait 3", "tap button", "wait 5", "tap continueButton", "wait 4", "tap rightButton", "wait 3", "tap goButton", "wait 8");
+			// the blue boost, none held: its buy panel stops the run; back closes it and the run goes on
+			Play("tap boosterList/elementPrefab(Clone)/button", "wait 1");
+			Assert.True(GUIPiece.Get<GUIPiece_BuyProp>().IsShowing);
+			int distance = Mission.Instance.CurrentDistance;
+			Play("back", "wait 2");
+			Assert.False(GUIPiece.Get<GUIPiece_BuyProp>().IsShowing);
+			Assert.True(Mission.Instance.CurrentDistance > distance + 10);
+		}
+		finally
+		{
+			MainScene.Shutdown();
+		}
+	}
 }
