@@ -80,7 +80,8 @@ public static class MainScene
 	// The pieces each screen shows while open: "screen piece..."
 	static readonly string[] ScreenPieces = {
 		"GUIScreen_Hub GUIPiece_Hub GUIPiece_HubCoinCount GUIPiece_HubTokenCount",
-		"GUIScreen_Game GUIPiece_GameScore GUIPiece_GameDistance GUIPiece_GameCoinCount GUIPiece_GameNotification GUIPiece_GameChallengeList GUIPiece_GameProp",
+		"GUIScreen_Game GUIPiece_GameScore GUIPiece_GameDistance GUIPiece_GameCoinCount GUIPiece_GameNotification GUIPiece_GameChallengeList GUIPiece_GameProp GUIPiece_GamePauseToggle",
+		"GUIScreen_GameOver GUIPiece_GameCoinCount",
 	};
 	// Shop tabs: "icon itemSet..."
 	static readonly string[] ShopTabs = { "gui_tab_costumes costume avatar", "gui_tab_equipment equipment vehicle", "gui_tab_boosters booster", "gui_tab_products product" };
