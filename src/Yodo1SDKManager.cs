@@ -24,6 +24,7 @@ public class Yodo1SDKManager : MonoBehaviour
     { 
         if (SaveGameManager.RemoveAd)
             return;
+        Yodo1AndroidManager.ShowInterstitialAd();
     }
 
     /// <summary>

@@ -25,11 +25,12 @@ public class Yodo1AndroidManager
 	// What the ad network grants for a watched video
 	public static int videoAwards = 50;
 
-	// Last analytics event sent, last share (image, text and, for a post, its network), and how many times each dialog was opened
+	// Last analytics event sent, last share (image, text and, for a post, its network), and how many times each dialog or interstitial was shown
 	public static string lastEvent;
 	public static string[] lastShare;
 	public static int exitGameShown;
 	public static int moreGameShown;
+	public static int interstitialShown;
 
 	// No billing service takes the payment, so it fails unless a test said otherwise; the store answers on the next frame
 	public static void Pay(string productId)
@@ -86,6 +87,12 @@ public class Yodo1AndroidManager
 	public static void ShowAdVideo(Yodo1Manager.Callback callback)
 	{
 		EngineLoop.NextFrame(() => callback("{\"finished\":1,\"awards\":" + videoAwards + "}"));
+	}
+
+	// The ad network always has an interstitial; it shows at once and each showing is recorded
+	public static void ShowInterstitialAd()
+	{
+		interstitialShown++;
 	}
 
 	// A post to a social network is recorded and answered on the next frame as posted
