@@ -87,7 +87,8 @@ public static class MainScene
 	// The pieces each screen shows while open: "screen piece..."
 	static readonly string[] ScreenPieces = {
 		"GUIScreen_Hub GUIPiece_Hub GUIPiece_HubCoinCount GUIPiece_HubTokenCount",
-		"GUIScreen_Game GUIPiece_GameScore GUIPiece_GameDistance GUIPiece_GameCoinCount GUIPiece_GameNotification GUIPiece_GameChallengeList GUIPiece_GameProp",
+		"GUIScreen_Game GUIPiece_GameScore GUIPiece_GameDistance GUIPiece_GameCoinCount GUIPiece_GameNotification GUIPiece_GameChallengeList GUIPiece_GameProp GUIPiece_GamePauseToggle",
+		"GUIScreen_GameOver GUIPiece_GameCoinCount",
 		"GUIScreen_HubSupport GUIPiece_HubCoinCount GUIPiece_HubTokenCount",
 	};
 	// Shop tabs: "icon itemSet..."

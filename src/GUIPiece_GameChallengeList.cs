@@ -34,7 +34,8 @@ public class GUIPiece_GameChallengeList : GUIPiece
 	{
 		base.OnShowing();
 
-		m_challenges = Mission.Instance.GenerateChallengeList();
+		// the live challenges, which the mission makes under itself
+		m_challenges = new List<Challenge>(Mission.Instance.GetComponentsInChildren<Challenge>());
 		m_completionRatios = m_challenges.ConvertAll(c => c.CompletionRatio);
 
 		challengeList.ClearElements();

@@ -535,6 +535,7 @@ public abstract class Mission : Item
     Yodo1SDKManager.EventWithJson("RELIVE_COUNT", GetSecondchanceCost().ToString());
     // Cost is read from the count before the increment below, so the first token revive costs 10.
     SaveGameManager.RemoveTokens(GetSecondchanceCost());
+    GUIPiece.Get<GUIPiece_GameCoinCount>().SetTokenCount(SaveGameManager.Tokens + m_pendingTokenCount);
     secondChanceBooster.FreeUse();
 
    
