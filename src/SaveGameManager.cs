@@ -532,24 +532,24 @@ public class SaveGameManager : MonoBehaviour {
 		//	If re-upload is required, do it
 		if (uploadRequired) {
 			UploadSaveGame();
+		}
+		
+		//	Reload ranks
+		Singleton<RankManager>.Instance.Load();
+		
+		//	Reload items (only if already loaded, that is, not Title_Load)
+		if (ItemManager.Instance.IsLoaded) {
+			ItemManager.Instance.Load(false);
 			
-			//	Reload ranks
-			Singleton<RankManager>.Instance.Load();
-			
-			//	Reload items (only if already loaded, that is, not Title_Load)
-			if (ItemManager.Instance.IsLoaded) {
-				ItemManager.Instance.Load(false);
-				
-				//	Reload missions (unless we're currently running a mission)
-				if (Mission.Instance.IsRunningOrStopped == false) {
-					Singleton<MissionManager>.Instance.Load();
-				}
+			//	Reload missions (unless we're currently running a mission)
+			if (Mission.Instance.IsRunningOrStopped == false) {
+				Singleton<MissionManager>.Instance.Load();
 			}
-			
-			//	Raise event
-			if (Synchronised != null) {
-				Synchronised();
-			}
+		}
+		
+		//	Raise event
+		if (Synchronised != null) {
+			Synchronised();
 		}
 	}
 	
