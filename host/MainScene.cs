@@ -4,6 +4,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using I2.Loc;
@@ -188,7 +189,8 @@ public static class MainScene
 		// The server stand-in, unless a setting points OnlineClient elsewhere
 		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("ONLINE_SERVER_URL")))
 		{
-			s_server = new GameServer();
+			// its records kept in the data folder across starts
+			s_server = new GameServer() { RecordsPath = Path.Combine(Application.persistentDataPath, "GameServer.json") };
 			s_server.News.Add(new GameServer.NewsItem { Id = "1", Posted = DateTime.UtcNow.AddDays(-1), Title = "Welcome", Message = "The slopes are open." });
 			s_server.News.Add(new GameServer.NewsItem { Id = "2", Posted = DateTime.UtcNow, Title = "New costume", Message = "A yeti costume is in the shop." });
 			s_server.News.Add(new GameServer.NewsItem { Id = "3", Posted = DateTime.UtcNow, Title = "Versus", Message = "Tokens to play versus.", LinkName = "CLAIM", LinkUrl = "gift://welcome_tokens/tokens/5" });

@@ -401,8 +401,9 @@ public class OnlineManager : MonoBehaviour
             {
                 // A restarted current task goes back to Waiting and is started again here on a
                 // later frame.
+                // The login waits out the block instead, so it is tried again after it.
                 case OnlineTaskStatus.Waiting:
-                    if (requestsBlocked)
+                    if (requestsBlocked && m_currentTask != m_loginTask)
                     {
                         m_currentTask.Abort(OnlineClient.Result.ServerBlocked);
                     }

@@ -574,11 +574,11 @@ public class OnlineTask_Login : OnlineTask {
 		}
 	}
 
-	// A failed login is tried again: soon after a network failure, later after a server error
+	// A failed login is tried again: soon after a network failure, later after a server error, and not before the block it caused ends
 	protected override void DoHandleRequestError() {
 		OnlineManager.Instance.HandleRequestError(this);
 		bool networkError = LastResult >= OnlineClient.Result.DNSError && LastResult <= OnlineClient.Result.OtherWebException;
-		TimeToLogin = Time.realtimeSinceStartup + (networkError ? NetworkReconnectMinInterval : ErrorReconnectMinInterval);
+		TimeToLogin = Time.realtimeSinceStartup + Mathf.Max(networkError ? NetworkReconnectMinInterval : ErrorReconnectMinInterval, OnlineManager.Instance.BlockRequestsTimeRemaining);
 		Restart();
 	}
 	

@@ -1,7 +1,8 @@
-// Stands in for the game's online server: an HTTP server on loopback that answers the online tasks from what it holds in memory.
+// Stands in for the game's online server: an HTTP server on loopback that answers the online tasks from what it holds, kept in a file when given one.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -15,11 +16,14 @@ using System.Threading;
 /// </summary>
 public partial class GameServer
 {
-	// Given by the host: news and events (times in UTC), maintenance mode, seconds GETs may be cached
+	// Given by the host: news and events (times in UTC), maintenance mode, a failing server (500 to all but the status), seconds GETs may be cached
 	public List<NewsItem> News = new List<NewsItem>();
 	public List<Event> Events = new List<Event>();
 	public bool Maintenance;
+	public bool Failing;
 	public int CacheSeconds = 60;
+	// The file that keeps what the game made or sent across starts: read at Start, written after each request; none when null
+	public string RecordsPath;
 
 	// Made or sent by the game
 	public List<Player> Players = new List<Player>();
@@ -46,6 +50,15 @@ public partial class GameServer
 	// Port 0 takes a free port
 	public void Start(int port)
 	{
+		if (RecordsPath != null && File.Exists(RecordsPath))
+		{
+			Records records = JsonSerializer.Deserialize<Records>(File.ReadAllText(RecordsPath), Records.Options);
+			Players = records.Players;
+			Leaderboards = records.Leaderboards;
+			Tickets = records.Tickets;
+			Ratings = records.Ratings;
+			m_lastId = records.LastId;
+		}
 		if (port == 0)
 		{
 			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
@@ -84,6 +97,10 @@ public partial class GameServer
 			lock (SyncRoot)
 			{
 				Handle(context);
+				if (RecordsPath != null)
+				{
+					File.WriteAllText(RecordsPath, JsonSerializer.Serialize(new Records() { Players = Players, Leaderboards = Leaderboards, Tickets = Tickets, Ratings = Ratings, LastId = m_lastId }, Records.Options));
+				}
 			}
 		}
 	}
@@ -139,6 +156,10 @@ public partial class GameServer
 		if (Maintenance)
 		{
 			throw new Refusal(503, "Maintenance");
+		}
+		if (Failing)
+		{
+			throw new Refusal(500, "ServerError");
 		}
 		switch (path)
 		{

@@ -1,7 +1,8 @@
-// Stands in for the game server's records: players, their saves and linked accounts, scores, news, events, tickets and ratings.
+// Stands in for the game server's records: players, their saves and linked accounts, scores, news, events, tickets and ratings, and the file that keeps them.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Text.Json;
 
 public partial class GameServer
 {
@@ -132,5 +133,16 @@ public partial class GameServer
 		public string PlayerId;
 		public string MissionId;
 		public int Value;
+	}
+
+	// What the records file keeps
+	class Records
+	{
+		public static readonly JsonSerializerOptions Options = new JsonSerializerOptions() { IncludeFields = true };
+		public List<Player> Players;
+		public Dictionary<string, Leaderboard> Leaderboards;
+		public List<Ticket> Tickets;
+		public List<Rating> Ratings;
+		public int LastId;
 	}
 }

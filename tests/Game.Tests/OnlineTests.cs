@@ -19,6 +19,16 @@ public class OnlineTests : GameTest
 		MainScene.Build();
 	}
 
+	// The mission's global board as the game loads it
+	static OnlineLeaderboard GlobalBoard(string mission)
+	{
+		OnlineLeaderboard board = null;
+		LeaderboardGroup group = LeaderboardManager.Instance.GetLeaderboardGroup(mission);
+		group.GlobalLeaderboardLoaded += (b, best, rank, result) => board = b;
+		group.LoadLeaderboard(LeaderboardScope.Global);
+		return board;
+	}
+
 	void Run(Action test)
 	{
 		m_server.Start(0);
@@ -115,6 +125,60 @@ public class OnlineTests : GameTest
 	}
 
 	[Fact]
+	public void AfterAServerErrorTheLoginIsTriedAgainOnceTheBlockEnds()
+	{
+		Run(() =>
+		{
+			m_server.Maintenance = true;
+			Start(m_server.Url, "device");
+			List<OnlineClient.Result> failures = new List<OnlineClient.Result>();
+			OnlineManager.Instance.LoginFailed += failures.Add;
+			Play(Intro);
+			Play("tap notNowButton", "back", "wait 3");
+			Assert.Equal(new[] { OnlineClient.Result.Maintenance }, failures);
+			Assert.False(OnlineManager.Instance.IsLoggedIn);
+
+			// the block (60 s) ends: the login, then the save and the profile
+			m_server.Maintenance = false;
+			Play("wait 20");
+			Assert.True(OnlineManager.Instance.IsLoggedIn);
+			Assert.NotNull(m_server.Players[0].Save);
+			Assert.Equal(RankManager.Instance.CurrentRank, m_server.Players[0].Rank);
+		});
+	}
+
+	[Fact]
+	public void AStartWithTheSameDataFolderMeetsTheSameServerAndBoards()
+	{
+		// the host's own server stand-in
+		MainScene.Build();
+		try
+		{
+			Play(Intro);
+			// on to the map: the hub syncs the save and the profile
+			Play("tap notNowButton", "back", "wait 3", "tap button", "wait 5", "back", "wait 3");
+			const string mission = "Mission_Event_YetiRun";
+			SaveGameManager.AddLeaderboardEntry(mission, SaveGameManager.GenerateLeaderboardEntry("yeti", "Sven", 900));
+			string id = OnlineManager.Instance.Player.id;
+
+			// a new start: the same player, with the profile it sent, and its best on the board
+			MainScene.Shutdown();
+			EngineLoop.Reset();
+			MainScene.Build();
+			Play("wait 8");
+			Assert.Equal(id, OnlineManager.Instance.Player.id);
+			Assert.Equal(RankManager.Instance.CurrentRank, OnlineManager.Instance.Player.rank);
+			OnlineLeaderboard board = GlobalBoard(mission);
+			Assert.Equal(1, board.EntryCount);
+			Assert.Equal(900, board.GetEntry(0).Score);
+		}
+		finally
+		{
+			MainScene.Shutdown();
+		}
+	}
+
+	[Fact]
 	public void TheHubAfterARunLoadsTheServersEventsAndNews()
 	{
 		// the host's own server stand-in, with its event
@@ -155,10 +219,7 @@ public class OnlineTests : GameTest
 			SaveGameManager.AddLeaderboardEntry(mission, SaveGameManager.GenerateLeaderboardEntry("yeti", "Sven", 900));
 			Assert.True(((SaveGameLeaderboardEntry)SaveGameManager.GetLeaderboard(mission).GetEntry(0)).IsSubmitted);
 
-			OnlineLeaderboard board = null;
-			LeaderboardGroup group = LeaderboardManager.Instance.GetLeaderboardGroup(mission);
-			group.GlobalLeaderboardLoaded += (b, best, rank, result) => board = b;
-			group.LoadLeaderboard(LeaderboardScope.Global);
+			OnlineLeaderboard board = GlobalBoard(mission);
 			Assert.Equal(2, board.EntryCount);
 			Assert.Equal(5000, board.GetEntry(0).Score);
 			Assert.Equal(OnlineManager.Instance.Player.id, board.GetEntry(1).PlayerId);

@@ -1,7 +1,9 @@
-// Stands in for KTPlay's leaderboards: it keeps each player's best reported score per board and answers the global board from them, best first; the friends board needs a KTPlay sign-in, so it answers that the service is not available.
+// Stands in for KTPlay's leaderboards: it keeps each player's best reported score per board (in a file in the data folder, across starts) and answers the global board from them, best first; the friends board needs a KTPlay sign-in, so it answers that the service is not available.
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.Json;
 using UnityEngine;
 
 // One page of a leaderboard: KTPlayLeaderboard.KTUser entries
@@ -26,8 +28,15 @@ namespace KTPlayLeaderboard
 
 	public static class KTPlayLeaderboard
 	{
-		// Board id -> user id -> that user's best score and details
-		static Dictionary<string, Dictionary<string, KTUser>> s_boards = new Dictionary<string, Dictionary<string, KTUser>>();
+		static readonly JsonSerializerOptions s_json = new JsonSerializerOptions() { IncludeFields = true };
+
+		static string BoardsPath { get { return Path.Combine(Application.persistentDataPath, "KTPlayLeaderboards.json"); } }
+
+		// Board id -> user id -> that user's best score and details, as the file keeps them
+		static Dictionary<string, Dictionary<string, KTUser>> Boards()
+		{
+			return File.Exists(BoardsPath) ? JsonSerializer.Deserialize<Dictionary<string, Dictionary<string, KTUser>>>(File.ReadAllText(BoardsPath), s_json) : new Dictionary<string, Dictionary<string, KTUser>>();
+		}
 
 		public static void FriendsLeaderboard(string leaderboardId, int startIndex, int count, MonoBehaviour obj, Callback callback)
 		{
@@ -39,7 +48,7 @@ namespace KTPlayLeaderboard
 		{
 			Dictionary<string, KTUser> board;
 			KTLeaderboardPaginator page = new KTLeaderboardPaginator();
-			if (s_boards.TryGetValue(leaderboardId, out board))
+			if (Boards().TryGetValue(leaderboardId, out board))
 			{
 				List<KTUser> rows = board.Values.OrderByDescending(u => long.Parse(u.score)).ToList();
 				for (int i = startIndex; i < rows.Count && i < startIndex + count; i++)
@@ -54,15 +63,17 @@ namespace KTPlayLeaderboard
 		// Keeps the score if it is the user's best on that board
 		public static void ReportScore(string leaderboardId, long score, string userId, string nickname, string headerUrl, ReportCallback callback)
 		{
+			Dictionary<string, Dictionary<string, KTUser>> boards = Boards();
 			Dictionary<string, KTUser> board;
-			if (!s_boards.TryGetValue(leaderboardId, out board))
+			if (!boards.TryGetValue(leaderboardId, out board))
 			{
-				board = s_boards[leaderboardId] = new Dictionary<string, KTUser>();
+				board = boards[leaderboardId] = new Dictionary<string, KTUser>();
 			}
 			KTUser user;
 			if (!board.TryGetValue(userId, out user) || long.Parse(user.score) < score)
 			{
 				board[userId] = new KTUser { userId = userId, nickname = nickname, headerUrl = headerUrl, score = score.ToString() };
+				File.WriteAllText(BoardsPath, JsonSerializer.Serialize(boards, s_json));
 			}
 			callback(null);
 		}
