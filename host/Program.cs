@@ -36,7 +36,7 @@ public static class Program
 			EngineLoop.Run(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture));
 			break;
 		case "tap":
-			GameObject tapped = FindActive(words[1]);
+			GameObject tapped = FindActive(words[1], words.Length > 2 ? int.Parse(words[2]) : 0);
 			if (tapped)
 			{
 				UICamera.Tap(tapped);
@@ -76,6 +76,8 @@ public static class Program
 			UIInput input = typed ? typed.GetComponent<UIInput>() : null;
 			if (input)
 			{
+				// the typed text replaces the field's
+				input.value = "";
 				input.Type(words.Length > 2 ? words[2] : "");
 				EngineLoop.Frame();
 			}
@@ -90,17 +92,19 @@ public static class Program
 		case "quit":
 			return false;
 		default:
-			output.WriteLine("commands: wait SECONDS, tap NAME, hold, release, swipe left|right|up|down, back, type NAME TEXT, screen, quit");
+			output.WriteLine("commands: wait SECONDS, tap NAME [N], hold, release, swipe left|right|up|down, back, type NAME TEXT, screen, quit");
 			break;
 		}
 		return true;
 	}
 
-	// The active object of that name, or of that path from a parent ("parent/name"), the last one made first
-	static GameObject FindActive(string path)
+	// The active object of that name, or of that path from a parent ("parent/name"): the nth of them in the order made
+	// (from 1), or with no n the last one made
+	static GameObject FindActive(string path, int n = 0)
 	{
 		string[] names = path.Split('/');
-		return EngineLoop.AllGameObjects.LastOrDefault(g => g.activeInHierarchy && IsAt(g.transform, names, names.Length - 1));
+		GameObject[] found = EngineLoop.AllGameObjects.Where(g => g.activeInHierarchy && IsAt(g.transform, names, names.Length - 1)).ToArray();
+		return n > 0 ? found.ElementAtOrDefault(n - 1) : found.LastOrDefault();
 	}
 
 	static bool IsAt(Transform t, string[] names, int i)
