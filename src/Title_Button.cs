@@ -7,6 +7,8 @@ public class Title_Button : GUIButton {
 	public System.Action<GiftBag.GiftType> actionIndexEvent = null;
 
 	private GiftBag.GiftType type;
+	// The label's term, set again in the current language each time the button shows
+	private string term;
 	public GiftBag.GiftType Type{
 		get{
 			return type;
@@ -15,16 +17,23 @@ public class Title_Button : GUIButton {
 			type = value;
             this.name = "button_" + type;
 			icon.spriteName = "icon_giftbag_"+type;
-			string str = "Gift_" + type;
-			GUIUtils.SetTerm(iconName,str);
+			term = "Gift_" + type;
+			GUIUtils.SetTerm(iconName,term);
 		}
 	}
 	
 	public void Init(string str){
 		this.name = str + "_Button";
-		string str1 = "title_" + str;
-		GUIUtils.SetTerm(iconName,str1.ToUpper());
+		term = ("title_" + str).ToUpper();
+		GUIUtils.SetTerm(iconName,term);
 		icon.spriteName = "icon_" + str;
+	}
+
+	protected override void OnEnable(){
+		base.OnEnable();
+		if(term != null){
+			GUIUtils.SetTerm(iconName,term);
+		}
 	}
 
 	public void OnClick(){	
