@@ -100,8 +100,9 @@ public static class MainScene
 	static readonly string[] Texts = {
 		"TITLE_EXIT|Exit|退出", "TITLE_ABOUT|About|关于", "TITLE_SHOP|Shop|商店", "TITLE_VERSUS|Versus|对战", "TITLE_MOREGAME_ANDROID|More games|更多游戏",
 		"Gift_QGiftBag|Gift bag|礼包", "Gift_LuxuryGiftBag|Luxury gift bag|豪华礼包",
+		"REWARD_VIDEO_SUCCESS|Thanks for watching|感谢观看", "REWARD_VIDEO_FAIL|The video did not finish|视频未看完", "NONE_VIDEO|No video right now|暂时没有视频",
 		"TUTORIAL_JUMP|Tap to jump|点击跳跃", "TUTORIAL_FLIP|Hold to flip|按住翻转", "TUTORIAL_AVALANCHE|Outrun the avalanche|躲开雪崩",
-		"MISSION_MAIN_PENGUINPEAKS|Penguin Peaks|企鹅峰", "MISSION_MAIN_JURASSICLARK|Jurassic Lark|侏罗纪之旅",
+		"MISSION_MAIN_PENGUINPEAKS|Penguin Peaks|企鹅峰", "MISSION_MAIN_JURASSICLARK|Jurassic Lark|侏罗纪之旅", "MISSION_EVENT_YETIRUN|Yeti Run|雪人快跑",
 		"Beyond_Player|Beyond {0} of players|超越了{0}的玩家", "GAME_DEAD_NORMAL_SCORE|{0} points to beat your best|再得{0}分就破纪录", "YODO1_BUY_CONFIRM_DES|Buy {1} for {0}?|花{0}购买{1}？",
 		"CHALLENGE_DISTANCE|Ski {0} metres in one run|一次滑行{0}米", "CHALLENGE_BACKFLIP|Land {0} backflips|完成{0}个后空翻",
 		"TOKEN_PACK_1_DESCRIPTION|{0} tokens|{0}个代币", "TOKEN_PACK_2_DESCRIPTION|{0} tokens|{0}个代币", "RELIVE_DESCRIPTION|{0} tokens|{0}个代币",
@@ -217,8 +218,11 @@ public static class MainScene
 			backflip.backflipRequirements.physicsMaterial = null;
 		// NGUI's camera sits on the UI camera
 		Get<GUIScreenManager>().uiCamera.gameObject.AddComponent<UICamera>();
-		// the support body's change, wired as the scene does
+		// the support body's and the name inputs' changes, wired as the scene does
 		EventDelegate.Add(Get<GUIScreen_HubSupport>().bodyInput.onChange, Get<GUIScreen_HubSupport>().OnBodyChanged);
+		EventDelegate.Add(Get<GUIScreen_HubSettings>().onlineSettingsTab.customPlayerNameInput.onChange, Get<GUIScreen_HubSettings>().OnCustomPlayerNameInputChanged);
+		foreach (GUIPlayerName name in new[] { Get<GUIScreen_GameOver>().playerName, Get<GUIScreen_HubVersus>().playerName })
+			EventDelegate.Add(name.nameInput.onChange, name.OnNameInputModified);
 		// the nodes the map is looked up by
 		GameObject map = Get<GUIScreen_HubMainMissions>().mapModel.model.mesh.gameObject;
 		foreach (string[] node in MapNodes.Concat(Get<MissionManager>().mainMissions.SelectMany(m => new[] { "camera_" + m.mapCameraNode, "location_" + m.mapCameraNode })).Select(n => n.Split(' ')))
@@ -484,6 +488,14 @@ public static class MainScene
 			button.GetType().GetField("screen").SetValue(button, s_made.First(c => c.GetType().Name == p[2]));
 			button.GetType().GetField("backgroundName").SetValue(button, p[3]);
 		}
+		// the hub title's video button
+		((GUIButton)Child(typeof(GUIButton), "adverButton", Get<GUIPiece_HubScreenTitle>().transform)).Clicked += Get<GUIPiece_HubScreenTitle>().OnAdverButtonClicked;
+		// the title's banners: the open event and the latest news
+		Get<GUIScreen_Title>().notifications = new[] { GUITitleNotification.NotificationType.Event, GUITitleNotification.NotificationType.News }.Select(t => {
+			GUITitleNotification banner = (GUITitleNotification)Child(typeof(GUITitleNotification), t.ToString().ToLowerInvariant() + "Notification", Get<GUIScreen_Title>().transform);
+			banner.descriptor.type = t;
+			return banner;
+		}).ToList();
 		Get<GUIScreen_HubSupport>().categories = SupportCategories.Select(c => c.Split(' ')).Select(c => new GUIScreen_HubSupport.Category { name = c[0], text = c[1] }).ToArray();
 		Get<GUIScreen_HubShop>().tabs = ShopTabs.Select(t => t.Split(' ')).Select(t => new GUIScreen_HubShop.Tab { iconName = t[0], itemSetNames = t.Skip(1).ToArray() }).ToArray();
 		// hub screens show the title bar and the counts
