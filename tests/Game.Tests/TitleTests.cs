@@ -106,6 +106,26 @@ public class TitleTests : GameTest
 			Play("tap SettingsButton", "wait 5", "tap languageSettingsTab/tabButton", "wait 2", "tap GUIScreen_HubSettings/EnglishButton");
 			Assert.Equal("English", LocalizationManager.CurrentLanguage);
 			Assert.Same(title.atlas_Text_EN, title.atlas_Text.replacement);
+			// the title's buttons read the new language when the title shows again
+			Assert.Contains("iconName: Shop", Play("back", "wait 5", "back", "wait 5", "screen"));
+		}
+		finally { Stop(); }
+	}
+
+	[Fact]
+	public void ANameTypedInTheSettingsOrAtTheGameOverIsKeptAfterBack()
+	{
+		Start();
+		try
+		{
+			ToHub();
+			Play("tap SettingsButton", "wait 5", "tap playerNameEditButton", "wait 2", "type customPlayerNameInput Ann", "back", "wait 5");
+			Assert.Equal("Ann", OnlineManager.Instance.PlayerName);
+			// a run to the game over, whose high score asks for a name in place of Ann
+			Play("back", "wait 5", "tap button", "wait 5", "tap continueButton", "wait 4", "tap goButton", "wait 3", "hold", "wait 1.6", "release", "wait 25",
+				"tap nameEditButton", "type nameInput Bob", "tap submitButton", "wait 3");
+			Assert.Equal("Bob", SaveGameManager.LocalPlayerName);
+			Assert.Contains("playerNameLabel: Bob", Play("screen"));
 		}
 		finally { Stop(); }
 	}
@@ -184,13 +204,12 @@ public class TitleTests : GameTest
 			Assert.Equal("NEWS_CLAIM", gift.linkButtonLabels[0].text);
 
 			int coins = SaveGameManager.Coins;
-			UICamera.Tap(gift.linkButton.gameObject);
-			UICamera.Tap(gift.linkButton.gameObject);
+			// the links of the newest first: the settings', then the gift's
+			Play("tap linkButton 2", "tap linkButton 2");
 			Assert.Equal(coins + 100, SaveGameManager.Coins);
 			Assert.Equal(gift.giftClaimedText, gift.linkButtonLabels[0].text);
 
-			UICamera.Tap(list.FindElement<GUIElement_HubNewsItem>(n => n.NewsItem.Id == "3").linkButton.gameObject);
-			Play("wait 2");
+			Play("tap linkButton 1", "wait 2");
 			Assert.IsType<GUIScreen_HubSettings>(GUIScreenManager.CurrentScreen);
 		}
 		finally { Stop(); }
