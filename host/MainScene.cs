@@ -126,6 +126,7 @@ public static class MainScene
 		"MP_ERROR_CANNOT_HOST|This device cannot host a game|此设备无法创建游戏", "MP_POKE_SELF|Stop poking yourself, {0}!|{0}，别戳自己了！", "MP_POKE_PLAYER|Hey {0}, let's go!|{0}，快开始吧！",
 		"MP_DISCONNECTED_TITLE|Disconnected|连接已断开", "MP_DISCONNECTED_UNKNOWN|The game was lost|游戏已断开", "MP_DISCONNECTED_SERVERSHUTDOWN|The host ended the game|主机结束了游戏",
 		"MP_DISCONNECTED_SERVERFULL|The game is full|游戏人数已满", "MP_DISCONNECTED_CONNECTIONFAILED|Could not join the game|无法加入游戏", "MP_DISCONNECTED_CONNECTIONLOST|The connection was lost|连接已丢失",
+		"MP_FAILED_TO_HOST|Could not host|无法创建游戏", "MP_FAILED_TO_JOIN|Could not join|无法加入",
 		"TOKEN_PACK_1_DESCRIPTION|{0} tokens|{0}个代币", "TOKEN_PACK_2_DESCRIPTION|{0} tokens|{0}个代币", "RELIVE_DESCRIPTION|{0} tokens|{0}个代币",
 		"COIN_PACK_1_DESCRIPTION|{0} coins|{0}个金币", "COIN_PACK_2_DESCRIPTION|{0} coins|{0}个金币", "REDEMPTION_DESCRIPTION|{0} coins|{0}个金币",
 		"FRESH_GIFT_DESCRIPTION|{0} tokens|{0}个代币", "DAILY_GIFT_DESCRIPTION|{0} tokens|{0}个代币", "NOBILITY_GIFT_DESCRIPTION|{0} tokens|{0}个代币",
@@ -554,6 +555,9 @@ public static class MainScene
 		// a poke in the versus lobby says one of these over the player who poked ({0} names the one poked)
 		Get<GUIScreen_HubVersus>().speechOnPokeSelf = new SpeechBag { lines = new[] { new CommentMessage { term = "MP_POKE_SELF" } } };
 		Get<GUIScreen_HubVersus>().speechOnPokePlayer = new SpeechBag { lines = new[] { new CommentMessage { term = "MP_POKE_PLAYER" } } };
+		// the titles of a failed host or join
+		Get<GUIScreen_HubVersus>().popupTextFailedToHost = new GUIScreen_HubVersus.PopupText { title = "MP_FAILED_TO_HOST" };
+		Get<GUIScreen_HubVersus>().popupTextFailedToJoin = new GUIScreen_HubVersus.PopupText { title = "MP_FAILED_TO_JOIN" };
 		// the launcher gives the login this long
 		Get<GUIScreen_Launcher>().onlineLoginMaxDelay = 10f;
 	}
