@@ -62,7 +62,7 @@ public static class MainScene
 	static readonly string[] RankRewards = { "RANK_1 500", "RANK_2 1000", "RANK_3 1500" };
 	// Starting mounts besides a main mission's first: "mission name startingMountName requiredStars"; main missions' starting boosters
 	static readonly string[] StartingMounts = { "Mission_Main_JurassicLark mount_sled sled 2", "Mission_Main_TwisterCanyon mount_sled sled 4", "Mission_Special_Credits mount_none none 0" };
-	static readonly string[] StartingBoosters = { "Mission_Main_JurassicLark Item_Booster_CoinMagnet Item_Booster_SuperBlueBoost", "Mission_Main_TwisterCanyon Item_Booster_CoinMagnet Item_Booster_SuperBlueBoost" };
+	static readonly string[] StartingBoosters = { "Mission_Main_PenguinPeaks Item_Booster_CoinMagnet Item_Booster_SuperBlueBoost", "Mission_Main_JurassicLark Item_Booster_CoinMagnet Item_Booster_SuperBlueBoost", "Mission_Main_TwisterCanyon Item_Booster_CoinMagnet Item_Booster_SuperBlueBoost" };
 	// A main mission's chain of coins: where each coin lies from the chain's ground point, along the ground's slope
 	static readonly Vector2[] Coins = { new Vector2(0f, 0.7f), new Vector2(3f, -0.2f), new Vector2(6f, -1.1f), new Vector2(9f, -2f), new Vector2(12f, -2.9f) };
 	// The players' tricks, one a swipe direction: "direction animation"; the stunts that score: "Type"

@@ -262,12 +262,13 @@ public class GUIPiece_BuyProp : GUIPiece
     }
 
     /// <summary>
-    /// Undoes what GUIPiece_GameProp set when opening this panel: hidden pause toggle, raised coin
-    /// counter depth and zero time scale.
+    /// Undoes what GUIPiece_GameProp set when opening this panel: hidden pause toggle and challenge
+    /// list, raised coin counter depth and zero time scale.
     /// </summary>
     void ReSetGameStart()
     {
         GUIPiece.Get<GUIPiece_GamePauseToggle>().Show();
+        GUIPiece.Get<GUIPiece_GameChallengeList>().Show();
         GUIPiece_GameCoinCount pieceCoinCount = GUIPiece.Get<GUIPiece_GameCoinCount>();
         if (pieceCoinCount != null)
         {

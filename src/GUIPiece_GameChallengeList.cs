@@ -64,7 +64,8 @@ public class GUIPiece_GameChallengeList : GUIPiece
 		for (int i = 0; i < m_challenges.Count; i++)
 		{
 			float completionRatio = m_challenges[i].CompletionRatio;
-			if (completionRatio > m_completionRatios[i])
+			// a completed challenge keeps the notice for progressDuration, unless another completes
+			if (completionRatio > m_completionRatios[i] && (completionRatio >= 1f || !IsShowingProgress || progressSprite.fillAmount < 1f))
 			{
 				m_completionRatios[i] = completionRatio;
 				progressChallenge.Challenge = m_challenges[i];

@@ -70,6 +70,7 @@ public class GUIPiece_NobilityGift : GUIPiece
 		//更新玩家数据
 		SaveGameManager.IsNobilityGift = true;
 		SaveGameManager.Save();
+		SaveGameManager.Synchronise(false);
 		refreshView();
 		//更新UI数据
 		Singleton<GUIWorldHub>.Instance.UpdateGUI();//更新商城状态的变化

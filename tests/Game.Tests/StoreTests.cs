@@ -153,6 +153,34 @@ public class StoreTests : GameTest
 	}
 
 	[Fact]
+	public void ABoughtLuxuryGiftBagStaysBoughtAfterAQuickQuitAndTheNextLogins()
+	{
+		try
+		{
+			Start(0, 0);
+			Yodo1AndroidManager.TestAnswerPaid = true;
+			UICamera.Tap(GUIPiece.Get<GiftBag_Button>().GetButton(GiftBag.GiftType.LuxuryGiftBag).gameObject);
+			Play("wait 1", "tap buyButton", "wait 0.1");
+			Yodo1AndroidManager.TestAnswerPaid = false;
+			// quit at once, then two starts that log in and merge the server's save
+			for (int i = 0; i < 2; i++)
+			{
+				MainScene.Shutdown();
+				EngineLoop.Reset();
+				MainScene.Build();
+				Play("wait 8");
+			}
+			Assert.True(SaveGameManager.IsNobilityGift);
+			Assert.Null(GUIPiece.Get<GiftBag_Button>().GetButton(GiftBag.GiftType.LuxuryGiftBag));
+		}
+		finally
+		{
+			Yodo1AndroidManager.TestAnswerPaid = false;
+			MainScene.Shutdown();
+		}
+	}
+
+	[Fact]
 	public void WatchedVideosGiveTheHubTitlesRewardAndDoubleARunsCoins()
 	{
 		try
