@@ -262,8 +262,8 @@ public class GUIPiece_BuyProp : GUIPiece
     }
 
     /// <summary>
-    /// Undoes what GUIPiece_GameProp set when opening this panel: hidden pause toggle and challenge
-    /// list, raised coin counter depth and zero time scale.
+    /// Undoes what GUIPiece_GameProp set when opening this panel: hidden pause toggle, raised coin
+    /// counter depth and zero time scale.
     /// </summary>
     void ReSetGameStart()
     {
