@@ -53,9 +53,9 @@ public static class MainScene
 	static readonly string[] Medals = { "bronze 1000 1", "silver 2500 1", "gold 5000 1" };
 	static readonly string[] Challenges = { "Challenge_Distance CHALLENGE_DISTANCE", "Challenge_Backflip CHALLENGE_BACKFLIP" };
 	// The challenges a versus mission deals out, in order: "mission Type description startTime activeDuration failOnComplete"
+	// (not Challenge_Die: it counts the avalanche's kills, and a versus run has no avalanche)
 	static readonly string[] VersusChallenges = {
 		"Mission_Multiplayer_ChallengeAttack Challenge_Distance CHALLENGE_DISTANCE 5 25 false", "Mission_Multiplayer_ChallengeAttack Challenge_Backflip CHALLENGE_BACKFLIP 0 15 false",
-		"Mission_Multiplayer_ChallengeAttack Challenge_Die CHALLENGE_NO_CRASH 0 15 true",
 	};
 	static readonly string[] Ranks = { "RANK_1 3", "RANK_2 4", "RANK_3 5", "RANK_4 6" };
 	// The coins completing a rank gives: "rank coins"
@@ -139,6 +139,10 @@ public static class MainScene
 		"GUIScreen_HubSettings+GeneralSettingsTab.musicButton", "GUIScreen_HubSettings+GeneralSettingsTab.sfxButton", "GUIScreen_GamePause.musicButton", "GUIScreen_GamePause.sfxButton",
 		"GUIScreen_HubMainMissions+Tab.button", "GUIPlayerName.avatarEditButton", "GUIPlayerName.nameEditButton", "GUIScreen_HubPhotos.deleteButton",
 	};
+	// Fields the code shows and hides through a container, so their placeholders sit under the container's: "Owner.field container"
+	static readonly string[] Contained = { "InfoTab.m_BuyButton m_BuyContainer", "InfoTab.m_BuyCostLabel m_BuyContainer", "GUILeaderboard.errorLabel errorObject" };
+	// Transitions the code shows itself, not with their screen ("Owner.field")
+	static readonly string[] ShownByCode = { "GUIScreen_GameOver.leaderboardTransition" };
 	// Covers between levels; the first is the default
 	static readonly string[] Transitions = { "gui_transition_fade", "gui_transition_avalanche" };
 
@@ -637,11 +641,14 @@ public static class MainScene
 			{
 				if (!(Object)value && !f.IsDefined(typeof(HideInInspector)) && depth <= MaxDepth)
 				{
-					object made = NewValue(type, f.Name, owner, depth, key);
+					string container = Contained.FirstOrDefault(r => r.StartsWith(key + " "));
+					object made = NewValue(type, f.Name, container == null ? owner : (GameObject)f.DeclaringType.GetField(container.Split(' ')[1]).GetValue(target), depth, key);
 					if (made != null)
 						f.SetValue(target, made);
 					if (made is GUIButton && Toggles.Contains(f.DeclaringType.FullName + "." + f.Name))
 						((GUIButton)made).toggleMode = GUIButton.ToggleMode.Toggle;
+					if (made is GUITransition && ShownByCode.Contains(key))
+						((GUITransition)made).autoShow = false;
 				}
 			}
 			else if (IsSerialisableClass(type) && depth < MaxDepth)

@@ -69,7 +69,7 @@ public class NetClient : Singleton<NetClient>
 		// The hello waits in the queue until the link is up
 		BlackboardPlayer localPlayer = new BlackboardPlayer();
 		localPlayer.uid = NetManager.Instance.LocalPlayerUID;
-		localPlayer.displayName = SaveGameManager.LocalPlayerName;
+		localPlayer.displayName = string.IsNullOrEmpty(OnlineManager.Instance.PlayerName) ? SaveGameManager.LocalPlayerName : OnlineManager.Instance.PlayerName;
 		localPlayer.avatarName = SaveGameManager.LocalPlayerAvatar.name;
 		localPlayer.onlinePlayerId = OnlineManager.Instance.LastPlayerId;
 		localPlayer.unlockedMissions = GetLocalUnlockedMissions();

@@ -70,7 +70,7 @@ public class NetServer : Singleton<NetServer>
 		MemoryStream reply = new MemoryStream();
 		BinaryWriter writer = new BinaryWriter(reply);
 		writer.Write(NetDiscovery.ReplyTag);
-		writer.Write(SaveGameManager.LocalPlayerName);
+		writer.Write(string.IsNullOrEmpty(OnlineManager.Instance.PlayerName) ? SaveGameManager.LocalPlayerName : OnlineManager.Instance.PlayerName);
 		writer.Write(SaveGameManager.LocalPlayerAvatar.name);
 		writer.Write(GameCode);
 		writer.Write((byte)FirstCommType);

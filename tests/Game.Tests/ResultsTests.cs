@@ -89,10 +89,15 @@ public class ResultsTests : GameTest
 			WaitFor<GUIScreen_GameOver>(2);
 			int score = Mission.Instance.Score;
 			Assert.Contains("BestLabel: " + score, Run("screen"));
-			// a top-10 score is submitted, then shown on the leaderboard
+			// a top-10 score is submitted, then shown on the leaderboard, hidden till then
+			Assert.False(GUIScreen.Get<GUIScreen_GameOver>().leaderboardTransition.IsShowing);
 			Run("tap submitButton", "wait 3");
+			Assert.True(GUIScreen.Get<GUIScreen_GameOver>().leaderboardTransition.IsShowing);
 			Assert.Contains(EngineLoop.AllGameObjects.Select(g => g.GetComponent<GUIElement_CommonLeaderboardEntry>()).Where(e => e && e.gameObject.activeInHierarchy),
 				e => e.scoreLabel.text == GUIScreen.Get<GUIScreen_GameOver>().scoreLabel.text);
+			// the friends board's error goes with it
+			Assert.Contains("errorLabel: ", Run("tap friendsScopeButton", "wait 2", "screen"));
+			Assert.DoesNotContain("errorLabel: ", Run("tap localScopeButton", "wait 2", "screen"));
 			Run("tap nextButton", "wait 12", "tap restartButton", "wait 5");
 			Assert.IsType<GUIScreen_Game>(GUIScreenManager.CurrentScreen);
 			Assert.InRange(Mission.Instance.Score, 1, score - 1);

@@ -142,7 +142,9 @@ public class StoreTests : GameTest
 			Select("coin_pack_1");
 			Play("tap buyProductButton", "wait 1");
 			Assert.Equal(new[] { 1040, 19000 }, new[] { SaveGameManager.Tokens, SaveGameManager.Coins });
-			Play("back", "wait 5", "tap MapButton", "wait 5", "tap continueButton", "wait 3", "tap rightButton", "wait 3", "tap m_BuyButton", "wait 1");
+			// the unlocked first map offers no purchase; the next, locked, bills its product
+			Assert.Contains("nothing active is named m_BuyButton", Play("back", "wait 5", "tap MapButton", "wait 5", "tap continueButton", "wait 3", "tap m_BuyButton"));
+			Play("tap rightButton", "wait 3", "tap m_BuyButton", "wait 1");
 			Assert.True(GameObject.Find("Mission_Main_JurassicLark").GetComponent<Mission>().Unlocked);
 		}
 		finally
