@@ -41,7 +41,7 @@ public class ResultsTests : GameTest
 			Run(Intro);
 			Run("tap noThanksButton", "wait 2");
 			Run("tap button", "wait 5", "back", "wait 5");
-			Assert.Contains("CREDITS_GAME", Run("tap SettingsButton", "wait 5", "tap creditsButton", "wait 10", "screen"));
+			Assert.Contains("CREDITS_GAME(Clone): A downhill ski game", Run("tap SettingsButton", "wait 5", "tap creditsButton", "wait 10", "screen"));
 			Assert.Contains("GUIScreen_GameCredits (current)", Run("wait 30", "screen"));
 			Assert.Contains("GUIScreen_Hub (current)", Run("tap homeButton", "wait 10", "screen"));
 		}

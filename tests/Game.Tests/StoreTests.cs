@@ -86,7 +86,7 @@ public class StoreTests : GameTest
 			GUIPiece_Tip tip = GUIPiece.Get<GUIPiece_Tip>();
 			Play("tap buyButton", "wait 1");
 			Assert.True(tip.IsShown);
-			Assert.Equal("COIN_NOT_ENOUGH", tip.titleLabel.text);
+			Assert.Equal("Not enough coins", tip.titleLabel.text);
 			// the shop itself shows no refusal; it takes input again and nothing is granted
 			Play("tap SureButton", "wait 1");
 			Assert.False(tip.IsShown);
@@ -97,10 +97,10 @@ public class StoreTests : GameTest
 			Play("back", "wait 5", "back", "wait 5");
 			GUIScreen.Get<GUIScreen_HubScreenTransition>().TransitionTo(GUIScreen.Get<GUIScreen_HubVersus>(), "versus", false);
 			Play("wait 5", "tap phoneButton", "wait 1");
-			Assert.Equal("COIN2_NOT_ENOUGH", tip.titleLabel.text);
+			Assert.Equal("Not enough tokens", tip.titleLabel.text);
 			Play("tap SureButton", "wait 3");
 			Assert.True(tip.IsShown);
-			Assert.Equal("DES_TOKEN_BUY_FAILED", tip.desLabel.text);
+			Assert.Equal("The purchase did not go through", tip.desLabel.text);
 			Play("tap doButton", "wait 1");
 			Assert.False(tip.IsShown);
 			Assert.Equal(0, SaveGameManager.Tokens);
@@ -126,7 +126,7 @@ public class StoreTests : GameTest
 			UICamera.Tap(GUIPiece.Get<GiftBag_Button>().GetButton(GiftBag.GiftType.LuxuryGiftBag).gameObject);
 			Play("wait 1", "tap buyButton", "wait 1");
 			Assert.True(tip.IsShown);
-			Assert.Equal("GIFT_FAIL_DES", tip.desLabel.text);
+			Assert.Equal("The gift could not be bought", tip.desLabel.text);
 			Assert.Equal(0, SaveGameManager.Tokens);
 			Yodo1AndroidManager.TestAnswerPaid = true;
 			Play("tap doButton", "wait 1", "tap buyButton", "wait 1");
@@ -192,7 +192,7 @@ public class StoreTests : GameTest
 			// short of coins for the blue boost: the store is offered, refuses, and the run waits for a tap
 			UICamera.Tap(boosters.GetElementAt<GUIElement_GameBooster>(0).button.gameObject);
 			Play("wait 1", "tap Buy", "wait 1", "tap SureButton", "wait 3");
-			Assert.Equal("DES_TOKEN_BUY_FAILED", tip.desLabel.text);
+			Assert.Equal("The purchase did not go through", tip.desLabel.text);
 			Assert.True(tip.IsShown);
 			Assert.Equal(0f, Time.timeScale);
 			Play("tap doButton", "wait 1");

@@ -207,7 +207,7 @@ public class TitleTests : GameTest
 			// the links of the newest first: the settings', then the gift's
 			Play("tap linkButton 2", "tap linkButton 2");
 			Assert.Equal(coins + 100, SaveGameManager.Coins);
-			Assert.Equal(gift.giftClaimedText, gift.linkButtonLabels[0].text);
+			Assert.Equal("Claimed", gift.linkButtonLabels[0].text);
 
 			Play("tap linkButton 1", "wait 2");
 			Assert.IsType<GUIScreen_HubSettings>(GUIScreenManager.CurrentScreen);
