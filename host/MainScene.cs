@@ -165,7 +165,7 @@ public static class MainScene
 		"DES_TOKEN_BUY_FAILED|The purchase did not go through|购买没有完成", "DES_TOKEN_BUY_SCESS|Purchase complete|购买成功",
 		"GIFT_FAIL|Purchase failed|购买失败", "GIFT_FAIL_DES|The gift could not be bought|礼包购买失败",
 		"CHALLENGE_DISTANCE|Ski {0} metres in one run|一次滑行{0}米", "CHALLENGE_BACKFLIP|Land {0} backflips|完成{0}个后空翻",
-		"CHALLENGE_NO_CRASH|Don't crash|不要摔倒", "MP_GAME_CODE|Game code: |游戏代码：",
+		"MP_GAME_CODE|Game code: |游戏代码：",
 		"MISSION_MULTIPLAYER_POINTRUSH|Point Rush|积分冲刺", "MISSION_MULTIPLAYER_POINTRUSH_DESCRIPTION|Collect points on the way down: the first to the target wins|沿途收集积分，先达到目标者获胜",
 		"MISSION_MULTIPLAYER_CHALLENGEATTACK|Challenge Attack|挑战突袭", "MISSION_MULTIPLAYER_CHALLENGEATTACK_DESCRIPTION|Beat the others to each challenge: the most points win|抢先完成每个挑战，得分最多者获胜",
 		"MP_NOT_ENOUGH_PLAYERS|Waiting for more players|等待更多玩家", "MP_NOT_ALL_READY|Not everyone is ready|还有玩家没有准备好",
@@ -187,7 +187,9 @@ public static class MainScene
 		"GUIScreen_HubMainMissions+Tab.button", "GUIPlayerName.avatarEditButton", "GUIPlayerName.nameEditButton", "GUIScreen_HubPhotos.deleteButton",
 	};
 	// Fields the code shows and hides through a container, so their placeholders sit under the container's: "Owner.field container"
-	static readonly string[] Contained = { "InfoTab.m_BuyButton m_BuyContainer", "InfoTab.m_BuyCostLabel m_BuyContainer", "GUILeaderboard.errorLabel errorObject" };
+	static readonly string[] Contained = { "InfoTab.m_BuyButton m_BuyContainer", "InfoTab.m_BuyCostLabel m_BuyContainer", "GUILeaderboard.errorLabel errorObject",
+		"GUIScreen_GameOver.leaderboardRef leaderboardTransition", "GUIPiece_GameChallengeList.challengeList listTransition",
+		"GUIPiece_GameChallengeList.progressChallenge progressTransition", "GUIPiece_GameChallengeList.progressSprite progressTransition" };
 	// Transitions the code shows itself, not with their screen ("Owner.field")
 	static readonly string[] ShownByCode = { "GUIScreen_GameOver.leaderboardTransition" };
 	// Covers between levels; the first is the default
@@ -691,7 +693,8 @@ public static class MainScene
 				if (!(Object)value && !f.IsDefined(typeof(HideInInspector)) && depth <= MaxDepth)
 				{
 					string container = Contained.FirstOrDefault(r => r.StartsWith(key + " "));
-					object made = NewValue(type, f.Name, container == null ? owner : (GameObject)f.DeclaringType.GetField(container.Split(' ')[1]).GetValue(target), depth, key);
+					object holder = container == null ? owner : f.DeclaringType.GetField(container.Split(' ')[1]).GetValue(target);
+					object made = NewValue(type, f.Name, holder is Component ? ((Component)holder).gameObject : (GameObject)holder, depth, key);
 					if (made != null)
 						f.SetValue(target, made);
 					if (made is GUIButton && Toggles.Contains(f.DeclaringType.FullName + "." + f.Name))

@@ -103,8 +103,14 @@ public static class Program
 	static GameObject FindActive(string path, int n = 0)
 	{
 		string[] names = path.Split('/');
-		GameObject[] found = EngineLoop.AllGameObjects.Where(g => g.activeInHierarchy && IsAt(g.transform, names, names.Length - 1)).ToArray();
+		GameObject[] found = EngineLoop.AllGameObjects.Where(g => g.activeInHierarchy && !UnderHidden(g.transform) && IsAt(g.transform, names, names.Length - 1)).ToArray();
 		return n > 0 ? found.ElementAtOrDefault(n - 1) : found.LastOrDefault();
+	}
+
+	// Under a transition moved off to its hidden place: off the screen, so neither shown nor tapped
+	static bool UnderHidden(Transform t)
+	{
+		return t && ((t.GetComponent<GUITransition>() && t.GetComponent<GUITransition>().IsHidden) || UnderHidden(t.parent));
 	}
 
 	static bool IsAt(Transform t, string[] names, int i)
@@ -120,7 +126,7 @@ public static class Program
 		foreach (GameObject g in EngineLoop.AllGameObjects)
 		{
 			UILabel label = g.GetComponent<UILabel>();
-			if (label && label.enabled && g.activeInHierarchy && label.alpha > 0f && !string.IsNullOrEmpty(label.text))
+			if (label && label.enabled && g.activeInHierarchy && !UnderHidden(g.transform) && label.alpha > 0f && !string.IsNullOrEmpty(label.text))
 			{
 				output.WriteLine("  " + g.name + ": " + label.text);
 			}
