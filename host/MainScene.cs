@@ -25,7 +25,8 @@ public static class MainScene
 		typeof(GUIScreenManager),
 	};
 
-	// Items by set: "set Type name icon coinCost tokenCost [id:productId] [req:requiredItem] [give:rewardItem,...] [field=number]"; the first of a set is its default
+	// Items by set: "set Type name icon coinCost tokenCost [id:productId] [req:requiredItem] [give:rewardItem,...] [field=number] [hidden]"; the first of a set is its default;
+	// products that other screens sell are hidden from the shop
 	static readonly string[] Items = {
 		"avatar Item avatar_male gui_item_avatar_male 0 0 req:costume_male", "avatar Item avatar_yeti gui_item_avatar_yeti 0 0 req:costume_yeti", "avatar Item avatar_female gui_item_avatar_female 0 0 req:costume_female",
 		"costume Item_Costume costume_male gui_item_costume_male 0 0", "costume Item_Costume costume_female gui_item_costume_female 0 0", "costume Item_Costume costume_yeti gui_item_costume_yeti 2000 0",
@@ -34,11 +35,11 @@ public static class MainScene
 		"booster Item_CoinMagnet Item_Booster_CoinMagnet gui_item_magnet 500 0", "booster Item_SuperBlueBoost Item_Booster_SuperBlueBoost gui_item_blue_boost 1000 0",
 		"product Item_TokenPack token_pack_1 gui_item_tokens_1 0 0 id:product_token_1", "product Item_TokenPack token_pack_2 gui_item_tokens_2 0 0 id:product_token_2",
 		"product Item_CoinPack coin_pack_1 gui_item_coins_1 0 0 id:product_coin_1", "product Item_CoinPack coin_pack_2 gui_item_coins_2 0 0 id:product_coin_2",
-		"product Item_TokenPack relive gui_item_relive 0 0 id:product_relive tokenCount=0", "product Item_CoinPack redemption gui_item_redemption 0 0 id:product_redemption",
-		"product Item_Product_Fresh_gift fresh_gift gui_item_gift 0 0 id:product_fresh", "product Item_Product_Daily_gift daily_gift gui_item_gift 0 0 id:product_daily_gift",
-		"product Item_Product_Nobility_gift nobility_gift gui_item_gift 0 0 id:product_nobility_gift",
-		"product Item_Product_Fresh_gift map_1 gui_item_map 0 0 id:product_map_1 give:Mission_Main_JurassicLark tokenCount=0 coinsCount=0", "product Item_Product_Fresh_gift map_2 gui_item_map 0 0 id:product_map_2 give:Mission_Main_TwisterCanyon tokenCount=0 coinsCount=0",
-		"product Item_Product_Fresh_gift map_gift_48 gui_item_map 0 0 id:product_map_gift_48 give:Mission_Main_JurassicLark", "product Item_Product_Fresh_gift map_gift_52 gui_item_map 0 0 id:product_map_gift_52 give:Mission_Main_TwisterCanyon",
+		"product Item_TokenPack relive gui_item_relive 0 0 id:product_relive tokenCount=0 hidden", "product Item_CoinPack redemption gui_item_redemption 0 0 id:product_redemption hidden",
+		"product Item_Product_Fresh_gift fresh_gift gui_item_gift 0 0 id:product_fresh hidden", "product Item_Product_Daily_gift daily_gift gui_item_gift 0 0 id:product_daily_gift hidden",
+		"product Item_Product_Nobility_gift nobility_gift gui_item_gift 0 0 id:product_nobility_gift hidden",
+		"product Item_Product_Fresh_gift map_1 gui_item_map 0 0 id:product_map_1 give:Mission_Main_JurassicLark tokenCount=0 coinsCount=0 hidden", "product Item_Product_Fresh_gift map_2 gui_item_map 0 0 id:product_map_2 give:Mission_Main_TwisterCanyon tokenCount=0 coinsCount=0 hidden",
+		"product Item_Product_Fresh_gift map_gift_48 gui_item_map 0 0 id:product_map_gift_48 give:Mission_Main_JurassicLark hidden", "product Item_Product_Fresh_gift map_gift_52 gui_item_map 0 0 id:product_map_gift_52 give:Mission_Main_TwisterCanyon hidden",
 	};
 
 	// Missions: "list Type name location coinCost tokenCost"; main ones get medals and challenges
@@ -156,7 +157,7 @@ public static class MainScene
 		"ONLINE_ERROR_ACCOUNTLOGINAGAIN|Sign in to the account again|请重新登录账号", "ONLINE_ERROR_ACCOUNTUPDATESSO|Update the account's sign-in|请更新账号登录",
 		"ONLINE_ERROR_ACCOUNTNOPERMISSION|The account gave no permission|账号未授权", "ONLINE_ERROR_ACCOUNTAUTHORISEAPP|Allow the game in the account|请在账号中授权游戏",
 		"ONLINE_ERROR_RESOLVELINKCONFLICT|The account is linked to another player|该账号已关联其他玩家",
-		"Beyond_Player|Beyond {0} of players|超越了{0}的玩家", "GAME_DEAD_NORMAL_SCORE|{0} points to beat your best|再得{0}分就破纪录", "YODO1_BUY_CONFIRM_DES|Buy {1} for {0}?|花{0}购买{1}？",
+		"Beyond_Player|Beyond {0} of players|超越了{0}的玩家", "GAME_DEAD_NORMAL_SCORE|{0} points to beat your best|再得{0}分就破纪录", "YODO1_BUY_CONFIRM_DES|Buy {1} for {0}元?|花{0}元购买{1}？",
 		"GAME_DEAD_BEST_SCORE|A new best score!|新纪录！", "SURE|OK|确定", "BUY|Buy|购买",
 		"VALDEDOR_TIP_BACK_TITLE|Notice|提示", "YODO1_TIP_BACK_TITLE|Notice|提示", "VALDEDOR_TIP_BACK_HOME_DES|Leave this run for the hub?|离开本局回到主页？",
 		"VALDEDOR_TIP_BACK_HOME_DES_PVP|Leave this versus game for the hub?|离开对战回到主页？", "VALDEDOR_TIP_BACK_RESTART_DES|Start this run again?|重新开始本局？",
@@ -177,6 +178,8 @@ public static class MainScene
 		"TOKEN_PACK_1_DESCRIPTION|{0} tokens|{0}个代币", "TOKEN_PACK_2_DESCRIPTION|{0} tokens|{0}个代币", "RELIVE_DESCRIPTION|{0} tokens|{0}个代币",
 		"COIN_PACK_1_DESCRIPTION|{0} coins|{0}个金币", "COIN_PACK_2_DESCRIPTION|{0} coins|{0}个金币", "REDEMPTION_DESCRIPTION|{0} coins|{0}个金币",
 		"FRESH_GIFT_DESCRIPTION|{0} tokens|{0}个代币", "DAILY_GIFT_DESCRIPTION|{0} tokens|{0}个代币", "NOBILITY_GIFT_DESCRIPTION|{0} tokens|{0}个代币",
+		"News|News|新闻", "SHARE_TEXT_1|My best run down the mountain|我在雪山上的最佳一滑", "SHARE_TEXT_2|Can you beat this?|你能超过我吗？",
+		"SHARE_TEXT_3|Fresh snow, big air|新雪，大跳跃",
 		"MAP_1_DESCRIPTION|{0} tokens|{0}个代币", "MAP_2_DESCRIPTION|{0} tokens|{0}个代币", "MAP_GIFT_48_DESCRIPTION|{0} tokens|{0}个代币", "MAP_GIFT_52_DESCRIPTION|{0} tokens|{0}个代币",
 	};
 	// The photo share texts, picked at random
@@ -189,9 +192,55 @@ public static class MainScene
 	// Fields the code shows and hides through a container, so their placeholders sit under the container's: "Owner.field container"
 	static readonly string[] Contained = { "InfoTab.m_BuyButton m_BuyContainer", "InfoTab.m_BuyCostLabel m_BuyContainer", "GUILeaderboard.errorLabel errorObject",
 		"GUIScreen_GameOver.leaderboardRef leaderboardTransition", "GUIPiece_GameChallengeList.challengeList listTransition",
-		"GUIPiece_GameChallengeList.progressChallenge progressTransition", "GUIPiece_GameChallengeList.progressSprite progressTransition" };
+		"GUIPiece_GameChallengeList.progressChallenge progressTransition", "GUIPiece_GameChallengeList.progressSprite progressTransition",
+		"GUIScreen_GameOver.nextButton nextButtonTransition", "GUIScreen_GameOver.homeButton homeButtonTransition", "GUIScreen_GameOver.restartButton restartButtonTransition",
+		"GUIScreen_GameOver.tokenRestartButton tokenRestartButtonTransition", "GUIScreen_GameOver.submitButton submitButtonTransition", "GUIScreen_GameOver.rewardButton RewardTransition",
+		"GUIScreen_GameOver.m_richPos nobilityGiftTransition", "GUIScreen_GameOver.m_mapPos m_MapGiftTransition",
+		"GUIShopItemPedestal.costLabel buyContainer", "GUIShopItemPedestal.buyButton buyContainer", "GUIShopItemPedestal.selectButton selectContainer",
+		"GUIShopItemPedestal.lockedButton lockedContainer", "GUIShopItemPedestal.lockedRankContainer lockedContainer", "GUIShopItemPedestal.lockedRankLabel lockedRankContainer",
+		"GUIShopItemPedestal.buyProductButton buyProductContainer", "GUIShopItemPedestal.buyProductCostContainer buyProductContainer",
+		"GUIShopItemPedestal.buyProductCostLabel buyProductCostContainer", "GUIShopItemPedestal.buyProductCurrencyLabel buyProductCostContainer",
+		"GUIShopItemPedestal.tokenBuyButton tokenBuyContainer", "GUIShopItemPedestal.tokenBuyCostLabel tokenBuyContainer",
+		"GUIScreen_HubMainMissions.goButton goButtonTransition", "GUIElement_HubMainMissionOverlay.nameLabel transition", "GUIElement_HubMainMissionOverlay.button transition",
+		"GUILeaderboard.friendsSignInButton notLinkedObject", "GUIElement_GameNetPlayerPoints.challengePlacementLabel challengePlacementTransition",
+		"GUIElement_GameNetPlayerPoints.challengePointsLabel challengePlacementTransition",
+		"GUIScreen_Rank.homeButton homeButtonTransition", "GUIScreen_Rank.restartButton restartButtonTransition", "GUIScreen_Rank.continueButton continueButtonTransition",
+		"GUIScreen_Rank.noObjectivesChallengesButton noObjectivesObject", "GUIScreen_Rank.rewardCoinsObject rewardDetailsTransition", "GUIScreen_Rank.rewardCoinCountLabel rewardCoinsObject",
+		"GUIScreen_Rank.rewardTokensObject rewardDetailsTransition", "GUIScreen_Rank.rewardTokenCountLabel rewardTokensObject", "GUIScreen_Rank.rewardBoosterObject rewardDetailsTransition",
+		"GUIScreen_Rank.rewardBoosterNameLabel rewardBoosterObject", "GUIScreen_Rank.rewardBoosterCountLabel rewardBoosterObject", "GUIScreen_Rank.rewardMountObject rewardDetailsTransition",
+		"GUIScreen_Rank.rewardMountTitleLabel rewardMountObject", "GUIScreen_Rank.rewardMaxComboObject rewardDetailsTransition", "GUIScreen_Rank.rewardMaxComboLabel rewardMaxComboObject",
+		"GUIScreen_Rank.rewardKeyObject rewardDetailsTransition", "GUIScreen_Rank.rewardKeyTitleLabel rewardKeyObject",
+		"GUIScreen_Tutorials.nextButton nextButtonTransition", "GUIScreen_Tutorials.prevButton prevButtonTransition", "GUIScreen_Tutorials.continueButton continueButtonTransition",
+		"GUIScreen_Tutorials.snowboardButton chooseEquipmentTransition", "GUIScreen_Tutorials.skisButton chooseEquipmentTransition",
+		"GUIScreen_Tutorials.maleButton chooseCostumeTransition", "GUIScreen_Tutorials.femaleButton chooseCostumeTransition",
+		"GeneralSettingsTab.redemptionButton redemptionTransition", "OnlineSettingsTab.serverErrorReasonLabel serverErrorTransition", "OnlineSettingsTab.hideServerErrorButton serverErrorTransition",
+		"OnlineSettingsTab.customPlayerNameButton playerNameTransition", "OnlineSettingsTab.customPlayerNameInput playerNameTransition",
+		"GUIScreen_HubSupport.sendButton composeTransition", "GUIScreen_HubSupport.failedReasonLabel failedTransition", "GUIPlayerName.avatarGrid avatarEditTransition",
+		"GUIScreen_HubNews.newsItemList newsTransition", "GUIScreen_HubNews.errorReasonLabel errorTransition",
+		"GUIScreen_HubVersus.serverInfoNameLabel serverInfoTransition", "GUIScreen_HubVersus.serverInfoGameCodeLabel serverInfoTransition",
+		"GUIScreen_HubVersus.errorTitleLabel errorTransition", "GUIScreen_HubVersus.errorMessageLabel errorTransition", "GUIScreen_HubVersus.missionNameLabel missionTransition",
+		"GUIScreen_HubVersus.missionIndexLabel missionTransition", "GUIScreen_HubVersus.missionDescriptionLabel missionTransition",
+		"GUIScreen_HubVersus.missionLockedLabel missionLockedTransition", "GUIScreen_HubVersus.goButtonMessageLabel goButtonMessageTransition",
+		"GUIScreen_HubVersus.countdownLabel countdownTransition", "GUIPiece_GameChallengeAttack.descriptionLabel challengeTransition",
+		"GUIPiece_GameChallengeAttack.pointsLabel pointsTransition", "GUIPiece_GameScore.pointsLabel pointsTransition", "GUIPiece_GameScore.comboLabel comboTransition",
+		"GUIPiece_GameScore.comboMaxLabel comboTransition", "GUIPiece_GameScore.distanceLabel distanceTransition", "GUIPiece_GameScore.timeLabel timeTransition",
+		"GUIScreen_GamePause.distanceLabel distanceTransition", "GUIScreen_GamePause.distanceUnitsLabel distanceTransition",
+		"GUIPiece_GameNotification.targetScoreNameLabel targetScoreTransition", "GUIPiece_GameNotification.targetScoreLabel targetScoreTransition",
+		"GUIPiece_GameEvent.descriptionLabel descriptionTransition" };
 	// Transitions the code shows itself, not with their screen ("Owner.field")
-	static readonly string[] ShownByCode = { "GUIScreen_GameOver.leaderboardTransition" };
+	static readonly string[] ShownByCode = { "GUIScreen_GameOver.leaderboardTransition", "GUIScreen_GameOver.nextButtonTransition", "GUIScreen_GameOver.homeButtonTransition",
+		"GUIScreen_GameOver.restartButtonTransition", "GUIScreen_GameOver.tokenRestartButtonTransition", "GUIScreen_GameOver.submitButtonTransition",
+		"GUIScreen_GameOver.nobilityGiftTransition", "GUIScreen_GameOver.m_MapGiftTransition", "GUIScreen_HubMainMissions.goButtonTransition",
+		"GUIElement_GameNetPlayerPoints.challengePlacementTransition", "GUIScreen_Rank.homeButtonTransition", "GUIScreen_Rank.restartButtonTransition",
+		"GUIScreen_Rank.continueButtonTransition", "GUIScreen_Rank.rewardDetailsTransition", "GUIScreen_Tutorials.nextButtonTransition", "GUIScreen_Tutorials.prevButtonTransition",
+		"GUIScreen_Tutorials.continueButtonTransition", "GUIScreen_Tutorials.chooseEquipmentTransition",
+		"GUIScreen_Tutorials.chooseCostumeTransition", "GeneralSettingsTab.redemptionTransition", "OnlineSettingsTab.serverErrorTransition", "OnlineSettingsTab.playerNameTransition",
+		"OnlineSettingsTab.playerAvatarTransition", "GUIScreen_HubSupport.failedTransition", "GUIPlayerName.avatarEditTransition", "GUIScreen_HubNews.newsTransition",
+		"GUIScreen_HubNews.errorTransition", "GUIScreen_HubVersus.serverInfoTransition", "GUIScreen_HubVersus.errorTransition", "GUIScreen_HubVersus.missionTransition",
+		"GUIScreen_HubVersus.missionLockedTransition", "GUIScreen_HubVersus.goButtonMessageTransition", "GUIScreen_HubVersus.countdownTransition",
+		"GUIPiece_GameChallengeAttack.challengeTransition", "GUIPiece_GameChallengeAttack.attentionTransition", "GUIPiece_GameChallengeAttack.pointsTransition",
+		"GUIPiece_GameScore.pointsTransition", "GUIPiece_GameScore.comboTransition", "GUIPiece_GameScore.distanceTransition", "GUIPiece_GameScore.timeTransition",
+		"GUIScreen_GamePause.distanceTransition", "GUIPiece_GameNotification.targetScoreTransition" };
 	// Covers between levels; the first is the default
 	static readonly string[] Transitions = { "gui_transition_fade", "gui_transition_avalanche" };
 
@@ -448,6 +497,8 @@ public static class MainScene
 					((Item_Product)item).productId = extra.Substring(3);
 				else if (extra.StartsWith("give:"))
 					item.GetType().GetField("rewardItems").SetValue(item, extra.Substring(5).Split(','));
+				else if (extra == "hidden")
+					item.hidden = true;
 				else if (extra.Contains('='))
 					item.GetType().GetField(extra.Split('=')[0]).SetValue(item, int.Parse(extra.Split('=')[1]));
 				else
@@ -648,7 +699,8 @@ public static class MainScene
 	/// </summary>
 	static void Fill(object target, GameObject owner, int depth)
 	{
-		foreach (FieldInfo f in SerialisedFields(target.GetType()))
+		// contained fields come after their containers
+		foreach (FieldInfo f in SerialisedFields(target.GetType()).OrderBy(g => Contained.Any(r => r.StartsWith(g.DeclaringType.Name + "." + g.Name + " "))))
 		{
 			Type type = f.FieldType;
 			object value = f.GetValue(target);

@@ -101,6 +101,12 @@ public class ResultsTests : GameTest
 			Run("tap nextButton", "wait 12", "tap restartButton", "wait 5");
 			Assert.IsType<GUIScreen_Game>(GUIScreenManager.CurrentScreen);
 			Assert.InRange(Mission.Instance.Score, 1, score - 1);
+			// with no medal to play back, the submit offers home and restart, not next
+			Run("hold", "wait 1.6", "release");
+			WaitFor<GUIScreen_GameOver>(2);
+			Assert.Contains("nothing active is named nextButton", Run("tap submitButton", "wait 3", "tap nextButton"));
+			Run("tap homeButton", "wait 10");
+			Assert.IsType<GUIScreen_Hub>(GUIScreenManager.CurrentScreen);
 		}
 		finally
 		{
@@ -121,6 +127,7 @@ public class ResultsTests : GameTest
 			// the submitted score reaches the bronze medal, which waits to be finalised
 			Run("tap submitButton", "wait 3");
 			Assert.False(GUIScreen_Rank.CanSkipScreen());
+			Assert.Contains("nothing active is named homeButton", Run("tap homeButton"));
 			int stars = RankManager.Instance.StarsForCurrentRank;
 			Run("tap nextButton", "wait 12");
 			Assert.IsType<GUIScreen_Rank>(GUIScreenManager.CurrentScreen);

@@ -51,7 +51,10 @@ public class StoreTests : GameTest
 			Select("costume_yeti");
 			Play("tap buyButton", "wait 8");
 			Assert.Equal("costume_yeti", Equipped("costume"));
+			// an owned item offers no buy, and the next item shows its own price only
+			Assert.Contains("nothing active is named buyButton", Play("tap buyButton"));
 			Select("equipment_sled");
+			Assert.DoesNotContain("costLabel: ", Screen());
 			Play("tap tokenBuyButton", "wait 8");
 			Assert.Equal("equipment_sled", Equipped("equipment"));
 			Assert.Equal(10, SaveGameManager.Tokens);
@@ -137,13 +140,19 @@ public class StoreTests : GameTest
 			Assert.True(SaveGameManager.QGiftBag);
 			Assert.Equal(new[] { 1030, 11000 }, new[] { SaveGameManager.Tokens, SaveGameManager.Coins });
 			Play("tap button", "wait 5", "back", "wait 5", "tap ShopButton", "wait 5");
+			// the store tab sells the packs, not what other screens sell
+			string store = Play("tap elementPrefab(Clone)/button 4", "wait 3", "screen");
+			Assert.Contains("nameLabel: Bag of coins", store);
+			Assert.DoesNotContain("Luxury gift bag", store);
 			Select("token_pack_1");
 			Play("tap buyProductButton", "wait 1");
 			Select("coin_pack_1");
 			Play("tap buyProductButton", "wait 1");
 			Assert.Equal(new[] { 1040, 19000 }, new[] { SaveGameManager.Tokens, SaveGameManager.Coins });
 			// the unlocked first map offers no purchase; the next, locked, bills its product
-			Assert.Contains("nothing active is named m_BuyButton", Play("back", "wait 5", "tap MapButton", "wait 5", "tap continueButton", "wait 3", "tap m_BuyButton"));
+			// Go waits for the map's intro to show a mission
+			Assert.Contains("nothing active is named goButton", Play("back", "wait 5", "tap MapButton", "wait 5", "tap goButton"));
+			Assert.Contains("nothing active is named m_BuyButton", Play("tap continueButton", "wait 3", "tap m_BuyButton"));
 			Play("tap rightButton", "wait 3", "tap m_BuyButton", "wait 1");
 			Assert.True(GameObject.Find("Mission_Main_JurassicLark").GetComponent<Mission>().Unlocked);
 		}
@@ -198,7 +207,7 @@ public class StoreTests : GameTest
 			Threat.Instance.transform.position = Player.Instance.transform.position + new Vector3(5f, 0f);
 			Play("wait 15");
 			int coins = SaveGameManager.Coins;
-			Play("tap rewardButton", "wait 1");
+			Play("tap rewardButton", "wait 1", "tap rewardButton", "wait 1");
 			Assert.True(SaveGameManager.CurrentMissionTotalCoins >= 40);
 			Assert.Equal(coins + SaveGameManager.CurrentMissionTotalCoins, SaveGameManager.Coins);
 		}
@@ -281,6 +290,7 @@ public class StoreTests : GameTest
 				Assert.Equal(100, SaveGameManager.Tokens);
 			}
 			Assert.Equal("wechat_moments", Yodo1AndroidManager.lastShare[2]);
+			Assert.DoesNotContain("SHARE_TEXT", Yodo1AndroidManager.lastShare[1]);
 		}
 		finally
 		{
