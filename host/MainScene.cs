@@ -643,9 +643,12 @@ public static class MainScene
 		Get<LocManager>().fontMap = Languages.Select(l => new LocManager.LanguageFontData { languageName = l }).ToArray();
 		for (int i = 0; i < Languages.Length; i++)
 			LocalizationManager.Translations[Languages[i]] = Texts.Select(t => t.Split('|')).ToDictionary(t => t[0], t => t[i + 1]);
-		// a button a language, named after its first word ("ChineseButton")
-		Get<GUIScreen_Tutorials>().languageButtons = Languages.Select(l => {
-			GUIButton_Language button = (GUIButton_Language)Child(typeof(GUIButton_Language), l.Split(' ')[0] + "Button", Get<GUIScreen_Tutorials>().transform);
+		// a button a language, named after its first word ("ChineseButton"), under the language choice that the code shows itself
+		GUIScreen_Tutorials tutorials = Get<GUIScreen_Tutorials>();
+		tutorials.chooseLanguageTransition = (GUITransition)Child(typeof(GUITransition), "chooseLanguageTransition", tutorials.transform);
+		tutorials.chooseLanguageTransition.autoShow = false;
+		tutorials.languageButtons = Languages.Select(l => {
+			GUIButton_Language button = (GUIButton_Language)Child(typeof(GUIButton_Language), l.Split(' ')[0] + "Button", tutorials.chooseLanguageTransition.transform);
 			button.languageName = l;
 			return button;
 		}).ToArray();
