@@ -235,10 +235,10 @@ public static class MainScene
 		"GUIScreen_Rank.continueButtonTransition", "GUIScreen_Rank.rewardDetailsTransition", "GUIScreen_Tutorials.nextButtonTransition", "GUIScreen_Tutorials.prevButtonTransition",
 		"GUIScreen_Tutorials.continueButtonTransition", "GUIScreen_Tutorials.chooseEquipmentTransition",
 		"GUIScreen_Tutorials.chooseCostumeTransition", "GeneralSettingsTab.redemptionTransition", "OnlineSettingsTab.serverErrorTransition", "OnlineSettingsTab.playerNameTransition",
-		"OnlineSettingsTab.playerAvatarTransition", "GUIScreen_HubSupport.failedTransition", "GUIPlayerName.avatarEditTransition", "GUIScreen_HubNews.newsTransition",
+		"GUIScreen_HubSupport.failedTransition", "GUIPlayerName.avatarEditTransition", "GUIScreen_HubNews.newsTransition",
 		"GUIScreen_HubNews.errorTransition", "GUIScreen_HubVersus.serverInfoTransition", "GUIScreen_HubVersus.errorTransition", "GUIScreen_HubVersus.missionTransition",
 		"GUIScreen_HubVersus.missionLockedTransition", "GUIScreen_HubVersus.goButtonMessageTransition", "GUIScreen_HubVersus.countdownTransition",
-		"GUIPiece_GameChallengeAttack.challengeTransition", "GUIPiece_GameChallengeAttack.attentionTransition", "GUIPiece_GameChallengeAttack.pointsTransition",
+		"GUIPiece_GameChallengeAttack.challengeTransition", "GUIPiece_GameChallengeAttack.pointsTransition",
 		"GUIPiece_GameScore.pointsTransition", "GUIPiece_GameScore.comboTransition", "GUIPiece_GameScore.distanceTransition", "GUIPiece_GameScore.timeTransition",
 		"GUIScreen_GamePause.distanceTransition", "GUIPiece_GameNotification.targetScoreTransition" };
 	// Covers between levels; the first is the default
