@@ -226,7 +226,11 @@ public static class MainScene
 		"GUIPiece_GameScore.comboMaxLabel comboTransition", "GUIPiece_GameScore.distanceLabel distanceTransition", "GUIPiece_GameScore.timeLabel timeTransition",
 		"GUIScreen_GamePause.distanceLabel distanceTransition", "GUIScreen_GamePause.distanceUnitsLabel distanceTransition",
 		"GUIPiece_GameNotification.targetScoreNameLabel targetScoreTransition", "GUIPiece_GameNotification.targetScoreLabel targetScoreTransition",
-		"GUIPiece_GameEvent.descriptionLabel descriptionTransition" };
+		"GUIPiece_GameEvent.descriptionLabel descriptionTransition", "GUIScreen_GameOver.photosButton photosButtonTransition", "ProfileTab.comboMaxLabel comboTransition",
+		"InfoTab.startingMountLeftButton startingMountContainer", "InfoTab.startingMountRightButton startingMountContainer" };
+	// Tab classes and the field of their button on the tab bar ("Owner+Tab button"): the rest of a tab sits under its
+	// transition, which its screen's SelectTab shows
+	static readonly string[] Tabs = { "GUIScreen_HubMainMissions+Tab button", "GUIScreen_HubProfile+Tab tabButton", "GUIScreen_HubSettings+Tab tabButton" };
 	// Transitions the code shows itself, not with their screen ("Owner.field")
 	static readonly string[] ShownByCode = { "GUIScreen_GameOver.leaderboardTransition", "GUIScreen_GameOver.nextButtonTransition", "GUIScreen_GameOver.homeButtonTransition",
 		"GUIScreen_GameOver.restartButtonTransition", "GUIScreen_GameOver.tokenRestartButtonTransition", "GUIScreen_GameOver.submitButtonTransition",
@@ -240,7 +244,8 @@ public static class MainScene
 		"GUIScreen_HubVersus.missionLockedTransition", "GUIScreen_HubVersus.goButtonMessageTransition", "GUIScreen_HubVersus.countdownTransition",
 		"GUIPiece_GameChallengeAttack.challengeTransition", "GUIPiece_GameChallengeAttack.pointsTransition",
 		"GUIPiece_GameScore.pointsTransition", "GUIPiece_GameScore.comboTransition", "GUIPiece_GameScore.distanceTransition", "GUIPiece_GameScore.timeTransition",
-		"GUIScreen_GamePause.distanceTransition", "GUIPiece_GameNotification.targetScoreTransition" };
+		"GUIScreen_GamePause.distanceTransition", "GUIPiece_GameNotification.targetScoreTransition", "GUIScreen_GameOver.photosButtonTransition",
+		"GUIScreen_GameOver.RewardTransition", "ProfileTab.comboTransition" };
 	// Covers between levels; the first is the default
 	static readonly string[] Transitions = { "gui_transition_fade", "gui_transition_avalanche" };
 
@@ -260,7 +265,8 @@ public static class MainScene
 	static readonly string[] Refs = {
 		"GUIScreen_Tutorials.maleCostume costume_male", "GUIScreen_Tutorials.maleAvatar avatar_male", "GUIScreen_Tutorials.femaleCostume costume_female",
 		"GUIScreen_Tutorials.femaleAvatar avatar_female", "GUIScreen_Tutorials.defaultSkis equipment_skis", "GUIScreen_Tutorials.defaultSnowboard equipment_snowboard",
-		"GUIPiece_HubTokenCount.defaultTokenPack token_pack_1",
+		"GUIPiece_HubTokenCount.defaultTokenPack token_pack_1", "GUIPiece_HubCoinCount.defaultCoinPackAndroid coin_pack_1", "GUIPiece_HubCoinCount.defaultTokenPackAndroid token_pack_1",
+		"GUIScreen_HubVersus.defaultTokenPack token_pack_1",
 	};
 
 	// The element a list field lays out, or the component a PrefabReference's prefab carries (by field name,
@@ -341,6 +347,11 @@ public static class MainScene
 		// backflips on any ground count
 		foreach (Challenge_Backflip backflip in s_made.OfType<Challenge_Backflip>())
 			backflip.backflipRequirements.physicsMaterial = null;
+		// the settings' language buttons sit in their tab
+		foreach (GUIScreen_HubSettings.LanguageButtonData language in Get<GUIScreen_HubSettings>().languageSettingsTab.languageButtons)
+			language.languageButton.transform.SetParent(Get<GUIScreen_HubSettings>().languageSettingsTab.transition.transform, false);
+		// the versus Go button tells why it is disabled
+		Get<GUIScreen_HubVersus>().goButton.allowDisabledClicks = true;
 		// NGUI's camera sits on the UI camera
 		Get<GUIScreenManager>().uiCamera.gameObject.AddComponent<UICamera>();
 		// the support body's and the name inputs' changes, wired as the scene does
@@ -702,9 +713,11 @@ public static class MainScene
 	/// </summary>
 	static void Fill(object target, GameObject owner, int depth)
 	{
-		// contained fields come after their containers
-		foreach (FieldInfo f in SerialisedFields(target.GetType()).OrderBy(g => Contained.Any(r => r.StartsWith(g.DeclaringType.Name + "." + g.Name + " "))))
+		string[] tab = Tabs.Select(t => t.Split(' ')).FirstOrDefault(t => TypeNamed(t[0]).IsInstanceOfType(target));
+		// contained fields come after their containers, a tab's content after its transition
+		foreach (FieldInfo f in SerialisedFields(target.GetType()).OrderBy(g => Contained.Any(r => r.StartsWith(g.DeclaringType.Name + "." + g.Name + " ")) ? 2 : tab != null && g.Name != "transition" ? 1 : 0))
 		{
+			GameObject place = tab == null || f.Name == tab[1] || f.Name == "transition" ? owner : ((Component)target.GetType().GetField("transition").GetValue(target)).gameObject;
 			Type type = f.FieldType;
 			object value = f.GetValue(target);
 			string key = f.DeclaringType.Name + "." + f.Name;
@@ -728,12 +741,12 @@ public static class MainScene
 					ArraySizes.TryGetValue(key, out size);
 					array = Array.CreateInstance(type.GetElementType(), size);
 					for (int i = 0; i < size; i++)
-						array.SetValue(NewValue(type.GetElementType(), f.Name + i, owner, depth), i);
+						array.SetValue(NewValue(type.GetElementType(), f.Name + i, place, depth), i);
 					f.SetValue(target, array);
 				}
 				foreach (object e in array)
 					if (e != null && IsSerialisableClass(e.GetType()) && depth < MaxDepth)
-						Fill(e, owner, depth + 1);
+						Fill(e, place, depth + 1);
 			}
 			else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
 			{
@@ -741,20 +754,20 @@ public static class MainScene
 					f.SetValue(target, value = Activator.CreateInstance(type));
 				foreach (object e in (IList)value)
 					if (e != null && IsSerialisableClass(e.GetType()) && depth < MaxDepth)
-						Fill(e, owner, depth + 1);
+						Fill(e, place, depth + 1);
 			}
 			else if (typeof(Object).IsAssignableFrom(type))
 			{
 				if (!(Object)value && !f.IsDefined(typeof(HideInInspector)) && depth <= MaxDepth)
 				{
 					string container = Contained.FirstOrDefault(r => r.StartsWith(key + " "));
-					object holder = container == null ? owner : f.DeclaringType.GetField(container.Split(' ')[1]).GetValue(target);
+					object holder = container == null ? place : f.DeclaringType.GetField(container.Split(' ')[1]).GetValue(target);
 					object made = NewValue(type, f.Name, holder is Component ? ((Component)holder).gameObject : (GameObject)holder, depth, key);
 					if (made != null)
 						f.SetValue(target, made);
 					if (made is GUIButton && Toggles.Contains(f.DeclaringType.FullName + "." + f.Name))
 						((GUIButton)made).toggleMode = GUIButton.ToggleMode.Toggle;
-					if (made is GUITransition && ShownByCode.Contains(key))
+					if (made is GUITransition && (ShownByCode.Contains(key) || tab != null && f.Name == "transition"))
 						((GUITransition)made).autoShow = false;
 				}
 			}
@@ -763,7 +776,7 @@ public static class MainScene
 				if (value == null)
 					f.SetValue(target, value = Activator.CreateInstance(type, true));
 				// its objects sit under a child named after the field, so a path tells them apart
-				Fill(value, owner ? Holder(f.Name, owner) : null, depth + 1);
+				Fill(value, place ? Holder(f.Name, place) : null, depth + 1);
 			}
 		}
 	}

@@ -250,6 +250,11 @@ public class GUIScreen_GameOver : GUIScreen
 
 		GUIUtils.SetTerm(missionNameLabel, Mission.Instance.displayName);
 		missionIconSprite.spriteName = Mission.Instance.iconName;
+		// The double coins are offered until a video pays them this run
+		if (Mission.Instance.RewardVideo)
+		{
+			RewardTransition.Show();
+		}
 
 		// Coming back from the photos screen, so restore the windows
 		if (m_isShowingPhotos)

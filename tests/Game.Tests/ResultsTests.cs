@@ -91,7 +91,8 @@ public class ResultsTests : GameTest
 			Assert.Contains("BestLabel: " + score, Run("screen"));
 			// a top-10 score is submitted, then shown on the leaderboard, hidden till then
 			Assert.False(GUIScreen.Get<GUIScreen_GameOver>().leaderboardTransition.IsShowing);
-			Run("tap submitButton", "wait 3");
+			// the photos wait for it too
+			Assert.Contains("nothing active is named photosButton", Run("tap photosButton", "tap submitButton", "wait 3"));
 			Assert.True(GUIScreen.Get<GUIScreen_GameOver>().leaderboardTransition.IsShowing);
 			Assert.Contains(EngineLoop.AllGameObjects.Select(g => g.GetComponent<GUIElement_CommonLeaderboardEntry>()).Where(e => e && e.gameObject.activeInHierarchy),
 				e => e.scoreLabel.text == GUIScreen.Get<GUIScreen_GameOver>().scoreLabel.text);

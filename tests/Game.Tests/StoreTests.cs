@@ -150,8 +150,10 @@ public class StoreTests : GameTest
 			Play("tap buyProductButton", "wait 1");
 			Assert.Equal(new[] { 1040, 19000 }, new[] { SaveGameManager.Tokens, SaveGameManager.Coins });
 			// the unlocked first map offers no purchase; the next, locked, bills its product
-			// Go waits for the map's intro to show a mission
-			Assert.Contains("nothing active is named goButton", Play("back", "wait 5", "tap MapButton", "wait 5", "tap goButton"));
+			// Go and the info tab's buy wait for the map's intro to show a mission
+			string intro = Play("back", "wait 5", "tap MapButton", "wait 5", "tap goButton", "tap m_BuyButton");
+			Assert.Contains("nothing active is named goButton", intro);
+			Assert.Contains("nothing active is named m_BuyButton", intro);
 			Assert.Contains("nothing active is named m_BuyButton", Play("tap continueButton", "wait 3", "tap m_BuyButton"));
 			Play("tap rightButton", "wait 3", "tap m_BuyButton", "wait 1");
 			Assert.True(GameObject.Find("Mission_Main_JurassicLark").GetComponent<Mission>().Unlocked);
@@ -210,6 +212,8 @@ public class StoreTests : GameTest
 			Play("tap rewardButton", "wait 1", "tap rewardButton", "wait 1");
 			Assert.True(SaveGameManager.CurrentMissionTotalCoins >= 40);
 			Assert.Equal(coins + SaveGameManager.CurrentMissionTotalCoins, SaveGameManager.Coins);
+			// and is not offered again after the photos and back
+			Assert.Contains("nothing active is named rewardButton", Play("tap submitButton", "wait 3", "tap photosButton", "wait 3", "back", "wait 3", "tap rewardButton"));
 		}
 		finally
 		{

@@ -103,7 +103,11 @@ public class TitleTests : GameTest
 			Assert.Equal("商店", title.GetComponentsInChildren<Title_Button>(true).Single(b => b.name == "shop_Button").iconName.text);
 
 			ToHub();
-			Play("tap SettingsButton", "wait 5", "tap languageSettingsTab/tabButton", "wait 2", "tap GUIScreen_HubSettings/EnglishButton");
+			// the language buttons answer on their own tab only
+			Assert.Contains("nothing active", Play("tap SettingsButton", "wait 5", "tap transition/ChineseButton"));
+			Play("tap languageSettingsTab/tabButton", "wait 2", "tap transition/ChineseButton");
+			Assert.Equal("Chinese (PRC)", LocalizationManager.CurrentLanguage);
+			Play("tap transition/EnglishButton");
 			Assert.Equal("English", LocalizationManager.CurrentLanguage);
 			Assert.Same(title.atlas_Text_EN, title.atlas_Text.replacement);
 			// the title's buttons read the new language when the title shows again
@@ -113,19 +117,20 @@ public class TitleTests : GameTest
 	}
 
 	[Fact]
-	public void ANameTypedInTheSettingsOrAtTheGameOverIsKeptAfterBack()
+	public void ANameTypedAtTheGameOverIsKeptAndReachesTheServersProfile()
 	{
-		Start();
+		Start(true);
 		try
 		{
 			ToHub();
-			Play("tap SettingsButton", "wait 5", "tap playerNameEditButton", "wait 2", "type customPlayerNameInput Ann", "back", "wait 5");
-			Assert.Equal("Ann", OnlineManager.Instance.PlayerName);
-			// a run to the game over, whose high score asks for a name in place of Ann
-			Play("back", "wait 5", "tap button", "wait 5", "tap continueButton", "wait 4", "tap goButton", "wait 3", "hold", "wait 1.6", "release", "wait 25",
+			// the settings' online tab, whose name editor this is, can't be chosen
+			Assert.Contains("nothing active", Play("tap SettingsButton", "wait 5", "tap playerNameEditButton"));
+			// a run to the game over, whose high score asks for a name
+			Play("back", "wait 5", "back", "wait 5", "tap button", "wait 5", "tap continueButton", "wait 4", "tap goButton", "wait 3", "hold", "wait 1.6", "release", "wait 25",
 				"tap nameEditButton", "type nameInput Bob", "tap submitButton", "wait 3");
 			Assert.Equal("Bob", SaveGameManager.LocalPlayerName);
 			Assert.Contains("playerNameLabel: Bob", Play("screen"));
+			Assert.Equal("Bob", m_server.Players[0].Name);
 		}
 		finally { Stop(); }
 	}

@@ -39,6 +39,8 @@ public class VersusTests : GameTest
 
 			Play("tap versus_Button", "wait 5", "tap hostButton", "wait 1");
 			Assert.True(NetServer.Instance.IsHosting);
+			// alone, Go says why the game can't start
+			Assert.Contains("goButtonMessageLabel: Waiting for more players", Play("tap goButton", "screen"));
 
 			ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\"") { RedirectStandardInput = true, UseShellExecute = false };
 			start.Environment["PERSISTENT_DATA_PATH"] = otherPath;
