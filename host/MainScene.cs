@@ -227,7 +227,8 @@ public static class MainScene
 		"GUIScreen_GamePause.distanceLabel distanceTransition", "GUIScreen_GamePause.distanceUnitsLabel distanceTransition",
 		"GUIPiece_GameNotification.targetScoreNameLabel targetScoreTransition", "GUIPiece_GameNotification.targetScoreLabel targetScoreTransition",
 		"GUIPiece_GameEvent.descriptionLabel descriptionTransition", "GUIScreen_GameOver.photosButton photosButtonTransition", "ProfileTab.comboMaxLabel comboTransition",
-		"InfoTab.startingMountLeftButton startingMountContainer", "InfoTab.startingMountRightButton startingMountContainer" };
+		"InfoTab.startingMountLeftButton startingMountContainer", "InfoTab.startingMountRightButton startingMountContainer",
+		"GUIScreen_HubPhotos.deleteConfirmButton deletePopup" };
 	// Tab classes and the field of their button on the tab bar ("Owner+Tab button"): the rest of a tab sits under its
 	// transition, which its screen's SelectTab shows
 	static readonly string[] Tabs = { "GUIScreen_HubMainMissions+Tab button", "GUIScreen_HubProfile+Tab tabButton", "GUIScreen_HubSettings+Tab tabButton" };
@@ -245,7 +246,7 @@ public static class MainScene
 		"GUIPiece_GameChallengeAttack.challengeTransition", "GUIPiece_GameChallengeAttack.pointsTransition",
 		"GUIPiece_GameScore.pointsTransition", "GUIPiece_GameScore.comboTransition", "GUIPiece_GameScore.distanceTransition", "GUIPiece_GameScore.timeTransition",
 		"GUIScreen_GamePause.distanceTransition", "GUIPiece_GameNotification.targetScoreTransition", "GUIScreen_GameOver.photosButtonTransition",
-		"GUIScreen_GameOver.RewardTransition", "ProfileTab.comboTransition" };
+		"GUIScreen_GameOver.RewardTransition", "ProfileTab.comboTransition", "GUIScreen_HubPhotos.deletePopup" };
 	// Covers between levels; the first is the default
 	static readonly string[] Transitions = { "gui_transition_fade", "gui_transition_avalanche" };
 
@@ -294,6 +295,7 @@ public static class MainScene
 		{ "GUIShopItemPedestal.iceHitSounds", 1 },
 		{ "FlamePowerup.levels", 2 },
 		{ "GUIElement_HubNewsItem.linkButtonLabels", 1 },
+		{ "GUIScreen_HubMainMissions.tabTransitions", 1 },
 	};
 
 	// Components a field's placeholder carries besides its own ("Owner.field")
@@ -350,8 +352,14 @@ public static class MainScene
 		// the settings' language buttons sit in their tab
 		foreach (GUIScreen_HubSettings.LanguageButtonData language in Get<GUIScreen_HubSettings>().languageSettingsTab.languageButtons)
 			language.languageButton.transform.SetParent(Get<GUIScreen_HubSettings>().languageSettingsTab.transition.transform, false);
-		// the versus Go button tells why it is disabled
+		// the versus Go button tells why it is disabled; the map's Go on a locked map offers its buy
 		Get<GUIScreen_HubVersus>().goButton.allowDisabledClicks = true;
+		Get<GUIScreen_HubMainMissions>().goButton.allowDisabledClicks = true;
+		// the map's tab bar and tabs sit under its tab transition, which the code shows with a mission
+		GUITransition tabBar = Get<GUIScreen_HubMainMissions>().tabTransitions[0];
+		tabBar.autoShow = false;
+		foreach (GUIScreen_HubMainMissions.Tab tab in new GUIScreen_HubMainMissions.Tab[] { Get<GUIScreen_HubMainMissions>().infoTab, Get<GUIScreen_HubMainMissions>().leaderboardsTab })
+			tab.button.transform.parent.SetParent(tabBar.transform, false);
 		// NGUI's camera sits on the UI camera
 		Get<GUIScreenManager>().uiCamera.gameObject.AddComponent<UICamera>();
 		// the support body's and the name inputs' changes, wired as the scene does
@@ -805,8 +813,9 @@ public static class MainScene
 				Fill(asset, null, depth + 1);
 			return asset;
 		}
-		// an object of a kind its owner already is (a player's dead player, not a transform) is a prefab too
-		bool prefab = owner == null || PrefabFields.Contains(key) || (type != typeof(GameObject) && type != typeof(Transform) && owner.GetComponent(type))
+		// an object of a kind its owner already is (a player's dead player, not a transform, nor a transition in a tab,
+		// whose content sits on the tab's transition) is a prefab too
+		bool prefab = owner == null || PrefabFields.Contains(key) || (type != typeof(GameObject) && type != typeof(Transform) && type != typeof(GUITransition) && owner.GetComponent(type))
 			|| PrefabWords.Take(type == typeof(GameObject) ? 4 : 2).Any(w => name.IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0);
 		Type part;
 		bool holder = type == typeof(GUIElementList) || type == typeof(PrefabReference);

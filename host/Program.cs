@@ -76,8 +76,12 @@ public static class Program
 			UIInput input = typed ? typed.GetComponent<UIInput>() : null;
 			if (input)
 			{
-				// the typed text replaces the field's
-				input.value = "";
+				// the typed text replaces the field's; erasing it is a change too
+				if (input.value != "")
+				{
+					input.value = "";
+					EventDelegate.Execute(input.onChange);
+				}
 				input.Type(words.Length > 2 ? words[2] : "");
 				EngineLoop.Frame();
 			}

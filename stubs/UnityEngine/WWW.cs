@@ -24,7 +24,7 @@ namespace UnityEngine
 		public string error { get { Load(); return m_error; } }
 		public Texture2D texture { get { Texture2D t = new Texture2D(2, 2); t.LoadImage(bytes); return t; } }
 
-		// file:// URLs and plain paths come from disk; http(s) URLs from the network.
+		// file:// and jar:file:// URLs and plain paths come from disk; http(s) URLs from the network.
 		private void Load()
 		{
 			if (m_loaded) return;
@@ -33,6 +33,9 @@ namespace UnityEngine
 			{
 				if (m_url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || m_url.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
 					m_bytes = s_client.GetByteArrayAsync(m_url).GetAwaiter().GetResult();
+				else if (m_url.StartsWith("jar:file://"))
+					// an entry of the package ("jar:file://package!/entry"): here the package is a folder
+					m_bytes = File.ReadAllBytes(m_url.Substring("jar:file://".Length).Replace("!/", "/"));
 				else
 					m_bytes = File.ReadAllBytes(m_url.StartsWith("file://") ? new Uri(m_url).LocalPath : m_url);
 			}

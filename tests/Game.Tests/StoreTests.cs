@@ -150,12 +150,14 @@ public class StoreTests : GameTest
 			Play("tap buyProductButton", "wait 1");
 			Assert.Equal(new[] { 1040, 19000 }, new[] { SaveGameManager.Tokens, SaveGameManager.Coins });
 			// the unlocked first map offers no purchase; the next, locked, bills its product
-			// Go and the info tab's buy wait for the map's intro to show a mission
-			string intro = Play("back", "wait 5", "tap MapButton", "wait 5", "tap goButton", "tap m_BuyButton");
+			// Go, the tab bar and the info tab's buy wait for the map's intro to show a mission
+			string intro = Play("back", "wait 5", "tap MapButton", "wait 5", "tap goButton", "tap infoTab/button", "tap m_BuyButton");
 			Assert.Contains("nothing active is named goButton", intro);
+			Assert.Contains("nothing active is named infoTab/button", intro);
 			Assert.Contains("nothing active is named m_BuyButton", intro);
 			Assert.Contains("nothing active is named m_BuyButton", Play("tap continueButton", "wait 3", "tap m_BuyButton"));
-			Play("tap rightButton", "wait 3", "tap m_BuyButton", "wait 1");
+			// Go on the locked map brings back its info tab with the buy
+			Play("tap rightButton", "wait 3", "tap leaderboardsTab/button", "wait 1", "tap goButton", "wait 1", "tap m_BuyButton", "wait 1");
 			Assert.True(GameObject.Find("Mission_Main_JurassicLark").GetComponent<Mission>().Unlocked);
 		}
 		finally
@@ -295,6 +297,10 @@ public class StoreTests : GameTest
 			}
 			Assert.Equal("wechat_moments", Yodo1AndroidManager.lastShare[2]);
 			Assert.DoesNotContain("SHARE_TEXT", Yodo1AndroidManager.lastShare[1]);
+			// the delete asks first
+			Assert.Contains("nothing active", Play("tap deleteConfirmButton"));
+			Play("tap deleteButton", "wait 1", "tap deleteConfirmButton", "wait 1");
+			Assert.Equal(0, GUIScreen.Get<GUIScreen_HubPhotos>().photoList.ElementCount);
 		}
 		finally
 		{

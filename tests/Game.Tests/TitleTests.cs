@@ -70,7 +70,8 @@ public class TitleTests : GameTest
 		try
 		{
 			ToHub();
-			Play("tap SettingsButton", "wait 5", "tap musicButton");
+			// the general tab offers the redemption code, as the online switch has it
+			Assert.DoesNotContain("nothing active", Play("tap SettingsButton", "wait 5", "tap redemptionButton", "tap musicButton"));
 			Assert.False(SoundManager.Instance.MusicEnabled);
 			Play("tap musicButton", "tap sfxButton");
 			Assert.True(SoundManager.Instance.MusicEnabled);
@@ -127,7 +128,16 @@ public class TitleTests : GameTest
 			Assert.Contains("nothing active", Play("tap SettingsButton", "wait 5", "tap playerNameEditButton"));
 			// a run to the game over, whose high score asks for a name
 			Play("back", "wait 5", "back", "wait 5", "tap button", "wait 5", "tap continueButton", "wait 4", "tap goButton", "wait 3", "hold", "wait 1.6", "release", "wait 25",
-				"tap nameEditButton", "type nameInput Bob", "tap submitButton", "wait 3");
+				"tap nameEditButton", "type nameInput Bob", "tap nameEditButton");
+			// an erased name falls back to the default
+			Play("tap nameEditButton", "type nameInput", "tap nameEditButton");
+			Assert.Equal(SaveGameManager.DefaultPlayerName, SaveGameManager.LocalPlayerName);
+			// a listed word is starred and the editor stays open
+			GUIPlayerName name = GUIScreen.Get<GUIScreen_GameOver>().playerName;
+			Play("tap nameEditButton", "type nameInput Theadmin", "tap nameEditButton");
+			Assert.Equal("The*", name.nameInput.value);
+			Assert.True(name.IsEditing);
+			Play("type nameInput Bob", "tap submitButton", "wait 3");
 			Assert.Equal("Bob", SaveGameManager.LocalPlayerName);
 			Assert.Contains("playerNameLabel: Bob", Play("screen"));
 			Assert.Equal("Bob", m_server.Players[0].Name);
@@ -182,7 +192,8 @@ public class TitleTests : GameTest
 		{
 			ToHub();
 			// past any block an earlier failed request left
-			Play("wait 60", "tap SupportButton", "wait 3", "tap sendButton", "wait 3");
+			// a body typed then erased can't be sent
+			Play("wait 60", "tap SupportButton", "wait 3", "type bodyInput Oops", "type bodyInput", "tap sendButton", "wait 3");
 			lock (m_server.SyncRoot)
 				Assert.Empty(m_server.Tickets);
 			Play("type bodyInput My skis are stuck", "tap sendButton", "wait 5");
