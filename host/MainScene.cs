@@ -228,7 +228,8 @@ public static class MainScene
 		"GUIPiece_GameNotification.targetScoreNameLabel targetScoreTransition", "GUIPiece_GameNotification.targetScoreLabel targetScoreTransition",
 		"GUIPiece_GameEvent.descriptionLabel descriptionTransition", "GUIScreen_GameOver.photosButton photosButtonTransition", "ProfileTab.comboMaxLabel comboTransition",
 		"InfoTab.startingMountLeftButton startingMountContainer", "InfoTab.startingMountRightButton startingMountContainer",
-		"GUIScreen_HubPhotos.deleteConfirmButton deletePopup" };
+		"GUIScreen_HubPhotos.deleteConfirmButton deletePopup", "GUIScreen_HubVersus.missionLeftButton missionLeftButtonTransition",
+		"GUIScreen_HubVersus.missionRightButton missionRightButtonTransition", "GUIPiece_Reward.tokenCount tokens", "GUIPiece_Reward.coinsCount coins" };
 	// Tab classes and the field of their button on the tab bar ("Owner+Tab button"): the rest of a tab sits under its
 	// transition, which its screen's SelectTab shows
 	static readonly string[] Tabs = { "GUIScreen_HubMainMissions+Tab button", "GUIScreen_HubProfile+Tab tabButton", "GUIScreen_HubSettings+Tab tabButton" };
@@ -246,7 +247,8 @@ public static class MainScene
 		"GUIPiece_GameChallengeAttack.challengeTransition", "GUIPiece_GameChallengeAttack.pointsTransition",
 		"GUIPiece_GameScore.pointsTransition", "GUIPiece_GameScore.comboTransition", "GUIPiece_GameScore.distanceTransition", "GUIPiece_GameScore.timeTransition",
 		"GUIScreen_GamePause.distanceTransition", "GUIPiece_GameNotification.targetScoreTransition", "GUIScreen_GameOver.photosButtonTransition",
-		"GUIScreen_GameOver.RewardTransition", "ProfileTab.comboTransition", "GUIScreen_HubPhotos.deletePopup" };
+		"GUIScreen_GameOver.RewardTransition", "ProfileTab.comboTransition", "GUIScreen_HubPhotos.deletePopup", "GUIScreen_HubVersus.missionLeftButtonTransition",
+		"GUIScreen_HubVersus.missionRightButtonTransition", "GUIPiece_Reward.spriteIcon", "GUIPiece_Reward.tokens", "GUIPiece_Reward.coins" };
 	// Covers between levels; the first is the default
 	static readonly string[] Transitions = { "gui_transition_fade", "gui_transition_avalanche" };
 
@@ -296,6 +298,8 @@ public static class MainScene
 		{ "FlamePowerup.levels", 2 },
 		{ "GUIElement_HubNewsItem.linkButtonLabels", 1 },
 		{ "GUIScreen_HubMainMissions.tabTransitions", 1 },
+		{ "GUIScreen_HubMainMissions.introTransitions", 1 },
+		{ "GUIScreen_HubVersus.helpTransitions", 1 },
 	};
 
 	// Components a field's placeholder carries besides its own ("Owner.field")
@@ -360,6 +364,14 @@ public static class MainScene
 		tabBar.autoShow = false;
 		foreach (GUIScreen_HubMainMissions.Tab tab in new GUIScreen_HubMainMissions.Tab[] { Get<GUIScreen_HubMainMissions>().infoTab, Get<GUIScreen_HubMainMissions>().leaderboardsTab })
 			tab.button.transform.parent.SetParent(tabBar.transform, false);
+		// the map intro's continue button and the versus help sit under their transitions, which the code shows
+		GUITransition intro = Get<GUIScreen_HubMainMissions>().introTransitions[0];
+		intro.autoShow = false;
+		Get<GUIScreen_HubMainMissions>().continueButton.transform.SetParent(intro.transform, false);
+		GUIScreen_HubVersus versus = Get<GUIScreen_HubVersus>();
+		versus.helpTransitions[0].autoShow = false;
+		foreach (Component help in new Component[] { versus.helpLabel, versus.helpShowWebsiteButton, versus.wifiSsidLabel, versus.netAddressList })
+			help.transform.SetParent(versus.helpTransitions[0].transform, false);
 		// NGUI's camera sits on the UI camera
 		Get<GUIScreenManager>().uiCamera.gameObject.AddComponent<UICamera>();
 		// the support body's and the name inputs' changes, wired as the scene does

@@ -111,10 +111,10 @@ public static class Program
 		return n > 0 ? found.ElementAtOrDefault(n - 1) : found.LastOrDefault();
 	}
 
-	// Under a transition moved off to its hidden place: off the screen, so neither shown nor tapped
+	// Under a transition hidden or moving off to its hidden place: neither shown nor tapped
 	static bool UnderHidden(Transform t)
 	{
-		return t && ((t.GetComponent<GUITransition>() && t.GetComponent<GUITransition>().IsHidden) || UnderHidden(t.parent));
+		return t && ((t.GetComponent<GUITransition>() && !t.GetComponent<GUITransition>().IsShowing) || UnderHidden(t.parent));
 	}
 
 	static bool IsAt(Transform t, string[] names, int i)

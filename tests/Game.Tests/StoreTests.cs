@@ -156,8 +156,8 @@ public class StoreTests : GameTest
 			Assert.Contains("nothing active is named infoTab/button", intro);
 			Assert.Contains("nothing active is named m_BuyButton", intro);
 			Assert.Contains("nothing active is named m_BuyButton", Play("tap continueButton", "wait 3", "tap m_BuyButton"));
-			// Go on the locked map brings back its info tab with the buy
-			Play("tap rightButton", "wait 3", "tap leaderboardsTab/button", "wait 1", "tap goButton", "wait 1", "tap m_BuyButton", "wait 1");
+			// Go on the locked map brings back its info tab with the buy; the intro's continue is gone
+			Assert.Contains("nothing active is named continueButton", Play("tap rightButton", "wait 3", "tap continueButton", "tap leaderboardsTab/button", "wait 1", "tap goButton", "wait 1", "tap m_BuyButton", "wait 1"));
 			Assert.True(GameObject.Find("Mission_Main_JurassicLark").GetComponent<Mission>().Unlocked);
 		}
 		finally
@@ -295,6 +295,12 @@ public class StoreTests : GameTest
 				Play("tap " + button, "wait 1");
 				Assert.Equal(100, SaveGameManager.Tokens);
 			}
+			// the reward popup shows the count of its own reward only
+			Play("tap collectButton", "wait 1");
+			GUIPiece.Get<GUIPiece_HubScreenTitle>().OnAdverButtonClicked(null);
+			string coins = Play("wait 1", "screen");
+			Assert.Contains("coinsCount:", coins);
+			Assert.DoesNotContain("tokenCount:", coins);
 			Assert.Equal("wechat_moments", Yodo1AndroidManager.lastShare[2]);
 			Assert.DoesNotContain("SHARE_TEXT", Yodo1AndroidManager.lastShare[1]);
 			// the delete asks first

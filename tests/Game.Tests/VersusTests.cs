@@ -37,7 +37,13 @@ public class VersusTests : GameTest
 			foreach (string file in Directory.GetFiles(m_dataPath))
 				File.Copy(file, Path.Combine(otherPath, Path.GetFileName(file)));
 
-			Play("tap versus_Button", "wait 5", "tap hostButton", "wait 1");
+			// the mission arrows wait for a lobby, the help's website and Wi-Fi for the help
+			string main = Play("tap versus_Button", "wait 5", "tap missionLeftButton", "tap helpShowWebsiteButton");
+			Assert.Contains("nothing active is named missionLeftButton", main);
+			Assert.Contains("nothing active is named helpShowWebsiteButton", main);
+			Assert.Contains("wifiSsidLabel:", Play("tap helpButton", "wait 3", "screen"));
+			Assert.DoesNotContain("wifiSsidLabel:", Play("back", "wait 3", "screen"));
+			Play("tap hostButton", "wait 1");
 			Assert.True(NetServer.Instance.IsHosting);
 			// alone, Go says why the game can't start
 			Assert.Contains("goButtonMessageLabel: Waiting for more players", Play("tap goButton", "screen"));
