@@ -295,14 +295,14 @@ public class StoreTests : GameTest
 				Play("tap " + button, "wait 1");
 				Assert.Equal(100, SaveGameManager.Tokens);
 			}
+			Assert.Equal("wechat_moments", Yodo1AndroidManager.lastShare[2]);
+			Assert.DoesNotContain("SHARE_TEXT", Yodo1AndroidManager.lastShare[1]);
 			// the reward popup shows the count of its own reward only
 			Play("tap collectButton", "wait 1");
 			GUIPiece.Get<GUIPiece_HubScreenTitle>().OnAdverButtonClicked(null);
 			string coins = Play("wait 1", "screen");
 			Assert.Contains("coinsCount:", coins);
 			Assert.DoesNotContain("tokenCount:", coins);
-			Assert.Equal("wechat_moments", Yodo1AndroidManager.lastShare[2]);
-			Assert.DoesNotContain("SHARE_TEXT", Yodo1AndroidManager.lastShare[1]);
 			// the delete asks first
 			Assert.Contains("nothing active", Play("tap deleteConfirmButton"));
 			Play("tap deleteButton", "wait 1", "tap deleteConfirmButton", "wait 1");
