@@ -97,9 +97,9 @@ public class GUICoverFlow : MonoBehaviour
         // The old page is hidden first, so m_instance is free for the new page.
         Hide(exitPos);
 
-        // Also guards the clamped -1 case when Count is 0 only partly; a negative index would
-        // still reach the create callback.
-        if (pageIndex < m_count)
+        // Also guards the clamped -1 case when Count is 0, so a negative index never reaches
+        // the create callback.
+        if (pageIndex >= 0 && pageIndex < m_count)
         {
             m_instance = m_createInstanceFunc(pageIndex, transform);
             m_instance.transform.localPosition = entrancePos;
