@@ -24,13 +24,18 @@ public class GUIElement_HubMissionObjective : GUIElement_Base
 		tickObject.SetActive(false);
 		
 		// The reward icon replaces the gift only for a completed objective that has a reward;
-		// otherwise the sprites keep whatever state they already had.
+		// otherwise the gift is shown and the reward icon is hidden.
 		if (objective.Reward != null && objective.IsComplete == true)
 		{
 			rewardSprite.spriteName = objective.Reward.iconName;			
 			rewardSprite.enabled = true;
 			giftSprite.enabled = false;
 			tickObject.SetActive(true);
+		}
+		else
+		{
+			rewardSprite.enabled = false;
+			giftSprite.enabled = true;
 		}
 	}
 }
