@@ -15,7 +15,7 @@ public class GUIPiece : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Pieces are added in Awake and never removed, so destroyed pieces remain in this list.
+	/// Pieces are added in Awake and removed in OnDestroy.
 	/// </summary>
 	private static List<GUIPiece> s_pieces = new List<GUIPiece>();
 
@@ -212,6 +212,11 @@ public class GUIPiece : MonoBehaviour
 	
 	virtual protected void OnDisable()
 	{
+	}
+	
+	virtual protected void OnDestroy()
+	{
+		s_pieces.Remove(this);
 	}
 	
 	virtual protected void OnUpdate()

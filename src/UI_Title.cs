@@ -27,9 +27,10 @@ public class UI_Title : GUIPiece
         base.Start();
     }
 
-    void OnDestroy()
+    protected override void OnDestroy()
     {
         LocManager.LanguageChanged -= SetText;
+        base.OnDestroy();
     }
 
     void InitCenterButton()
