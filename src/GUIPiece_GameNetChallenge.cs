@@ -178,6 +178,7 @@ public class GUIPiece_GameNetChallenge : GUIPiece
 	{
 		CancelFlash();
 		Go.killAllTweensWithTarget(pivot);
+		pivot.localScale = Vector3.one;
 		HideAttention();
 	}
 
