@@ -58,10 +58,10 @@ public class GUIPiece_GameTrickShotTimer : GUIPiece
 		var offeringTimer = TrickShotManager.Instance.OfferingTimer / TrickShotManager.Instance.offeringDuration; 
 		timerFillSprite.fillAmount = 1f - offeringTimer;
 		
-		// The node shrinks from startScale to 1 along the eased curve, and alpha rises over the
-		// same curve; both use scaleEaseType.
+		// The node shrinks from startScale to 1 along the scaleEaseType curve, and alpha rises
+		// from 0 to maxAlpha along the alphaEaseType curve.
 		scaleNode.localScale = Vector3.one * Mathf.Lerp(startScale, 1f, GoTweenUtils.easeFunctionForType(scaleEaseType)(offeringTimer, 0f, 1f, 1f));
-		alphaWidget.alpha = GoTweenUtils.easeFunctionForType(scaleEaseType)(offeringTimer, 0f, 1f, 1f);
+		alphaWidget.alpha = GoTweenUtils.easeFunctionForType(alphaEaseType)(offeringTimer, 0f, maxAlpha, 1f);
 	}
 
 	protected void LateUpdate()
