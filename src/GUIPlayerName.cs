@@ -57,29 +57,9 @@ public class GUIPlayerName : MonoBehaviour
         // A banned word in the typed name replaces each occurrence with "*" and returns before
         // editing stops, so the panel stays open and nothing is saved until the player submits a
         // name with no match.
-        if (!string.IsNullOrEmpty(nameInput.value))
+        if (ReplaceBannedWord())
         {
-            string resourcePath = "jar:file://" + Application.dataPath + "!/assets/Config/Mod.txt";
-            long resourceSize = 0;
-            byte[] values = GameTools.ReadFile(resourcePath, out resourceSize);
-            string text = GameTools.GetStringByByte(values, resourceSize);
-            // The word list is split on CRLF only, so a file with bare LF line endings yields one
-            // long entry.
-            string[] textRow = text.Split(new string[]
-            {
-                "\r\n"
-            }, StringSplitOptions.RemoveEmptyEntries);
-            foreach (string word in textRow)
-            {
-                if (!string.Empty.Equals(word))
-                {
-                    if (nameInput.value.Contains(word))
-                    {
-                        nameInput.value = nameInput.value.Replace(word, "*");
-                        return;
-                    }
-                }
-            }
+            return;
         }
 
         if (m_isEditing)
@@ -106,6 +86,35 @@ public class GUIPlayerName : MonoBehaviour
         }
     }
 
+    private bool ReplaceBannedWord()
+    {
+        if (string.IsNullOrEmpty(nameInput.value))
+        {
+            return false;
+        }
+
+        string resourcePath = "jar:file://" + Application.dataPath + "!/assets/Config/Mod.txt";
+        long resourceSize = 0;
+        byte[] values = GameTools.ReadFile(resourcePath, out resourceSize);
+        string text = GameTools.GetStringByByte(values, resourceSize);
+        // The word list is split on CRLF only, so a file with bare LF line endings yields one
+        // long entry.
+        string[] textRow = text.Split(new string[]
+        {
+            "\r\n"
+        }, StringSplitOptions.RemoveEmptyEntries);
+        foreach (string word in textRow)
+        {
+            if (!string.Empty.Equals(word) && nameInput.value.Contains(word))
+            {
+                nameInput.value = nameInput.value.Replace(word, "*");
+                return true;
+            }
+        }
+
+        return false;
+    }
+
     public void OnNameInputSelected()
     {
         StartEditingName();
@@ -129,11 +138,18 @@ public class GUIPlayerName : MonoBehaviour
         if (button.IsSelected)
         {
             // Switching to avatar mode first commits any pending typed name, since the name editor
-            // is closed here without calling StopEditing.
+            // is closed here without calling StopEditing. A name with a banned word keeps the name
+            // editor open instead, as StopEditing does.
             if (nameEditButton.IsSelected)
             {
                 if (m_nameInputIsModified)
                 {
+                    if (ReplaceBannedWord())
+                    {
+                        button.IsSelected = false;
+                        return;
+                    }
+
                     SetNewPlayerName(nameInput.value);
                 }
 

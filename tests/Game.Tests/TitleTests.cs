@@ -132,9 +132,12 @@ public class TitleTests : GameTest
 			// an erased name falls back to the default
 			Play("tap nameEditButton", "type nameInput", "tap nameEditButton");
 			Assert.Equal(SaveGameManager.DefaultPlayerName, SaveGameManager.LocalPlayerName);
-			// a listed word is starred and the editor stays open
+			// a listed word is starred and the editor stays open, left through the avatar button or the name's
 			GUIPlayerName name = GUIScreen.Get<GUIScreen_GameOver>().playerName;
-			Play("tap nameEditButton", "type nameInput Theadmin", "tap nameEditButton");
+			Play("tap nameEditButton", "type nameInput Theadmin", "tap avatarEditButton");
+			Assert.Equal("The*", name.nameInput.value);
+			Assert.True(name.IsEditing);
+			Play("type nameInput Theadmin", "tap nameEditButton");
 			Assert.Equal("The*", name.nameInput.value);
 			Assert.True(name.IsEditing);
 			Play("type nameInput Bob", "tap submitButton", "wait 3");
