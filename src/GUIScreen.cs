@@ -197,8 +197,13 @@ public class GUIScreen : MonoBehaviour
 	protected virtual void Awake()
 	{
 		m_localTransitions = GetComponentsInChildren<GUITransition>(true);
-		// Registered but never removed, so a destroyed screen stays in the list.
+		// Registered here and removed again in OnDestroy.
 		s_screens.Add(this);
+	}
+
+	protected virtual void OnDestroy()
+	{
+		s_screens.Remove(this);
 	}
 
 	void Start()
