@@ -300,9 +300,9 @@ public class GUIScreen_Game : GUIScreen
     {
         Vector3 lookAtPos = Player.Instance ? Player.Instance.LookAtPos : MainCamera.Instance.transform.position;
         lookAtPos.z = 0.0f;
-        // Allocated once. The sample count is read only on the first call, so a later change to
-        // lookAheadSamples is not reflected in the array size.
-        if(m_lookAheadChecks == null)
+        // Allocated on the first call and reallocated whenever lookAheadSamples grows beyond the
+        // current array size.
+        if(m_lookAheadChecks == null || m_lookAheadChecks.Length < m_cameraSettings.lookAheadSamples)
         {
             m_lookAheadChecks = new LookAheadCheck[m_cameraSettings.lookAheadSamples];
             for (int i = 0; i < m_lookAheadChecks.Length; ++i)
