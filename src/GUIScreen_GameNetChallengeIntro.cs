@@ -86,7 +86,7 @@ public class GUIScreen_GameNetChallengeIntro : GUIScreen
 	{
 		// Starting from a time scale of 1, this goes to 0 over timeTransitionDuration along a sine
 		// curve; the Min holds the scale there after that.
-		TimeScaleManager.SetTimeScale("mp_challenge_intro", m_initialTimeScale - Mathf.Sin(Mathf.Min(m_initialTimeScale, TimeSinceOpen / timeTransitionDuration) * Mathf.PI * 0.5f));
+		TimeScaleManager.SetTimeScale("mp_challenge_intro", m_initialTimeScale * (1f - Mathf.Sin(Mathf.Min(1f, TimeSinceOpen / timeTransitionDuration) * Mathf.PI * 0.5f)));
 
 		// The flash runs only once per opening.
 		if (!m_hasFlashedChallenge && TimeSinceOpen >= flashChallengeDelay)
