@@ -69,7 +69,7 @@ public class GUIScreen_GameNetChallengeResult : GUIScreen
 
 	public override void OnUpdate()
 	{
-		TimeScaleManager.SetTimeScale("mp_challenge_result", m_initialTimeScale - Mathf.Sin(Mathf.Min(m_initialTimeScale, TimeSinceOpen / timeTransitionDuration) * Mathf.PI * 0.5f));
+		TimeScaleManager.SetTimeScale("mp_challenge_result", m_initialTimeScale * (1f - Mathf.Sin(Mathf.Min(1f, TimeSinceOpen / timeTransitionDuration) * Mathf.PI * 0.5f)));
 
 		m_state.UpdateState();
 	}
