@@ -26,12 +26,11 @@ public class GUIScreen_Hub : GUIScreen
     
         public FloatRange cameraIdlePeriod = new FloatRange(2.0f, 4.0f);
         /// <summary>
-        /// Both ends share z = -20. Only x and y sway, and every idle update also adds a constant
-        /// -20 on z.
+        /// Both ends share z = 0. Only x and y sway, and idle updates add nothing on z.
         /// </summary>
         public Vector3Range cameraIdleOffset = new Vector3Range(
-            new Vector3(-0.25f, -0.15f, -20),
-            new Vector3( 0.25f,  0.15f, -20)
+            new Vector3(-0.25f, -0.15f, 0),
+            new Vector3( 0.25f,  0.15f, 0)
         );
         public Vector3Range cameraIdleRotation = new Vector3Range();
     
