@@ -38,6 +38,7 @@ public class GUIScreen_HubScreenTransition : GUIScreen
 				m_lastScreen = screen;
 				m_poppedScreen = null;
 				m_nextScreen = null;
+				m_backgroundName = backgroundName;
 			}
 			else
 			{
