@@ -1518,6 +1518,7 @@ public class GUIScreen_HubVersus : GUIScreen
                 else
                 {
                     commTypeSprite.gameObject.SetActive(false);
+                    gameCodeLabel.gameObject.SetActive(true);
                     string GameCodeStr = GUIUtils.GetTermTranslation("MP_GAME_CODE");
                     gameCodeLabel.text = GameCodeStr + Singleton<NetClient>.Instance.GameCode;
                 }
