@@ -422,6 +422,11 @@ public class GUIShopItemPedestal : MonoBehaviour
 			}
 		}
 
+		if (m_currentModelEffects)
+		{
+			m_currentModelEffects.DisableEmissionAndDespawn();
+			m_currentModelEffects = null;
+		}
 		if (itemEquipped)
 		{
 			m_currentModelEffects = TransformUtils.Instantiate(modelSelectedEffectsPrefab, modelEffectsWidget.transform, true, true);
