@@ -148,6 +148,10 @@ public class LeaderboardGroup
 				{
 					LoadPredictedRank();
 				}
+				else if (m_loadState == LoadState.LoadedPredictedRank)
+				{
+					LoadNext();
+				}
 
 				break;
 			}
@@ -207,7 +211,10 @@ public class LeaderboardGroup
 		{
 			CustomDataLeaderboard combinedBoard = new CustomDataLeaderboard(m_units, m_sorting);
 
-			leaderboard.ForEach(e => combinedBoard.AddEntry(new CustomDataLeaderboardEntry(LeaderboardEntryCategory.SaveGame, e.IconName, e.PlayerId, e.PlayerName, e.Score, null)));
+			if (leaderboard != null)
+			{
+				leaderboard.ForEach(e => combinedBoard.AddEntry(new CustomDataLeaderboardEntry(LeaderboardEntryCategory.SaveGame, e.IconName, e.PlayerId, e.PlayerName, e.Score, null)));
+			}
 
 			foreach (Mission.DummyScore dummyScore in m_missionPrefab.dummyScores)
 			{
