@@ -764,9 +764,8 @@ public abstract class Mission : Item
 
         SaveGameManager.UpdateBestDistance(MissionId, m_currentDistance);
 
-        // SpawnPlayer is started as a coroutine, not invoked, so this CancelInvoke does not stop
-        // it.
-        CancelInvoke("SpawnPlayer");
+        // SpawnPlayer is started as a coroutine, so it is stopped here by name.
+        StopCoroutine("SpawnPlayer");
         GUIPiece.Get<GUIPiece_GameNotification>().ClearTargetScores();
 
         m_stateMachine.SetState(MissionState.Stopped);
@@ -1048,18 +1047,17 @@ public bool SelectNexUnlocktStartingMount()
 
   private void CommitCoinsAndTokens()
   {
-    // Recent counts are overwritten only when something was gained. A run with zero coins keeps
-    // the previous run's value in m_recentCoinsGained.
+    // The recent counts are always set, so a run with zero coins or tokens reports zero.
+    m_recentCoinsGained = m_pendingCoinCount;
+    m_recentTokensGained = m_pendingTokenCount;
     if (m_pendingCoinCount > 0)
     {
-      m_recentCoinsGained = m_pendingCoinCount;
       SaveGameManager.AddCoinsToCurrentDevice(m_pendingCoinCount);
       m_pendingCoinCount = 0;
     }
 
     if (m_pendingTokenCount > 0)
     {
-      m_recentTokensGained = m_pendingTokenCount;
       SaveGameManager.AddTokensToCurrentDevice(m_pendingTokenCount);
       m_pendingTokenCount = 0;
     }
