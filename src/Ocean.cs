@@ -182,7 +182,7 @@ public class Ocean : MonoBehaviour
         int iSegment2 = m_firstSegmentIndex + segmentStart + 1;
 
         Vector3 pos1 = new Vector3(m_oceanStartPosX + segmentWidth * segmentStart, 0f);
-        Vector3 pos2 = new Vector3(m_oceanStartPosX + segmentWidth * segmentEnd, 0f);
+        Vector3 pos2 = new Vector3(m_oceanStartPosX + segmentWidth * (segmentStart + 1), 0f);
 
         Vector3 intersection = Vector3.zero;
 
@@ -413,8 +413,7 @@ public class Ocean : MonoBehaviour
 
         int tryCount = 0;
         int maxTries = 100;
-        // Keeps spawning until the wave trains cover the whole visible span, because
-        // UpdateSegments indexes the list without a bounds check.
+        // Keeps spawning until the wave trains cover the whole visible span.
         while (m_currentWaveEndPos < right)
         {
             if (m_waveParamsQueue.Count == 0)
@@ -611,6 +610,11 @@ public class Ocean : MonoBehaviour
         float oceanDepth = 0f;
         bool updatedWaveInfo = false;
 
+        if (m_waveInfoList.Count == 0)
+        {
+            return;
+        }
+
 		float left = transform.position.x - m_closeMeshLeftWidth;
         int waveInfoIndex = 0;
         int tsunamiHeadEndIndex = m_tsunamiHeadSegmentOffset + m_tsunamiHeadSegmentCount;
@@ -619,7 +623,7 @@ public class Ocean : MonoBehaviour
         {
             // Advances at most one wave per segment, so every wave must be at least one segment
             // long.
-            if(left >= m_waveInfoList[waveInfoIndex].endPos)
+            if(waveInfoIndex < m_waveInfoList.Count - 1 && left >= m_waveInfoList[waveInfoIndex].endPos)
             {
                 ++waveInfoIndex;
                 updatedWaveInfo = false;
