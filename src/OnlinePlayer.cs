@@ -87,16 +87,16 @@ public class OnlinePlayer : System.IComparable<OnlinePlayer> {
 	public int CompareTo(OnlinePlayer other) {
 		// Higher star count player first
 		if (this.stars > other.stars) return -1;
-		// Medal counts below sort in ascending order, so when stars are equal the player with
-		// fewer gold medals comes first. Stars sort the opposite way.
+		// Medal counts below sort in descending order, so when stars are equal the player with
+		// more gold medals comes first. Stars sort the same way.
 		if (this.stars < other.stars) return 1;
 		// Medal count is next criterion ordering
-		if (this.goldMedals < other.goldMedals) return -1;
-		if (this.goldMedals > other.goldMedals) return 1;
-		if (this.silverMedals < other.silverMedals) return -1;
-		if (this.silverMedals > other.silverMedals) return 1;
-		if (this.bronzeMedals < other.bronzeMedals) return -1;
-		if (this.bronzeMedals > other.bronzeMedals) return 1;
+		if (this.goldMedals > other.goldMedals) return -1;
+		if (this.goldMedals < other.goldMedals) return 1;
+		if (this.silverMedals > other.silverMedals) return -1;
+		if (this.silverMedals < other.silverMedals) return 1;
+		if (this.bronzeMedals > other.bronzeMedals) return -1;
+		if (this.bronzeMedals < other.bronzeMedals) return 1;
 		// Final tie-break is by name; this assumes the other player's name is non-null.
 		return this.name.CompareTo(other.name);
 	}
