@@ -44,7 +44,7 @@ public class PassableCollisionHandler : CollisionHandler {
 
 		if(maxNormalAngle < 180f) {
 			// Check the angle between the normal and the actor's local up axis - use atan2 for better range and also to ignore direction
-			float normalAngle = GeometryUtils.NormaliseAngle180(Mathf.Abs(Mathf.Atan2(contactInfo.normal.x, contactInfo.normal.y) * Mathf.Rad2Deg) + transform.eulerAngles.z);
+			float normalAngle = Mathf.Abs(GeometryUtils.NormaliseAngle180(Mathf.Atan2(contactInfo.normal.x, contactInfo.normal.y) * Mathf.Rad2Deg + transform.eulerAngles.z));
 			if(normalAngle > maxNormalAngle) {
 				return false;
 			}
