@@ -28,7 +28,7 @@ public class GUIScreen_GameLoad : GUIScreen
 		m_lastCameraElapsedTime = elapsedTime;
 		
 		var missionStartPos = Mission.Instance.StartPos;
-		var initialCameraPos = missionStartPos + Mission.Instance.initialCameraOffset;
+		var initialCameraPos = missionStartPos + (Vector3)Mission.Instance.initialCameraOffset;
 		
 		Vector3 cameraPos;
 		// Multiplayer never runs the second ease toward the start position.

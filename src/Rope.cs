@@ -341,6 +341,10 @@ public class Rope : PassableCollisionHandler
 		for (int i = 0; i < npcConfigs.Length; i++)
 		{
 			RopeNPCConfig config = npcConfigs[i];
+			if (UnityEngine.Random.value > config.spawnChance)
+			{
+				continue;
+			}
 			RopeNPC prefab = config.prefab;
 			int spawnCount = config.spawnCount.GetRandomValue();
 			for (int j = 0; j < spawnCount; j++)
@@ -486,8 +490,8 @@ public class Rope : PassableCollisionHandler
 		if (didMove || forceUpdateMesh)
 		{
 			// Each point is the top edge of the strip and the mesh hangs thickness below it.
-			Vector3 vUp = new Vector3(0, 0);
-			Vector3 vDown = new Vector3(0, -thickness);
+			Vector2 vUp = new Vector2(0, 0);
+			Vector2 vDown = new Vector2(0, -thickness);
 			for (int i = 0; i < m_ropePoints.Length - 1; i++)
 			{
 				int offset = i * 4;

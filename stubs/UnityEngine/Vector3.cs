@@ -66,9 +66,6 @@ namespace UnityEngine
 		}
 
 		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
-		// Mixed sums keep the Vector3's z.
-		public static Vector3 operator +(Vector3 a, Vector2 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z); }
-		public static Vector3 operator +(Vector2 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, b.z); }
 		public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
 		public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
 		public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
