@@ -300,8 +300,11 @@ public class SaveGame
         transaction.itemName = itemName;
         transaction.itemCount = itemCount;
 
+        if (!ProcessTransaction(transaction))
+        {
+            return;
+        }
         m_transactions.Add(transaction);
-        ProcessTransaction(transaction);
         m_modifications++;
     }
 
@@ -333,8 +336,11 @@ public class SaveGame
         transaction.itemName = itemName;
         transaction.itemCount = itemCount;
 
+        if (!ProcessTransaction(transaction))
+        {
+            return;
+        }
         m_transactions.Add(transaction);
-        ProcessTransaction(transaction);
         m_modifications++;
     }
 
@@ -1418,6 +1424,7 @@ public class SaveGame
             if (ProcessTransaction(transaction))
             {
                 m_transactions.Add(transaction);
+                m_discardedTransactions.RemoveAt(i);
                 m_modifications++;
             }
             else

@@ -87,5 +87,19 @@ public class SaveGameTests : GameTest
 		LoadSaveGame();
 		Assert.Equal(70, SaveGameManager.Coins);
 		Assert.Equal(1, SaveGameManager.GetItem("hat").Count);
+
+		// merged into a save that can pay, a refused buy stays refused and a held-back one is paid once
+		SaveGame local = new SaveGame();
+		local.BuyItem(10, "hat", 1, null);
+		local.AddCoins(100, "grant");
+		local.BuyItem(60, "scarf", 1, null);
+		local.AddCoins(200, "bonus");
+		SaveGame remote = new SaveGame();
+		remote.AddCoins(100, "grant");
+		remote.BuyItem(80, "boots", 1, null);
+		remote.ApplyLocalChanges(local);
+		Assert.Equal(0, remote.GetItem("hat").Count);
+		Assert.Equal(1, remote.GetItem("scarf").Count);
+		Assert.Equal(160, remote.Coins);
 	}
 }
