@@ -197,7 +197,7 @@ public static class SerialisationUtils
         
         if (type == typeof(string))
         {
-            return value.ToString();
+            return value == null ? null : value.ToString();
         }
 
         // Enum
@@ -210,6 +210,10 @@ public static class SerialisationUtils
         // Array types
         if (type.IsArray)
         {
+            if (value == null)
+            {
+                return null;
+            }
             var arrayList = (ArrayList)value;
             // Array types have a constructor taking the length, so 3 entries create a 3-element
             // array.
@@ -226,6 +230,10 @@ public static class SerialisationUtils
         // List types
         if (type.GetInterface("IList") != null)
         {
+            if (value == null)
+            {
+                return null;
+            }
             var list = (IList)type.GetConstructors()[0].Invoke(null);
             var elementType = type.GetElementType();
             if (type.IsGenericType)
