@@ -95,9 +95,9 @@ public class Spline : MonoBehaviour
 		Node n1 = m_nodes[nodeIndex];
 		float ratio = (x - n0.pos.x) / (n1.pos.x - n0.pos.x);
 
-		float length = Length;
-		// A manual tangent is tan(angle) scaled by the whole spline's Length, not by the segment
-		// width. For example, 45° on a spline of length 10 gives a slope term of 10. Angles near
+		float length = n1.pos.x - n0.pos.x;
+		// A manual tangent is tan(angle) scaled by the segment width. For example, 45° on a
+		// segment of width 10 gives a slope term of 10. Angles near
 		// ±90° blow up because cos approaches 0.
 		float n0TanY = n0.autoTangent ? (n1.pos.y - n0.pos.y) : length / Mathf.Cos(n0.rightTangent * Mathf.Deg2Rad) * Mathf.Sin(n0.rightTangent * Mathf.Deg2Rad);
 		float n1TanY = n1.autoTangent ? (n1.pos.y - n0.pos.y) : length / Mathf.Cos(n1.leftTangent * Mathf.Deg2Rad) * Mathf.Sin(n1.leftTangent * Mathf.Deg2Rad);

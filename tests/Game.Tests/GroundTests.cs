@@ -37,8 +37,8 @@ public class GroundTests : GameTest
 		Assert.Equal(10f, spline.GetLocalPos(30f).y);
 		// auto tangents on a straight rise keep it straight
 		Assert.Equal(5f, spline.GetLocalPos(5f).y, 4);
-		// a manual 45° tangent is scaled by the whole Length: 10 - 0.125 * 20
-		Assert.Equal(7.5f, spline.GetLocalPos(15f).y, 4);
+		// a manual 45° tangent is scaled by the segment's width: 10 - 0.125 * 10
+		Assert.Equal(8.75f, spline.GetLocalPos(15f).y, 4);
 
 		spline.transform.position = new Vector3(100f, 50f, 0f);
 		Vector3 world = spline.GetWorldPos(5f);
