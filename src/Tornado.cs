@@ -74,7 +74,7 @@ public class TornadoDebris
 			// the orbit angle lies within liftLaunchAxisAngle of 180 degrees (the back side, -x).
 			// That ratio is added as an absolute height, not multiplied. The angle is never
 			// wrapped, and DeltaAngle handles the growing value.
-			if (m_liftVerticalOffset > m_tornado.ConeHeight + m_tornado.launchConeHeightRatio && m_tornado.liftLaunchAxisAngle.IsInRange(Mathf.DeltaAngle(m_liftAxisAngleRad * Mathf.Rad2Deg, 180)))
+			if (m_liftVerticalOffset > m_tornado.ConeHeight + m_tornado.launchConeHeightRatio && m_tornado.liftLaunchAxisAngle.IsInRange(180 + Mathf.DeltaAngle(180, m_liftAxisAngleRad * Mathf.Rad2Deg)))
 			{
 				// The tangential speed is the angular speed times the radius. The velocity is the
 				// derivative of (cos, sin) on x/z, e.g. at angle PI it is (0, vy, -speed), toward
