@@ -241,6 +241,7 @@ public class TrickShotManager : MonoBehaviour
 			switch (newState)
 			{
 			case State.None:
+				TimeScaleManager.SetTimeScale("game_trickshot", 1.0f );
 				GUIPiece.Get<GUIPiece_GameTrickShotTimer>().Hide();
 				MainCamera.Instance.EnableModelLookAt = false;
 				break;
