@@ -123,18 +123,18 @@ public class ChallengeManager : MonoBehaviour
 			// int.MinValue marks "no incomplete medal yet". The loop keeps the best score among
 			// incomplete medals by the mission's sorting, and a leaderboard entry with that score
 			// is posted to earn them. Every medal is finalised regardless.
-			int num = int.MinValue;
+			int bestMedalScore = int.MinValue;
 			foreach (MissionMedal medal in mainMission.medals)
 			{
-				if (!medal.IsComplete && (num == int.MinValue || LeaderboardUtils.IsScoreBetter(mainMission.Sorting, num, medal.score)))
+				if (!medal.IsComplete && (bestMedalScore == int.MinValue || LeaderboardUtils.IsScoreBetter(mainMission.Sorting, bestMedalScore, medal.score)))
 				{
-					num = medal.score;
+					bestMedalScore = medal.score;
 				}
 				medal.IsFinalised = true;
 			}
-			if (num != int.MinValue)
+			if (bestMedalScore != int.MinValue)
 			{
-				SaveGameLeaderboardEntry entry = SaveGameManager.GenerateLeaderboardEntry(SaveGameManager.LocalPlayerAvatar.iconName, SaveGameManager.LocalPlayerName, num);
+				SaveGameLeaderboardEntry entry = SaveGameManager.GenerateLeaderboardEntry(SaveGameManager.LocalPlayerAvatar.iconName, SaveGameManager.LocalPlayerName, bestMedalScore);
 				SaveGameManager.AddLeaderboardEntry(mainMission.MissionId, entry);
 			}
 			List<MissionStartingMount> startingMounts = mainMission.startingMounts;
@@ -158,8 +158,8 @@ public class ChallengeManager : MonoBehaviour
 		List<Challenge> list = Mission.Instance.GenerateChallengeList();
 		// Stars still missing for the current rank. For example, 10 required and 7 held completes
 		// up to 3 challenges, one per missing star whatever each challenge's rewardStars.
-		int num = RankManager.Instance.CurrentRankDescriptor.starsToComplete - RankManager.Instance.StarsForCurrentRank;
-		while (num-- > 0 && list.Count > 0)
+		int missingStars = RankManager.Instance.CurrentRankDescriptor.starsToComplete - RankManager.Instance.StarsForCurrentRank;
+		while (missingStars-- > 0 && list.Count > 0)
 		{
 			list[0].Complete();
 			if (finalise)

@@ -118,17 +118,17 @@ public class GUIScreen_GameDead : GUIScreen
 
 		SaveGameLeaderboardEntry heightScore = SaveGameManager.GetLeaderboard(Mission.Instance.MissionId)
 			.GetHeightScore();
-		int s = 0;
+		int bestScore = 0;
 		if (heightScore!=null)
 		{
-			s = heightScore.Score;
+			bestScore = heightScore.Score;
 		}
 
 		// A score equal to the best counts as a new best, so the "to go" text only shows a
 		// positive gap.
-		if (Mission.Instance.Score < s)
+		if (Mission.Instance.Score < bestScore)
 		{
-			bulaBulaLabelDes.text = string.Format(GUIUtils.GetTermTranslation("GAME_DEAD_NORMAL_SCORE"), s - Mission.Instance.Score);
+			bulaBulaLabelDes.text = string.Format(GUIUtils.GetTermTranslation("GAME_DEAD_NORMAL_SCORE"), bestScore - Mission.Instance.Score);
 		}
 		else
 		{
@@ -292,12 +292,12 @@ public class GUIScreen_GameDead : GUIScreen
 				{
 					Finished();
 					SaveGameManager.MissionGameCount++;
-					int x = 0;
+					int interstitialInterval = 0;
 					string strData = Yodo1SDKManager.GetUMOnlineParams("Interstital_Interval_Count");
-					// If the online parameter does not parse, x stays 0 and the interstitial shows
-					// after every game.
-					bool tryParse = int.TryParse(strData,out x);
-					if(SaveGameManager.MissionGameCount >= x){
+					// If the online parameter does not parse, the interval stays 0 and the interstitial
+					// shows after every game.
+					int.TryParse(strData,out interstitialInterval);
+					if(SaveGameManager.MissionGameCount >= interstitialInterval){
 						SaveGameManager.MissionGameCount = 0;
 						Yodo1SDKManager.ShowInterstitialAd();
 					}

@@ -262,10 +262,10 @@ public class SaveGameManager : MonoBehaviour {
     }
 	
 	public static bool GetMapGiftState() {
-		bool a = s_saveGame.HasMapGift(  s_saveGame.m_MapGift48Key );
-		bool b = s_saveGame.HasMapGift(  s_saveGame.m_MapGift52Key );
+		bool hasMapGift48 = s_saveGame.HasMapGift(  s_saveGame.m_MapGift48Key );
+		bool hasMapGift52 = s_saveGame.HasMapGift(  s_saveGame.m_MapGift52Key );
 		
-		if(a && b)
+		if(hasMapGift48 && hasMapGift52)
 		{
 			return false;
 		}
