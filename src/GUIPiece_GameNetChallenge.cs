@@ -344,7 +344,7 @@ public class GUIPiece_GameNetChallenge : GUIPiece
 	{
 		base.Awake();
 
-		m_state.StateEntered += new System.Action<State>(OnStateEntered);
+		m_state.StateEntered += OnStateEntered;
 	}
 	private void OnStateEntered (State state) {
 		switch (state)

@@ -340,7 +340,7 @@ public class GUIScreen_GameDead : GUIScreen
 		m_stateMachine.StateUpdated += OnStateUpdated;
 
 		UseiOSUI(false);
-		AndroidReliveButton.Clicked += new System.Action<GUIButton>(OnAndroidReliveButtonClick);
+		AndroidReliveButton.Clicked += OnAndroidReliveButtonClick;
 		CloseButton.Clicked += OnCloseButton;
 	}
 	
