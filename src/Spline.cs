@@ -97,8 +97,8 @@ public class Spline : MonoBehaviour
 
 		float length = n1.pos.x - n0.pos.x;
 		// A manual tangent is tan(angle) scaled by the segment width. For example, 45° on a
-		// segment of width 10 gives a slope term of 10. Angles near
-		// ±90° blow up because cos approaches 0.
+		// segment of width 10 gives a slope term of 10. Angles near ±90° blow up because cos
+		// approaches 0.
 		float n0TanY = n0.autoTangent ? (n1.pos.y - n0.pos.y) : length / Mathf.Cos(n0.rightTangent * Mathf.Deg2Rad) * Mathf.Sin(n0.rightTangent * Mathf.Deg2Rad);
 		float n1TanY = n1.autoTangent ? (n1.pos.y - n0.pos.y) : length / Mathf.Cos(n1.leftTangent * Mathf.Deg2Rad) * Mathf.Sin(n1.leftTangent * Mathf.Deg2Rad);
 
