@@ -591,9 +591,9 @@ public class Actor : MonoBehaviour
 	private void ApplyGravity()
 	{
 		// Built-in gravity is switched off so gravity is applied only here, scaled by
-		// basePhysics.gravityScale.
+		// basePhysics.gravityScale. The impulse is multiplied by mass so every actor falls alike.
 		m_rigidbody.gravityScale = 0f;
-		m_rigidbody.AddForce(Physics2D.gravity * basePhysics.gravityScale * Time.deltaTime, ForceMode2D.Impulse);
+		m_rigidbody.AddForce(Physics2D.gravity * basePhysics.gravityScale * Time.deltaTime * m_rigidbody.mass, ForceMode2D.Impulse);
 	}
 	
 	private void ApplyVelocityDelta()

@@ -24,7 +24,8 @@ public class WorldTests : GameTest
 		new GameObject("River").AddComponent<River>().transform.position = new Vector3(-50f, 0f, 0f);
 
 		Swimmer actor = Make<Swimmer>("Swimmer");
-		actor.gameObject.AddComponent<Rigidbody2D>();
+		// a heavy actor falls as fast as any other
+		actor.gameObject.AddComponent<Rigidbody2D>().mass = 2f;
 		actor.transform.position = new Vector3(0f, 1f, 0f);
 		actor.basePhysics = new Actor.BasePhysics();
 		actor.burnSettings = new Actor.BurnSettings();
@@ -33,6 +34,8 @@ public class WorldTests : GameTest
 		EngineLoop.Frame();
 		Assert.False(actor.InWater);
 		Assert.Equal(-1f, actor.LastWaterDepth, 2);
+		EngineLoop.Run(0.3f);
+		Assert.InRange(actor.transform.position.y, 0.4f, 0.6f);
 
 		EngineLoop.Run(1f);
 		Assert.True(actor.InWater);
