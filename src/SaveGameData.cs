@@ -466,9 +466,9 @@ public class SaveGameLeaderboard : ILeaderboard, ISaveGameElement<SaveGameLeader
     public SaveGameLeaderboard Copy()
     {
         SaveGameLeaderboard copy = new SaveGameLeaderboard();
-        // Only the list is new; the entry objects are shared with the source, so setting
-        // IsSubmitted on an entry of the copy also changes it in the original.
-        copy.m_entries.AddRange(m_entries);
+        // Each entry is copied too, so setting IsSubmitted on an entry of the copy leaves the
+        // original as it was.
+        copy.m_entries.AddRange(m_entries.ConvertAll(e => e.Copy()));
         copy.m_units = this.m_units;
         copy.m_sorting = this.m_sorting;
         return copy;

@@ -87,11 +87,11 @@ public class SaveGameMission : ISaveGameElement<SaveGameMission>, IEquatable<Sav
 		copy.m_id = m_id;
 		copy.m_leaderboard = Leaderboard.Copy();
 		copy.m_medals = new List<SaveGameMedal>();
-		// The medal and starting mount objects are shared with the original, not copied, so
-		// finalising one on the copy also changes the source mission.
-		copy.m_medals.AddRange(m_medals);
+		// Each medal and starting mount is copied too, so finalising one on the copy leaves the
+		// source mission as it was.
+		copy.m_medals.AddRange(m_medals.ConvertAll(m => m.Copy()));
 		copy.m_startingMounts = new List<SaveGameStartingMount>();
-		copy.m_startingMounts.AddRange(m_startingMounts);
+		copy.m_startingMounts.AddRange(m_startingMounts.ConvertAll(m => m.Copy()));
 		copy.m_bestDistance = m_bestDistance;
 		copy.m_rating=m_rating.Copy();
 		return copy;

@@ -258,9 +258,17 @@ public class OnlineTests : GameTest
 		SaveGame remote = new SaveGame();
 		SaveGame local = new SaveGame();
 		local.SetChallengeValue("die_three_times", 2);
+		local.CreateMission("level_1", LeaderboardUnits.Point, LeaderboardSorting.Descending);
+		local.CreateMedal("level_1", "gold");
+		local.AddLeaderboardEntry("level_1", new SaveGameLeaderboardEntry("icon", "Bob", 500));
 		remote.ClearIsModified();
 		remote.ApplyLocalChanges(local);
 		Assert.True(remote.IsModified);
 		Assert.Equal(2, remote.GetChallengeValue("die_three_times"));
+		// the added mission is the remote's own: its medal and entry change there alone
+		remote.SetMedalIsFinalised("level_1", "gold", true);
+		remote.SetHighScoreSubmitted("level_1", 500);
+		Assert.False(local.GetMedalIsFinalised("level_1", "gold"));
+		Assert.False(((SaveGameLeaderboardEntry)local.GetLeaderboard("level_1").GetEntry(0)).IsSubmitted);
 	}
 }
