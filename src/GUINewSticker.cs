@@ -47,6 +47,8 @@ public class GUINewSticker : MonoBehaviour
                 .onComplete(delegate(AbstractGoTween t)
                 {
                     pivot.gameObject.SetActive(false);
+                    // Back to full size, so a later show is seen.
+                    pivot.localScale = Vector3.one;
                     // Cleared so a later set does not remove a finished tween.
                     m_tween = null;
                 })
