@@ -116,22 +116,27 @@ public class OnlineLeaderboard : ILeaderboard
             return;
         }
 
-        // The screen manager holds one shared callback, so a second board loading at the same time
-        // replaces this one and only the last board gets its result.
-        GUIScreenManager.Instance.CallLeaderBoardBack =LeaderBoardFromKTBack;
         switch (m_scope)
         {
             case LeaderboardScope.Friends:
                 // Only the first 20 entries, starting at offset 0, are requested; no further pages
                 // are fetched.
-                KTPlayLeaderboard.KTPlayLeaderboard.FriendsLeaderboard(leaderboardId, 0, 20, GUIScreenManager.Instance, GUIScreenManager.Instance.OnLeaderBoardFromKT);
+                KTPlayLeaderboard.KTPlayLeaderboard.FriendsLeaderboard(leaderboardId, 0, 20, GUIScreenManager.Instance, OnLeaderBoardFromKT);
                 break;
             case LeaderboardScope.Global:
-                KTPlayLeaderboard.KTPlayLeaderboard.GlobalLeaderboard(leaderboardId, 0, 20, GUIScreenManager.Instance, GUIScreenManager.Instance.OnLeaderBoardFromKT);
+                KTPlayLeaderboard.KTPlayLeaderboard.GlobalLeaderboard(leaderboardId, 0, 20, GUIScreenManager.Instance, OnLeaderBoardFromKT);
                 break;
             default:
                 break;
         }
+    }
+
+    // The screen manager holds one shared callback, so each board points it at itself when its own
+    // result arrives, and two boards loading at the same time each get their own result.
+    void OnLeaderBoardFromKT(KTLeaderboardPaginator paginator, KTError error)
+    {
+        GUIScreenManager.Instance.CallLeaderBoardBack =LeaderBoardFromKTBack;
+        GUIScreenManager.Instance.OnLeaderBoardFromKT(paginator, error);
     }
 
     void LeaderBoardFromKTBack(OnlineClient.Result result, KTLeaderboardPaginator paginator)
